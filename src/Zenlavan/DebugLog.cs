@@ -1,0 +1,9 @@
+namespace Zenlavan
+{
+    /// <summary>
+    /// Exposes the shared debug logger inside this namespace.
+    /// </summary>
+    public class DebugLog : AppDebug.DebugLog
+    {
+    }
+}

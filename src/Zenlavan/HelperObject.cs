@@ -1,0 +1,17 @@
+#define UNITYDISABLED
+
+
+namespace Zenlavan
+{
+	namespace Functions
+	{
+		/// HelperObject.
+		public class HelperObject
+		{
+			/// Constructor.
+			public HelperObject()
+			{
+			}
+		}
+	}
+}
