@@ -7,6 +7,7 @@ using System.Text;
 using System.Security.Cryptography;
 
 using AppDebug;
+using DebugLog = AppDebug.DebugLog;
 
 using Zenlavan;
 using Zenlavan.WebAPI;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
-using Semaphore = ZenlavanFramework.Thread.Semaphore;
+using Semaphore = Zenlavan.Semaphore;
 
 namespace Zenlavan
 {

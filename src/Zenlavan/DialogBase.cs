@@ -29,6 +29,7 @@ namespace Zenlavan
             /// Idle, Animation or Display.
             /// </summary>
             Idle = 0,
+            Initialized = Idle,    // a created or hidden dialog that the front slot shows again
             Animation,
             Display,
             Finished,

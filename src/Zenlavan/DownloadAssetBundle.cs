@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Network;
 
 namespace Zenlavan
 {
@@ -324,7 +323,7 @@ namespace Zenlavan
                 {
                     // A registered id whose handle comes back null is skipped without being
                     // downloaded again.
-                    var assetBundleHandle = assetBundleManager.GetAssetBundle<AssetBundleFromMemory>(groupId, filename, category, uniqueId: uniqueId);
+                    var assetBundleHandle = assetBundleManager.GetAssetBundle<AssetBundleFromMemory>(groupId, filename, category, hintUniqueId: uniqueId);
                     if (null != assetBundleHandle)
                     {
                         result.List.Add(new ResultDownloadAssetBundle(filename, assetBundleHandle));

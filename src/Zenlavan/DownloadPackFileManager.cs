@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using System.Text;
 
-using EnhancedSystem.DirectoryEx;
 using AppDebug;
 
 namespace Zenlavan

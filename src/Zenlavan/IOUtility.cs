@@ -43,7 +43,7 @@ namespace Zenlavan
 		/// <returns></returns>
 		public static string ReplaceSettingKeyword(string text, System.Func<string, string> exKeywordCallback = null)
 		{
-			Settings.SettingObject setting = Zenlavan.Settings.SettingObject.GetInstance();
+			Settings.SettingObject setting = Settings.SettingObject.GetInstance();
 			
 			return setting.KeywordSetting.replace(text, setting.Current.KeywordSetting.List,
 				(keyword) => {
@@ -63,7 +63,7 @@ namespace Zenlavan
 		/// <returns></returns>
 		public static string ReplaceSettingKeywordURL(string text, System.Func<string, string> exKeywordCallback = null)
 		{
-			Settings.SettingObject setting = Zenlavan.Settings.SettingObject.GetInstance();
+			Settings.SettingObject setting = Settings.SettingObject.GetInstance();
 			
 			return setting.KeywordSetting.replace(text, setting.Current.KeywordSetting.List,
 				(keyword) => {

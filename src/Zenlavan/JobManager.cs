@@ -492,7 +492,7 @@ public class JobManager : Singleton<JobManager>, ISingleton
 		
 		public override bool Process ()
 		{
-			_object = JsonMapper.ToObject( _type, JsonText );
+			_object = JsonMapper.ToObject( JsonText, _type );
 			
 			return true;
 		}

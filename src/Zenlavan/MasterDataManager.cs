@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Zenlavan.WebAPI;
 using Zenlavan.WebAPI.Response;
 using Zenlavan.WebAPI.Request;
-using UnityS.Job;
 using AppDebug;
 
 namespace Zenlavan

@@ -4,7 +4,6 @@ using System.Text;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
-using Purchase;
 
 namespace Zenlavan {
 //-------------------------------------------------------------------------------

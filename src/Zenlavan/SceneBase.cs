@@ -185,6 +185,16 @@ public abstract class SceneBase : MonoBehaviour
         newScene.callSceneWithTrapException(newScene.wrappedStartScene);
         return newScene;
     }
+    protected T EntrySubScene<T>(object entryParam = null, object argument = null) where T : SceneBase
+    {
+        entryParam = querySetObject(entryParam, "entrySubScene.entryParam");
+
+        T newScene = entrySubSceneIn<T>(entryParam);
+        newScene.EntryParam = entryParam;
+        newScene.Argument = querySetObject(argument, "entrySubScene.argument");
+        newScene.callSceneWithTrapException(newScene.wrappedStartScene);
+        return newScene;
+    }
     // ジェネリック版もどき
     protected T entrySubSceneIn<T>(object entryParam) where T : SceneBase
     {

@@ -11,7 +11,7 @@ namespace Zenlavan
 	/// Luaスクリプトの実行単位。
 	/// </summary>
 	[DoNotToLua]
-	public class ScriptModule
+	public class ScriptModule : IDisposable
 	{
 		// ================================================
 		// メンバー

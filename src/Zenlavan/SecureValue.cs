@@ -175,9 +175,9 @@ namespace Zenlavan
                 case TypeCode.Char:
                     return BitConverter.GetBytes((char)obj);
                 case TypeCode.SByte:
-                    return BitConverter.GetBytes((sbyte)obj);
+                    return BitConverter.GetBytes((short)(sbyte)obj);
                 case TypeCode.Byte:
-                    return BitConverter.GetBytes((byte)obj);
+                    return BitConverter.GetBytes((short)(byte)obj);
                 case TypeCode.Int16:
                     return BitConverter.GetBytes((short)obj);
                 case TypeCode.UInt16:

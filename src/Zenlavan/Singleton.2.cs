@@ -81,9 +81,9 @@ public class SingletonGO<T> : MonoBehaviour where T : Component {
 	/// <summary>
 	/// インスタンスを取得
 	/// </summary>
-	public static T GetInstance(bool create=true) {
+	public static T GetInstance(bool forceCreate=true) {
 		lock(typeof(T)) {
-			if(!create) {
+			if(!forceCreate) {
 				// Without create, the raw field is returned. It may be a destroyed component that
 				// is not yet null in C# terms.
 				return _instance;

@@ -8,7 +8,7 @@ namespace Zenlavan
 	/// <summary>
 	/// シングルトンクラス
 	/// </summary>
-	public abstract class Singleton<T> where T : ISingleton, new() {
+	public abstract class Singleton<T> : ISingleton where T : ISingleton, new() {
 		protected Singleton() {
 		}
 
@@ -37,14 +37,14 @@ namespace Zenlavan
 		/// <summary>
 		/// インスタンスを取得
 		/// </summary>
-		public static T GetInstance(bool create=true) {
+		public static T GetInstance(bool forceCreate=true) {
 			Type type = typeof(T);
 			// リエントラントを許してみる
 			System.Threading.Monitor.Enter(type);
 			T ret;
 			try {
 				// クリエートしない場合はもしかしたら初期化されていかもしれない
-				if(!create) {
+				if(!forceCreate) {
 					// With create false, this returns null if nothing has created the instance
 					// yet. Instance always uses this path.
 					ret = _instance;

@@ -23,7 +23,7 @@ namespace Zenlavan.WebAPI {
 			// preprocessing set up.
 			this.callPreprocess();
 
-			APIRequest request = new APIRequest(this.APIName, null, this.RequestNotification, this.ResponseNotification);
+			APIRequest request = new APIRequest(this.APIName, null, this.RequestNotification, this.ResponseNotification, 0);
 			this.setRequestParam(request);
 
 			if(withQueue) {
@@ -43,7 +43,7 @@ namespace Zenlavan.WebAPI {
 			// completion.
 			this.callPreprocess();
 
-			APIRequest request = new APIRequest(this.APIName, null, this.RequestNotification, this.ResponseNotification);
+			APIRequest request = new APIRequest(this.APIName, null, this.RequestNotification, this.ResponseNotification, 0);
 			this.setRequestParam(request);
 
 			EnhancedEnumerator routine = null;

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using Elements.WebAPI;
 
 namespace Zenlavan.WebAPI
 {
@@ -223,7 +222,7 @@ namespace Zenlavan.WebAPI
             // Values of session_id and session_id2 come from the session snapshot, not the
             // request. They are masked as *** in the log. Empty keys are logged and skipped, and
             // null values are left out of the form.
-            foreach( var param in request )
+            foreach( KeyValuePair<string, string> param in request )
             {
                 string  paramKey    = param.Key;
                 string  paramValue  = param.Value;

@@ -2,7 +2,7 @@ using System;
 
 using UnityEngine;
 using Zenlavan;
-using Zenlavan.Settings;
+using Settings;
 
 using AppDebug;
 

@@ -94,7 +94,7 @@ namespace Zenlavan.WebAPI
 		/// </summary>
 		public object GetObject(System.Type type)
 		{
-			return string.IsNullOrEmpty(this.result_data) ? null : LitJson.JsonMapper.ToObject(type, this.result_data);
+			return string.IsNullOrEmpty(this.result_data) ? null : LitJson.JsonMapper.ToObject(this.result_data, type);
 		}
 
 		/// <summary>

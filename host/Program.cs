@@ -1,0 +1,192 @@
+// The start: does the Unity player's part (loads the first scene, runs frames) and the input device's and the
+// screen's part through a few lines read from standard input (tap, type, screen, wait, quit).
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+	/// <summary>The first scene: the Settings object (inspector values from Assets/Settings.json) and the Bootstrap object.</summary>
+	public static class FirstScene
+	{
+		public const string Name = "Main";
+
+		public static void Build()
+		{
+			// Unity fills serialized fields before Awake: add the component to an inactive object, fill it, then activate.
+			var settingsObject = new GameObject("Settings");
+			settingsObject.SetActive(false);
+			var settings = settingsObject.AddComponent<Settings.SettingObject>();
+			var json = Path.Combine(AppContext.BaseDirectory, "Settings.json");
+			if (File.Exists(json))
+			{
+				JsonUtility.FromJsonOverwrite(File.ReadAllText(json), settings);
+			}
+			settingsObject.SetActive(true);
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+
+			// App.Bootstrap joins the build with the boot path; until then the scene holds the settings alone.
+			var bootstrap = Type.GetType("App.Bootstrap, Game");
+			if (bootstrap != null)
+			{
+				new GameObject("Bootstrap").AddComponent(bootstrap);
+			}
+		}
+
+		/// <summary>Sets the engine up as the player does at launch and loads the first scene.</summary>
+		public static void Launch()
+		{
+			EngineLoop.FirstSceneName = Name;
+			EngineLoop.FirstSceneBuilder = Build;
+			Build();
+		}
+	}
+
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			int frameLimit = int.MaxValue;
+			bool paced = true;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (args[i] == "--frames" && i + 1 < args.Length) frameLimit = int.Parse(args[++i]);
+				else if (args[i] == "--fast") paced = false;
+			}
+
+			var lines = new BlockingCollection<string>();
+			var reader = new Thread(() =>
+			{
+				string line;
+				while ((line = Console.In.ReadLine()) != null) lines.Add(line);
+				lines.CompleteAdding();
+			}) { IsBackground = true };
+			reader.Start();
+
+			FirstScene.Launch();
+			int waitFrames = 0;
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			for (int frame = 0; frame < frameLimit && !EngineLoop.QuitRequested; frame++)
+			{
+				while (waitFrames == 0 && lines.TryTake(out var line))
+				{
+					if (!Command.Run(line.Trim(), ref waitFrames)) return 0;
+				}
+				if (waitFrames > 0) waitFrames--;
+				EngineLoop.RunFrame();
+				if (paced)
+				{
+					var ahead = (frame + 1) * EngineLoop.FrameStep * 1000 - clock.Elapsed.TotalMilliseconds;
+					if (ahead > 0) Thread.Sleep((int)ahead);
+				}
+			}
+			return 0;
+		}
+	}
+
+	/// <summary>The input lines: what a finger and an eye on the device would do.</summary>
+	public static class Command
+	{
+		/// <returns>false on quit.</returns>
+		public static bool Run(string line, ref int waitFrames)
+		{
+			if (line.Length == 0) return true;
+			var parts = line.Split(' ', 3);
+			switch (parts[0])
+			{
+				case "quit":
+					return false;
+				case "wait":
+					waitFrames = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+					break;
+				case "screen":
+					Console.Write(Screen());
+					break;
+				case "tap":
+					if (parts.Length > 1) Tap(line.Substring(4).Trim());
+					break;
+				case "type":
+					if (parts.Length > 2) Type(parts[1], parts[2]);
+					break;
+				default:
+					Console.WriteLine("unknown command: " + parts[0]);
+					break;
+			}
+			return true;
+		}
+
+		static GameObject Find(string path)
+		{
+			var go = GameObject.Find(path.StartsWith("/") ? path : "/" + path);
+			if (go == null) Console.WriteLine("not found: " + path);
+			return go;
+		}
+
+		/// <summary>A tap on the object: pointer down, up and click through uGUI's handlers (Button, Toggle, IPointerClickHandler), and NGUI's OnClick message.</summary>
+		public static void Tap(string path)
+		{
+			var go = Find(path);
+			if (go == null) return;
+			var pointer = new PointerEventData(EventSystem.current) { clickCount = 1, pointerPressRaycast = new RaycastResult { gameObject = go } };
+			ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerUpHandler);
+			ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerClickHandler);
+			if (go.GetComponent<UIButton>() != null)
+			{
+				go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
+		/// <summary>Text entry into an InputField, then its end-edit event.</summary>
+		public static void Type(string path, string text)
+		{
+			var go = Find(path);
+			var input = go == null ? null : go.GetComponent<InputField>();
+			if (input == null) return;
+			input.ActivateInputField();
+			input.text = text;
+			input.DeactivateInputField();
+		}
+
+		/// <summary>The active UI objects under each canvas or panel, in hierarchy order, with their texts.</summary>
+		public static string Screen()
+		{
+			var sb = new StringBuilder();
+			foreach (var root in EngineLoop.RootObjects())
+			{
+				Walk(root.transform, 0, false, sb);
+			}
+			return sb.ToString();
+		}
+
+		static void Walk(Transform t, int depth, bool underUi, StringBuilder sb)
+		{
+			var go = t.gameObject;
+			if (!go.activeInHierarchy) return;
+			underUi |= go.GetComponent<Canvas>() != null || go.GetComponent<UIPanel>() != null;
+			if (underUi)
+			{
+				sb.Append(' ', depth * 2).Append(go.name);
+				var text = go.GetComponent<Text>();
+				var label = go.GetComponent<UILabel>();
+				var input = go.GetComponent<InputField>();
+				if (text != null) sb.Append(" \"").Append(text.text).Append('"');
+				if (label != null) sb.Append(" \"").Append(label.text).Append('"');
+				if (input != null) sb.Append(" [").Append(input.text).Append(']');
+				if (go.GetComponent<Button>() != null || go.GetComponent<UIButton>() != null) sb.Append(" (button)");
+				var toggle = go.GetComponent<Toggle>();
+				if (toggle != null) sb.Append(toggle.isOn ? " (on)" : " (off)");
+				sb.Append('\n');
+			}
+			for (int i = 0; i < t.childCount; i++)
+			{
+				Walk(t.GetChild(i), underUi ? depth + 1 : depth, underUi, sb);
+			}
+		}
+	}
+}

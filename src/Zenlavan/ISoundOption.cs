@@ -1,0 +1,10 @@
+namespace Zenlavan
+{
+	/// <summary>
+	/// User sound options that SoundManager consults.
+	/// </summary>
+	public interface ISoundOption
+	{
+		bool IsEnableBGM { get; }
+	}
+}

@@ -1,0 +1,124 @@
+// Stand-in for Unity (UnityEngine device): Screen, SystemInfo, QualitySettings, Input (no input device), Android Java bridge (no VM).
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
+
+	public sealed class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public sealed class Screen
+	{
+		public static int width { get; private set; } = 1280;
+		public static int height { get; private set; } = 720;
+		public static bool fullScreen { get; set; } = true;
+		public static float dpi => 160f;
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+
+		public static void SetResolution(int width, int height, bool fullscreen) => SetResolution(width, height, fullscreen, 0);
+		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
+		{
+			Screen.width = width; Screen.height = height; fullScreen = fullscreen;
+		}
+	}
+
+	public sealed class SystemInfo
+	{
+		// Stable per data folder: derived from the persistent data path.
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				using (var md5 = MD5.Create())
+				{
+					var h = md5.ComputeHash(Encoding.UTF8.GetBytes(Application.persistentDataPath ?? ""));
+					return BitConverter.ToString(h).Replace("-", "").ToLowerInvariant();
+				}
+			}
+		}
+		public static string deviceModel => "Headless Device";
+		public static string deviceName => Environment.MachineName;
+		public static DeviceType deviceType => DeviceType.Handheld;
+		public static string operatingSystem => "Android OS 8.0.0 / API-26 (headless)";
+		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
+		public static int graphicsMemorySize => 0;
+		public static string graphicsDeviceName => "Null Device";
+		public static int processorCount => Environment.ProcessorCount;
+		public static string processorType => System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString();
+	}
+
+	public sealed class QualitySettings
+	{
+		static int s_Level = 2;
+		// The project's quality levels, as the game's code names them.
+		public static string[] names => new[] { "Android_Low", "Android_Middle", "Android_High" };
+		public static int GetQualityLevel() => s_Level;
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { s_Level = Mathf.Clamp(index, 0, names.Length - 1); }
+		public static float shadowDistance { get; set; } = 150f;
+		public static int vSyncCount { get; set; }
+		public static int antiAliasing { get; set; }
+	}
+
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	// No input device: no touches, keys or buttons.
+	public sealed class Input
+	{
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static int touchCount => 0;
+		public static Touch[] touches => new Touch[0];
+		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+		public static Vector3 mousePosition => Vector3.zero;
+		public static bool anyKey => false;
+		public static bool GetKey(KeyCode key) => false;
+		public static bool GetKeyDown(KeyCode key) => false;
+		public static bool GetKeyUp(KeyCode key) => false;
+		public static bool GetMouseButton(int button) => false;
+		public static bool GetMouseButtonDown(int button) => false;
+		public static bool GetMouseButtonUp(int button) => false;
+	}
+
+	// No Java VM: calls do nothing; results are default values, and Java objects are empty stand-ins.
+	public class AndroidJavaObject : IDisposable
+	{
+		readonly string m_ClassName;
+		public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
+
+		static T Result<T>(string name) =>
+			typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)) ? (T)(object)new AndroidJavaObject(name) : default(T);
+
+		public void Call(string methodName, params object[] args) { }
+		public T Call<T>(string methodName, params object[] args) => Result<T>(methodName);
+		public void CallStatic(string methodName, params object[] args) { }
+		public T CallStatic<T>(string methodName, params object[] args) => Result<T>(methodName);
+		public T Get<T>(string fieldName) => Result<T>(fieldName);
+		public void Set<T>(string fieldName, T val) { }
+		public T GetStatic<T>(string fieldName) => Result<T>(fieldName);
+		public void SetStatic<T>(string fieldName, T val) { }
+		public void Dispose() { }
+		public override string ToString() => m_ClassName;
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className) { }
+	}
+}

@@ -1,0 +1,113 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using Zenlavan;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>Frames of the stand-in's loop, as the start runs them.</summary>
+	static class Frames
+	{
+		public static bool RunUntil(Func<bool> done, int limit = 300)
+		{
+			for (int i = 0; i < limit && !done(); i++) EngineLoop.RunFrame();
+			return done();
+		}
+	}
+
+	/// <summary>Scenes that log what the scene stack does to them.</summary>
+	public class BootScene : SceneBase
+	{
+		public static List<string> Log = new List<string>();
+		protected override void StartScene() { Log.Add("boot start " + EntryParam); }
+		protected override void UpdateScene() { Exit(new EntrySceneController<NextScene>("next", 7)); }
+		protected override void DestroyScene() { Log.Add("boot destroy"); }
+	}
+
+	public class NextScene : SceneBase
+	{
+		protected override void StartScene() { BootScene.Log.Add("next start " + EntryParam + " " + Argument); }
+		protected override void UpdateScene() { Exit(); }
+	}
+
+	public class FrameworkTests
+	{
+		public FrameworkTests()
+		{
+			EngineLoop.Reset();
+		}
+
+		[Fact]
+		public void SceneStackEntersTheNextSceneTheControllerNamesAndQuitsWithoutOne()
+		{
+			BootScene.Log.Clear();
+			SceneManager.GetInstance(forceCreate: true).EntryBootScene<App.Scene.Root, BootScene>();
+			Assert.Equal(new[] { "boot start " }, BootScene.Log);
+
+			Assert.True(Frames.RunUntil(() => BootScene.Log.Count == 3));
+			Assert.Equal(new[] { "boot start ", "boot destroy", "next start next 7" }, BootScene.Log);
+			Assert.False(EngineLoop.QuitRequested);
+
+			// The next scene exits with no controller: the root quits the application.
+			Assert.True(Frames.RunUntil(() => EngineLoop.QuitRequested));
+		}
+
+		static IEnumerator Steps(List<string> log, string name, int frames)
+		{
+			log.Add(name + " begin " + Time.frameCount);
+			for (int i = 0; i < frames; i++) yield return null;
+			log.Add(name + " end " + Time.frameCount);
+			yield return name;
+		}
+
+		[Fact]
+		public void SerializerRunsInTurnAndParallelizerTogether()
+		{
+			var log = new List<string>();
+			object serialResult = null;
+			CoroutineManager.BeginSerializer()
+				.Add(Steps(log, "a", 3), r => "after " + r)
+				.Add(Steps(log, "b", 2))
+				.AsStart("serial", r => serialResult = r);
+			Assert.True(Frames.RunUntil(() => serialResult != null));
+			Assert.Equal("b", serialResult);
+			int aEnd = int.Parse(log[1].Split(' ')[2]), bBegin = int.Parse(log[2].Split(' ')[2]);
+			Assert.Equal(new[] { "a begin", "a end", "b begin", "b end" }, log.ConvertAll(l => l.Substring(0, l.LastIndexOf(' '))));
+			Assert.True(bBegin >= aEnd);
+
+			log.Clear();
+			object parallelResult = null;
+			var finished = new List<object>();
+			CoroutineManager.BeginParallelizer(() => "all")
+				.Add(Steps(log, "c", 6), r => { finished.Add(r); return null; })
+				.Add(Steps(log, "d", 2), r => { finished.Add(r); return null; })
+				.AsStart("parallel", r => parallelResult = r);
+			Assert.True(Frames.RunUntil(() => parallelResult != null));
+			Assert.Equal("all", parallelResult);
+			Assert.Equal(new object[] { "d", "c" }, finished);
+			Assert.StartsWith("c begin", log[0]);
+			Assert.StartsWith("d begin", log[1]);
+		}
+
+		[Fact]
+		public void SecureValueRefusesAValueChangedBehindItsBack()
+		{
+			var secure = new SecureValue<int>(100);
+			secure.Value = 120;
+			Assert.True(secure.UpdateSecurity());
+			Assert.Equal(120, secure.Value);
+
+			// A memory editor writes the field directly.
+			typeof(SecureValue<int>).GetField("_value", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(secure, 9999);
+			Assert.False(secure.UpdateSecurity());
+			Assert.False(secure.IsValidValue());
+			secure.Value = 5;
+			Assert.Equal(9999, secure.Value);
+		}
+	}
+}
