@@ -43,7 +43,7 @@ namespace Host
 		{
 			EngineLoop.FirstSceneName = Name;
 			EngineLoop.FirstSceneBuilder = Build;
-			Build();
+			UnityEngine.SceneManagement.SceneManager.LoadScene(Name);
 		}
 	}
 

@@ -35,6 +35,12 @@ namespace Game.Tests
 		protected override void UpdateScene() { Exit(); }
 	}
 
+	/// <summary>Steps the Web API contexts each frame, as the game's frame object does.</summary>
+	public class ApiPump : MonoBehaviour
+	{
+		void Update() { Zenlavan.WebAPI.APICallInterface.Update(); }
+	}
+
 	public class FrameworkTests
 	{
 		public FrameworkTests()
@@ -92,6 +98,25 @@ namespace Game.Tests
 			Assert.Equal(new object[] { "d", "c" }, finished);
 			Assert.StartsWith("c begin", log[0]);
 			Assert.StartsWith("d begin", log[1]);
+		}
+
+		[Fact]
+		public void JsonFileProxyAnswersFromTheFileAndFailsWithoutOne()
+		{
+			var dir = Path.Combine(Application.streamingAssetsPath, "APIProxy");
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "GetLocalizedTextList.json"), "{\"list\":[1,2]}");
+			new GameObject("ApiPump").AddComponent<ApiPump>();
+
+			Zenlavan.WebAPI.APIResponse found = null, missing = null;
+			Zenlavan.WebAPI.APICallInterface.Request(new Zenlavan.WebAPI.Request.GetLocalizedTextList("1", null), r => found = r, Zenlavan.WebAPI.ProxyType.JsonFile);
+			Zenlavan.WebAPI.APICallInterface.Request(new Zenlavan.WebAPI.RequestBase("NoFileForThis", null, null, null, 0), r => missing = r, Zenlavan.WebAPI.ProxyType.JsonFile);
+			Assert.True(Frames.RunUntil(() => found != null && missing != null));
+
+			Assert.Equal("", found.result_info);
+			Assert.Equal("{\"list\":[1,2]}", found.result_data);
+			Assert.True(found.isFromJson);
+			Assert.Equal("file_not_found", missing.result_info);
 		}
 
 		[Fact]
