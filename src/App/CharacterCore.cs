@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System;
 using System.Xml;
 using UnityEngine.EventSystems;
-using AppDefine;
 using AppDebug;
-using AppUI;
-using AppParam;
-using AppGimmick;
 
 namespace App
 {

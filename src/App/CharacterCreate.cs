@@ -1,8 +1,6 @@
 using UnityEngine;
 using AppDebug;
-using UGUI;
 using CHARACTER;
-using NowSetting.UI;
 
 namespace App
 {

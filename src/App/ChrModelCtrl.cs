@@ -5,7 +5,6 @@ using System.Collections;
 using System.Text.RegularExpressions;
 using System;
 using AppDebug;
-using DG.Tweening;
 using Zenlavan;
 using UnityEngine.EventSystems;
 

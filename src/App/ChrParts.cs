@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using AppDebug;
 using Zenlavan;
-using Asset;
 using Debug = AppDebug.Debug;
 
 namespace App

@@ -1,5 +1,4 @@
 using Zenlavan;
-using Zenlavan.InputAssist;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ namespace App {
     using UnityEngine;
     using UnityEngine.UI;
     using UnityEngine.SceneManagement;
-    using Scm.Common.Master;
     using AppDebug = AppDebug.Debug;
     /// <summary>
     /// Fits the minimap and full map to the active scene by its index in m_SceneName; all offset
@@ -130,7 +129,7 @@ namespace App {
             foreach(string d in m_SceneName)
             {
 
-                Scene nowScene = SceneManager.GetActiveScene ();
+                UnityEngine.SceneManagement.Scene nowScene = SceneManager.GetActiveScene ();
 
                 if ( d == nowScene.name)
                 {

@@ -11,13 +11,10 @@ using App.WebAPI;
 
 
 
-using App.Scene.Common;
-
-using App.Scene.Camp;
 
 
 
-using App.Scene.Nav;
+
 
 
 namespace App

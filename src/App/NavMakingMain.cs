@@ -7,10 +7,8 @@ using SLua;
 using App.WebAPI;
 
 
-using App.Scene.Camp;
 
 
-using App.Scene.Nav;
 
 namespace App
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using App.MsgWnd;
 
 namespace App {
     public class PracticeManager : LocalSystem<PracticeManager>

@@ -6,12 +6,10 @@ using SLua;
 using App.WebAPI;
 
 
-using App.Scene.Camp;
 
 
 
 
-using App.Scene.Nav;
 
 namespace App
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Zenlavan;
-using DeckData = App.DataStore.DeckData;
 using App.WebAPI;
 
 namespace App

@@ -8,7 +8,6 @@ using ZenlavanError = Zenlavan.Error;
 using Zenlavan;
 using App.Scene;
 using App.WebAPI;
-using bbproto;
 
 namespace App
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Text;
 using AppDebug;
 using Zenlavan;
-using XmlLib;
 
 using App;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using ChrDefine;
-using ControllerSystem;
 using App.CrossPlatformInput;
 using AppDebug;
 using Debug = AppDebug.Debug;

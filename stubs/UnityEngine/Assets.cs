@@ -98,10 +98,12 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 		readonly Dictionary<string, Object> m_assets = new Dictionary<string, Object>();
+		readonly List<string> m_names = new List<string>();
 
 		public bool isStreamedSceneAssetBundle { get { return false; } }
 
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest { m_bundle = binary != null ? new AssetBundle() : null, m_done = true }; }
+		// Like Unity, the bundle is ready on a later frame, not at once.
+		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest { m_bundle = binary != null ? new AssetBundle() : null, m_doneFrame = Time.frameCount + 1 }; }
 		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc) { return LoadFromMemoryAsync(binary); }
 
 		// Assets are placeholders named after the asset path (text assets: the real files under Resources/).
@@ -109,6 +111,7 @@ namespace UnityEngine
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 		public Object LoadAsset(string name, Type type)
 		{
+			if (!m_names.Contains(name)) m_names.Add(name);
 			var key = type.FullName + ":" + name;
 			Object o;
 			if (m_assets.TryGetValue(key, out o) && o != null) return o;
@@ -123,13 +126,18 @@ namespace UnityEngine
 		public AssetBundleRequest LoadAssetWithSubAssetsAsync<T>(string name) where T : Object { return LoadAssetWithSubAssetsAsync(name, typeof(T)); }
 		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, Type type) { return Request(LoadAssetWithSubAssets(name, type)); }
 
-		// The bundle's content list is not known here, so "all assets" is none.
-		public Object[] LoadAllAssets() { return new Object[0]; }
-		public T[] LoadAllAssets<T>() where T : Object { return new T[0]; }
-		public Object[] LoadAllAssets(Type type) { return new Object[0]; }
-		public AssetBundleRequest LoadAllAssetsAsync() { return Request(new Object[0]); }
-		public AssetBundleRequest LoadAllAssetsAsync<T>() where T : Object { return Request(new Object[0]); }
-		public AssetBundleRequest LoadAllAssetsAsync(Type type) { return Request(new Object[0]); }
+		// The bundle's content list is not known here: "all assets" are the names it was asked for, as assets of the type.
+		public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
+		public T[] LoadAllAssets<T>() where T : Object { return Array.ConvertAll(LoadAllAssets(typeof(T)), o => (T)o); }
+		public Object[] LoadAllAssets(Type type)
+		{
+			var list = new List<Object>();
+			foreach (var name in m_names) { var o = LoadAsset(name, type); if (o != null) list.Add(o); }
+			return list.ToArray();
+		}
+		public AssetBundleRequest LoadAllAssetsAsync() { return Request(LoadAllAssets()); }
+		public AssetBundleRequest LoadAllAssetsAsync<T>() where T : Object { return Request(LoadAllAssets(typeof(T))); }
+		public AssetBundleRequest LoadAllAssetsAsync(Type type) { return Request(LoadAllAssets(type)); }
 
 		static AssetBundleRequest Request(Object[] assets) { return new AssetBundleRequest { m_assets = assets, m_done = true }; }
 

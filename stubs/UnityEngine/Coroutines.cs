@@ -48,9 +48,10 @@ namespace UnityEngine
 	{
 		internal bool m_done;
 		internal float m_progress;
+		internal int m_doneFrame = int.MaxValue;   // done from this frame on
 
-		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : m_progress; } }
+		public bool isDone { get { return m_done || Time.frameCount >= m_doneFrame; } }
+		public float progress { get { return isDone ? 1f : m_progress; } }
 		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 	}

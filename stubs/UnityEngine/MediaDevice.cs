@@ -1,5 +1,6 @@
 // Stand-in for Unity (UnityEngine device): Screen, SystemInfo, QualitySettings, Input (no input device), Android Java bridge (no VM).
 using System;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -96,22 +97,45 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) => false;
 	}
 
-	// No Java VM: calls do nothing; results are default values, and Java objects are empty stand-ins.
+	// No Java VM. The Unity activity answers what a device answers about the app's own process; every other call
+	// (the in-app-purchase manager's included: nothing is ever bought) does nothing and answers default values.
 	public class AndroidJavaObject : IDisposable
 	{
+		const string Activity = "com.unity3d.player.UnityPlayerActivity";
 		readonly string m_ClassName;
 		public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
 
 		static T Result<T>(string name) =>
 			typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)) ? (T)(object)new AndroidJavaObject(name) : default(T);
 
+		T Answer<T>(string name, object[] args)
+		{
+			object r = null;
+			if (m_ClassName == "com.unity3d.player.UnityPlayer" && name == "currentActivity") r = new AndroidJavaObject(Activity);
+			else if (m_ClassName == "android.os.Build" && name == "MODEL") r = SystemInfo.deviceModel;
+			else if (m_ClassName == "android.os.Build" && name == "DEVICE") r = SystemInfo.deviceName;
+			else if (m_ClassName == Activity)
+				switch (name)
+				{
+					case "getFilesDirPath": r = Application.persistentDataPath; break;
+					case "getPackageName": r = Application.identifier; break;
+					case "getVersionName": r = Application.version; break;
+					case "isNetworkReachable": case "isNetworkReachableMobile": case "isNetworkReachableWiFi": r = true; break;
+					case "getMemoryUsage": r = Environment.WorkingSet; break;
+					case "getStorageFreeSpace":
+						try { r = new DriveInfo(Path.GetFullPath((string)args[0])).AvailableFreeSpace; } catch (Exception) { r = -1L; }
+						break;
+				}
+			return r is T t ? t : Result<T>(name);
+		}
+
 		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) => Result<T>(methodName);
+		public T Call<T>(string methodName, params object[] args) => Answer<T>(methodName, args);
 		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) => Result<T>(methodName);
-		public T Get<T>(string fieldName) => Result<T>(fieldName);
+		public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(methodName, args);
+		public T Get<T>(string fieldName) => Answer<T>(fieldName, null);
 		public void Set<T>(string fieldName, T val) { }
-		public T GetStatic<T>(string fieldName) => Result<T>(fieldName);
+		public T GetStatic<T>(string fieldName) => Answer<T>(fieldName, null);
 		public void SetStatic<T>(string fieldName, T val) { }
 		public void Dispose() { }
 		public override string ToString() => m_ClassName;

@@ -30,6 +30,8 @@ namespace UnityEngine
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
+		public static string identifier { get { return "jp.co.evnodor.game"; } }
+		public static string version { get { return "1.0.0"; } }
 
 		public static string persistentDataPath
 		{

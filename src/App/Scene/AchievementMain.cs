@@ -3,8 +3,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using Zenlavan;
-using Cute;
-using Zenlavan.Windows;
 using SLua;
 using UnityEngine;
 

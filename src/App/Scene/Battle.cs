@@ -97,7 +97,7 @@ namespace App.Scene
                             m_SceneHandle = null;
 
                             // ロードしたシーン取得
-                            UnityEngine.SceneManagement.Scene scene = SceneManager.GetSceneByName(m_SceneName);
+                            UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(m_SceneName);
                             // GetSceneByName returns an invalid scene with no matching name when
                             // the load failed, so the name compare serves as the validity check.
                             if (scene.name != m_SceneName)
@@ -108,7 +108,7 @@ namespace App.Scene
                             }
                             // The active scene is set before initialization, so objects created
                             // later belong to the arena scene.
-                            SceneManager.SetActiveScene(scene);
+                            UnityEngine.SceneManagement.SceneManager.SetActiveScene(scene);
                             RemappingShaders(scene);
                             return null;
                         })).
@@ -234,7 +234,7 @@ namespace App.Scene
 
             m_SceneHandle = null;
             // Unloads the additively loaded arena by the same name used to load it.
-            SceneManager.UnloadScene(m_SceneName);
+            UnityEngine.SceneManagement.SceneManager.UnloadScene(m_SceneName);
 
 			LocalSystem<NowLoading>.Instance.StartLoadingL();
             // Two frames let the unload and the loading screen take effect before the bundles are

@@ -89,7 +89,7 @@ namespace App.Scene
                             m_SceneHandle = null;
 
                             // ロードしたシーン取得
-                            UnityEngine.SceneManagement.Scene scene = SceneManager.GetSceneByName(m_SceneName);
+                            UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(m_SceneName);
                             // An invalid scene has no matching name, so a mismatch means the load
                             // failed.
                             if (scene.name != m_SceneName)
@@ -98,7 +98,7 @@ namespace App.Scene
                                 MoveMainMenu();
                                 return new CoroutineManager.Break();
                             }
-                            SceneManager.SetActiveScene(scene);
+                            UnityEngine.SceneManagement.SceneManager.SetActiveScene(scene);
                             RemappingShaders(scene);
                             return null;
                         })).
@@ -205,7 +205,7 @@ namespace App.Scene
             yield return null;
 
             m_SceneHandle = null;
-            SceneManager.UnloadScene(m_SceneName);
+            UnityEngine.SceneManagement.SceneManager.UnloadScene(m_SceneName);
 
             LocalSystem<NowLoading>.Instance.StartLoadingL();
             // Two frames let the unload and the loading screen settle before bundles are freed.

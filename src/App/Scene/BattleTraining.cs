@@ -88,7 +88,7 @@ namespace App.Scene
                             m_SceneHandle = null;
 
                             // ロードしたシーン取得
-                            UnityEngine.SceneManagement.Scene scene = SceneManager.GetSceneByName(m_SceneName);
+                            UnityEngine.SceneManagement.Scene scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(m_SceneName);
                             // A mismatched name means GetSceneByName found no loaded scene.
                             if (scene.name != m_SceneName)
                             {
@@ -96,7 +96,7 @@ namespace App.Scene
                                 MoveMainMenu();
                                 return new CoroutineManager.Break();
                             }
-                            SceneManager.SetActiveScene(scene);
+                            UnityEngine.SceneManagement.SceneManager.SetActiveScene(scene);
                             RemappingShaders(scene);
                             return null;
                         })).
@@ -214,7 +214,7 @@ namespace App.Scene
             // Waits one frame after teardown, before the scene unload.
             yield return null;
             m_SceneHandle = null;
-            SceneManager.UnloadScene(m_SceneName);
+            UnityEngine.SceneManagement.SceneManager.UnloadScene(m_SceneName);
 
 			LocalSystem<NowLoading>.Instance.StartLoadingL();
             // Two frames let the unload and the loading screen settle.

@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Zenlavan;
-using CodeStage.AntiCheat.ObscuredTypes;
-using Cute;
 using App.WebAPI;
 
 namespace App.Scene

@@ -1,0 +1,59 @@
+// Stand-in for Unity Standard Assets ImageEffects (the game's PostEffects base, PostEffectsBase-like): support state, material creation and registration with the game's PostEffectManager; nothing is drawn headless.
+using System;
+using UnityEngine;
+
+public class PostEffects : MonoBehaviour
+{
+	protected Camera m_Camera;
+	protected bool m_IsSupported = true;
+	bool m_ForceNotSupported;
+
+	public virtual bool CheckResources() { return m_IsSupported; }
+
+	protected virtual void Start()
+	{
+		m_Camera = GetComponent<Camera>();
+		CheckResources();
+	}
+
+	protected virtual void OnDisable() { }
+
+	// No device limits headless: only the game's setting (PostEffectManager.SetSupported) makes an effect unsupported.
+	public void SetForceNotSupported(bool force)
+	{
+		m_ForceNotSupported = force;
+		CheckSupport(false);
+	}
+
+	protected bool CheckSupport(bool needDepth)
+	{
+		m_IsSupported = !m_ForceNotSupported;
+		if (!m_IsSupported) enabled = false;
+		return m_IsSupported;
+	}
+
+	protected void ReportAutoDisable()
+	{
+		Debug.LogWarning("The image effect " + ToString() + " has been disabled as it's not supported on the current platform.");
+	}
+
+	// No shader, no material (nothing is drawn headless); an existing material for the same shader is kept.
+	protected Material CheckShaderAndCreateMaterial(Shader s, Material m2Create)
+	{
+		if (s == null) return null;
+		if (m2Create != null && m2Create.shader == s) return m2Create;
+		return new Material(s) { hideFlags = HideFlags.DontSave };
+	}
+
+	// The player swaps in the loaded shader of the same name; here every shader name already is one object (Shader.Find).
+	protected void RemapShader(ref Shader shader) { }
+
+	// Registers with the game's own App.PostEffectManager singleton (assembly Game, not referenced here): AddData(type, effect, isAwake).
+	protected void RegisterManager(bool isAwake)
+	{
+		Type t = Type.GetType("App.PostEffectManager, Game");
+		if (t == null) return;
+		object mgr = t.BaseType.GetMethod("GetInstance").Invoke(null, new object[] { true });
+		t.GetMethod("AddData").Invoke(mgr, new object[] { GetType(), this, isAwake });
+	}
+}
