@@ -118,7 +118,7 @@ namespace App
         {
             var certificateValidationManager = CertificateValidationManager.GetInstance(forceCreate: true);
 
-            if ((Settings.SettingObject.GetInstance().Current.NetworkSetting.SSLCheckMode == Database.NetworkSetting.SSLCheckModes.NONE)
+            if ((Settings.SettingObject.GetInstance().Current.NetworkSetting.SSLCheckMode == Settings.EnvironmentSetting.Network_Setting.SSLCheckModeType.Disable)
                     && string.IsNullOrEmpty(Settings.Alias.CertificateTrustedThumbprintListURL))
             {
                 certificateValidationManager.AddTrustedHostName("*");
@@ -156,9 +156,9 @@ namespace App
             osVer = "android";
 
             APIEnvironment.Initialize(
-                platform: os,
-                os_version: osVer,
-                country: "jpn"
+                appVerType: os,
+                kpiPlatform: osVer,
+                localeISO639: "jpn"
             );
         }
 

@@ -13,9 +13,15 @@ namespace Game.Tests
 	/// <summary>Frames of the stand-in's loop, as the start runs them.</summary>
 	static class Frames
 	{
-		public static bool RunUntil(Func<bool> done, int limit = 300)
+		/// <summary>Runs frames until done, for at most the given real seconds (files and HTTP answer in real time).</summary>
+		public static bool RunUntil(Func<bool> done, double seconds = 10)
 		{
-			for (int i = 0; i < limit && !done(); i++) EngineLoop.RunFrame();
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!done() && clock.Elapsed.TotalSeconds < seconds)
+			{
+				EngineLoop.RunFrame();
+				System.Threading.Thread.Sleep(1);
+			}
 			return done();
 		}
 	}
@@ -35,10 +41,14 @@ namespace Game.Tests
 		protected override void UpdateScene() { Exit(); }
 	}
 
-	/// <summary>Steps the Web API contexts each frame, as the game's frame object does.</summary>
+	/// <summary>Steps the main-thread jobs and the Web API contexts each frame, as the game's frame object does.</summary>
 	public class ApiPump : MonoBehaviour
 	{
-		void Update() { Zenlavan.WebAPI.APICallInterface.Update(); }
+		void Update()
+		{
+			if (Singleton<JobManager>.IsInstance) Singleton<JobManager>.Instance.Update();
+			Zenlavan.WebAPI.APICallInterface.Update();
+		}
 	}
 
 	public class FrameworkTests

@@ -16,6 +16,16 @@ namespace Zenlavan.WebAPI.Request
 	/// </summary>
 	public class Login : RequestBase
 	{
+		/// <summary>Version of the saved account file.</summary>
+		public const string ACCOUNT_DATA_VERSION = "1";
+
+		/// <summary>The saved account's file name: the setting's AccountFilename, as MD5 when so set.</summary>
+		public static string GetAccountDataFileName()
+		{
+			var setting = global::Settings.SettingObject.GetInstance().Current.NetworkSetting;
+			return setting.EnableMD5AccountFilename ? CommonUtility.MakeMD5String(Encoding.UTF8.GetBytes(setting.AccountFilename ?? string.Empty)) : setting.AccountFilename;
+		}
+
 		/// <summary>
 		/// コンストラクタ
 		/// </summary>
