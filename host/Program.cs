@@ -27,6 +27,12 @@ namespace Host
 			{
 				JsonUtility.FromJsonOverwrite(File.ReadAllText(json), settings);
 			}
+			// GAME_SERVER_URL points the first request at a game server on another port of this machine.
+			var server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+			if (!string.IsNullOrEmpty(server) && settings.Current != null)
+			{
+				settings.Current.NetworkSetting.ServerURL = settings.Current.NetworkSetting.ServerURL_SSL = server;
+			}
 			settingsObject.SetActive(true);
 			new GameObject("EventSystem").AddComponent<EventSystem>();
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using UIUtil = Zenlavan.UIManager.Util;
+using UIUtil = App.UIUtil;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using App.WebAPI;

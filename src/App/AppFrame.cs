@@ -78,7 +78,7 @@ namespace App
             }
 
             _task = JobManager.GetInstance(forceCreate: true)
-                                .AddCreateTaskGC(isRepeat: false);
+                                .AddCreateTaskGC();
 
             _GCCollectExecuteTimer = 0.0f;
         }

@@ -124,7 +124,7 @@ namespace App
                 certificateValidationManager.AddTrustedHostName("*");
             }
 
-            certificateValidationManager.EnableCertificateValidation(valid: true);
+            certificateValidationManager.EnableCertificateValidation(enable: true);
         }
 
         public static bool Reboot()

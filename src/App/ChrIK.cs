@@ -1,6 +1,6 @@
 using UnityEngine;
 using RootMotion.FinalIK;
-using Utility;
+using static App.Utility;
 
 namespace App
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utility;
+using static App.Utility;
 
 namespace App
 {

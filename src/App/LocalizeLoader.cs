@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Zenlavan;
 using AppDebug;
+using DebugLog = AppDebug.DebugLog;
 
 
 namespace App

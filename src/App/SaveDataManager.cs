@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Text;
 using Zenlavan;
 using AppDebug;
+using DebugLog = AppDebug.DebugLog;
 
 namespace App
 {

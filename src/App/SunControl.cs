@@ -1,5 +1,5 @@
 using UnityEngine;
-using Utility.Ease;
+using static App.Utility.Ease;
 
 namespace App
 {

@@ -2,7 +2,7 @@ using Zenlavan;
 using App.WebAPI;
 
 using CoroutineManager = Zenlavan.CoroutineManager;
-using SGO = Zenlavan.SingletonGO;
+using App.Scene;
 
 namespace App
 {
@@ -57,7 +57,7 @@ namespace App
 			m_Appearance	= result;
 
 			// Clears the appearance update flag only on success, so a failed load leaves it set.
-			SGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_APPEARANCE);
+			SingletonGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_APPEARANCE);
 		}
 
 

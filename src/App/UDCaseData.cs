@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Zenlavan;
 using App.WebAPI;
-using SGO = Zenlavan.SingletonGO;
+using App.Scene;
 
 namespace App
 {
@@ -69,21 +69,21 @@ namespace App
                         // Reminder time is the chest's open time plus openTerm seconds; for
                         // example an openTerm of 3600 makes it fire one hour after opening
                         // started.
-                        SGO<AppNotificationManager>.Instance.ReqNotification(NotificationType.OPEN_CASE, data.DOpenTime.AddSeconds(caseInfo.openTerm));
+                        SingletonGO<AppNotificationManager>.Instance.ReqNotification(NotificationType.OPEN_CASE, data.DOpenTime.AddSeconds(caseInfo.openTerm));
                         isAnyRelease = true;
                     }
                 }
 
             }
 
-            SGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_CASE);
+            SingletonGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_CASE);
 
             // With no chests there is nothing to remind about, so both reminders are cancelled.
             if (result.dataList.Length == 0)
             {
                 // 宝箱の残数が0の場合。
-                SGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.NOTHING_RELEASE_CASE);
-                SGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.OPEN_CASE);
+                SingletonGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.NOTHING_RELEASE_CASE);
+                SingletonGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.OPEN_CASE);
             }
             else if (!isAnyRelease)
             {
@@ -91,16 +91,16 @@ namespace App
                 // requested with 5.
                 if (isAnyLock)
                 {
-                    SGO<AppNotificationManager>.Instance.ReqNotification(NotificationType.NOTHING_RELEASE_CASE, 5);
+                    SingletonGO<AppNotificationManager>.Instance.ReqNotification(NotificationType.NOTHING_RELEASE_CASE, 5);
                 }
 
                 // Nothing is opening, so any pending open reminder is dropped.
-                SGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.OPEN_CASE);
+                SingletonGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.OPEN_CASE);
             }
             else
             {
                 // 条件にあうもの以外は、キャンセル。
-                SGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.NOTHING_RELEASE_CASE);
+                SingletonGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.NOTHING_RELEASE_CASE);
             }
 
         }
@@ -116,10 +116,10 @@ namespace App
                 case 200030:
 
                     // 宝箱情報の取得で、エラーの場合は、通知をクリア
-                    SGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.NOTHING_RELEASE_CASE);
-                    SGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.OPEN_CASE);
+                    SingletonGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.NOTHING_RELEASE_CASE);
+                    SingletonGO<AppNotificationManager>.Instance.CancelNotification(NotificationType.OPEN_CASE);
 
-                    SGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_CASE);
+                    SingletonGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_CASE);
 
                     return EnhancedEnumerator.NOP();
 

@@ -3,7 +3,7 @@ using Zenlavan;
 using App.WebAPI;
 
 using CoroutineManager = Zenlavan.CoroutineManager;
-using SGO = Zenlavan.SingletonGO;
+using App.Scene;
 
 namespace App
 {
@@ -93,7 +93,7 @@ namespace App
 			m_Hustle = result.hustle;
 			m_CP = result.totalShowyPoint;
 
-			SGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_COSTUME);
+			SingletonGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_COSTUME);
 		}
 
 

@@ -6,7 +6,7 @@ using App.WebAPI;
 using AppDebug;
 
 using CoroutineManager = Zenlavan.CoroutineManager;
-using SGO = Zenlavan.SingletonGO;
+using App.Scene;
 
 namespace App
 {
@@ -63,7 +63,7 @@ namespace App
 				m_DeckData.Add(data);
 			}
 
-			SGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_DECK);
+			SingletonGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_DECK);
 		}
 
 

@@ -4,7 +4,7 @@ using App.WebAPI;
 using AppDebug;
 
 using CoroutineManager = Zenlavan.CoroutineManager;
-using SGO = Zenlavan.SingletonGO;
+using App.Scene;
 
 namespace App
 {
@@ -76,7 +76,7 @@ namespace App
 				m_EquipDic [costumeData.costumeId] = costumeData;
 			}
 				
-			SGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_EQUIP);
+			SingletonGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_EQUIP);
 		}
 
 

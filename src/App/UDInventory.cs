@@ -4,7 +4,7 @@ using App.WebAPI;
 using AppDebug;
 
 using CoroutineManager = Zenlavan.CoroutineManager;
-using SGO = Zenlavan.SingletonGO;
+using App.Scene;
 
 namespace App
 {
@@ -93,7 +93,7 @@ namespace App
 				m_InventoryDictFromMst[data.mstId] = data;
 			}
 			
-			SGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_INVENTORY);
+			SingletonGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_INVENTORY);
 		}
 
 

@@ -3,7 +3,7 @@ using App.WebAPI;
 using AppDebug;
 
 using CoroutineManager = Zenlavan.CoroutineManager;
-using SGO = Zenlavan.SingletonGO;
+using App.Scene;
 
 namespace App
 {
@@ -59,7 +59,7 @@ namespace App
 
 			// Clears the guide appearance update flag only on success, so a failed load leaves it
 			// set.
-			SGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_NAV_APPEARANCE);
+			SingletonGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_NAV_APPEARANCE);
 		}
 
 

@@ -3,7 +3,7 @@ using Zenlavan;
 using App.WebAPI;
 
 using CoroutineManager = Zenlavan.CoroutineManager;
-using SGO = Zenlavan.SingletonGO;
+using App.Scene;
 
 namespace App
 {
@@ -87,7 +87,7 @@ namespace App
 				m_NavCostumeList.Add(costumeData);
 			}
 
-			SGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_NAV_COSTUME);
+			SingletonGO<UserDataManager>.Instance.ClrNeedUpdateF((uint)E_UD_UPDATE.FLG_NAV_COSTUME);
 		}
 
 

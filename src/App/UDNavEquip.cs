@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Zenlavan;
 using App.WebAPI;
+using App.Scene;
 
 namespace App
 {

@@ -3,6 +3,7 @@ using System;
 using Zenlavan;
 using App;
 using App.WebAPI;
+using App.Scene;
 
 namespace App
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using Zenlavan;
 using App;
 using App.WebAPI;
+using App.Scene;
 
 namespace App
 {

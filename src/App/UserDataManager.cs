@@ -3,7 +3,7 @@ using System;
 
 namespace App
 {
-    public class UserDataManager : Zenlavan.SingletonGO<UserDataManager>
+    public partial class UserDataManager : Zenlavan.SingletonGO<UserDataManager>
     {
         Dictionary<uint, IUserDataBase> m_UserDataDic = new Dictionary<uint, IUserDataBase>();
         //  外部送信用.
@@ -20,7 +20,7 @@ namespace App
         {
             m_UserDataDic.Clear();
             m_NeedUpdateDataF = 0xFFFFFFFF;
-            foreach (KeyValuePair<Type, uint> kv in UserData.DATA_TYPE.UserDataDic)
+            foreach (KeyValuePair<System.Type, uint> kv in UserData.DATA_TYPE.UserDataDic)
             {
                 if (m_UserDataDic.ContainsKey(kv.Value))
                 {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Utility.Ease;
+using static App.Utility.Ease;
 
 namespace App
 {

@@ -63,6 +63,22 @@ namespace Zenlavan
 		}
 
 		/// <summary>
+		/// Unloads unused assets once the load started last is done; ends with true.
+		/// </summary>
+		public static EnhancedEnumerator SafeUnloadUnusedAssets()
+		{
+			return safeUnload().AsEnhanced();
+		}
+
+		static IEnumerator safeUnload()
+		{
+			while (null != _lastRequest && !_lastRequest.isDone) yield return null;
+			var op = Resources.UnloadUnusedAssets();
+			while (!op.isDone) yield return null;
+			yield return new EndEnumerator(true);
+		}
+
+		/// <summary>
 		/// Used by WWWResources for "virtual://" when no VirtualSchemeProcess is set: no virtual
 		/// file system is registered, so there is no data.
 		/// </summary>

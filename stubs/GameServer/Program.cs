@@ -3,11 +3,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
 
 namespace GameServer
 {
@@ -17,27 +19,16 @@ namespace GameServer
 		public static int Main(string[] args)
 		{
 			int port = 8765;
-			string data = Path.Combine(AppContext.BaseDirectory, "data");
+			string data = null;
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--port") port = int.Parse(args[++i]);
 				else if (args[i] == "--data") data = args[++i];
 			}
-			var server = new Server("http://127.0.0.1:" + port, data);
-			var listener = new HttpListener();
-			listener.Prefixes.Add(server.BaseUrl + "/");
-			listener.Start();
+			Server server = Server.Start(port, data);
 			Console.WriteLine("GameServer listening on " + server.BaseUrl);
-			while (true)
-			{
-				HttpListenerContext ctx = listener.GetContext();
-				try { server.Handle(ctx); }
-				catch (Exception e)
-				{
-					Console.WriteLine(e);
-					try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { }
-				}
-			}
+			Thread.Sleep(Timeout.Infinite);
+			return 0;
 		}
 	}
 
@@ -54,9 +45,11 @@ namespace GameServer
 		public ApiError(string info) : base(info) { }
 	}
 
-	class Server
+	/// <summary>The server; a test may also run it inside its own process with Start and Stop.</summary>
+	public class Server
 	{
 		public readonly string BaseUrl;
+		HttpListener _listener;
 		readonly string _dataDir;
 		readonly JsonObject _settings, _seed;
 		readonly Dictionary<string, string> _master = new Dictionary<string, string>();	// table name -> decoded JSON
@@ -64,7 +57,46 @@ namespace GameServer
 		readonly Dictionary<string, Player> _sessions = new Dictionary<string, Player>();
 		static readonly JsonSerializerOptions Plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-		public Server(string baseUrl, string dataDir)
+		/// <summary>Listens on 127.0.0.1:port (0: a free port) and answers on a thread of its own; dataDir defaults to data/ beside the program.</summary>
+		public static Server Start(int port, string dataDir = null)
+		{
+			if (port == 0)
+			{
+				var probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
+			var server = new Server("http://127.0.0.1:" + port, dataDir ?? Path.Combine(AppContext.BaseDirectory, "data"));
+			server._listener = new HttpListener();
+			server._listener.Prefixes.Add(server.BaseUrl + "/");
+			server._listener.Start();
+			new Thread(server.Serve) { IsBackground = true, Name = "GameServer" }.Start();
+			return server;
+		}
+
+		public void Stop()
+		{
+			_listener.Close();
+		}
+
+		void Serve()
+		{
+			while (_listener.IsListening)
+			{
+				HttpListenerContext ctx;
+				try { ctx = _listener.GetContext(); }
+				catch (Exception) { return; }
+				try { Handle(ctx); }
+				catch (Exception e)
+				{
+					Console.WriteLine(e);
+					try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch (Exception) { }
+				}
+			}
+		}
+
+		Server(string baseUrl, string dataDir)
 		{
 			BaseUrl = baseUrl;
 			_dataDir = dataDir;
@@ -92,7 +124,7 @@ namespace GameServer
 			return name;
 		}
 
-		public void Handle(HttpListenerContext ctx)
+		void Handle(HttpListenerContext ctx)
 		{
 			HttpListenerRequest req = ctx.Request;
 			string api = req.QueryString["api"];
@@ -187,11 +219,6 @@ namespace GameServer
 				user["nowDate"] = Date(DateTime.UtcNow);
 				return user;
 			}
-			case "GetInventoryList":
-			case "GetDeckList":
-			case "GetCaseData":
-			case "GetSponsorData":
-				return Session(form).Data[api].DeepClone();
 			case "GetAppearanceData":
 				return new JsonObject { ["dataList"] = Owner(Session(form), api, form).DeepClone() };
 			case "GetCostumeData":
@@ -212,6 +239,8 @@ namespace GameServer
 			}
 			string table;
 			if (_master.TryGetValue(TableName(api), out table)) return MasterData(table, form, res);
+			// Other user data: as data/player.json holds it under the API's name.
+			if (_seed.ContainsKey(api)) return Session(form).Data[api].DeepClone();
 			throw new ApiError("unknown");
 		}
 

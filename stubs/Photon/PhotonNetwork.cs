@@ -271,6 +271,7 @@ public static class PhotonNetwork
 		s_lobby = null;
 		s_rooms.Clear();
 		s_viewIds.Clear();
+		s_lastSceneId = s_lastPlayerId = 0;
 		s_player.ID = -1;
 		s_player.CustomProperties.Clear();
 		isMessageQueueRunning = true;

@@ -29,16 +29,18 @@ namespace UnityEngine
 		internal string m_name;
 		internal int m_hash;
 		internal float m_time, m_speed, m_length;
+		internal bool m_default;
 
-		// A name matches the state's name or its full path ("Layer.State").
+		// A name matches the state's name or its full path ("Layer.State"). The controllers are not here, so a layer's
+		// default state (before any Play) answers to the project's default-state names ("Default", "..._Def_mot").
 		public bool IsName(string name)
 		{
+			if (m_default && name != null) return name.Contains("Def");
 			if (m_name == null || name == null) return false;
 			return m_name == name || m_name.EndsWith("." + name) || name.EndsWith("." + m_name);
 		}
 		public int fullPathHash { get { return m_hash; } }
 		public int shortNameHash { get { return m_name == null ? 0 : Animator.StringToHash(m_name.Substring(m_name.LastIndexOf('.') + 1)); } }
-		public int nameHash { get { return m_hash; } }
 		public float normalizedTime { get { return m_time; } }
 		public float speed { get { return m_speed; } }
 		public float length { get { return m_length; } }
@@ -50,10 +52,11 @@ namespace UnityEngine
 		LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
 	}
 
-	// Each state lasts one second; normalizedTime runs with the scaled game time times speed. Transitions are instant.
+	// Each state lasts one second and loops: normalizedTime runs with the scaled game time times speed. Parameters do not
+	// move states (no controller graph); Play/CrossFade do, at once (no transition time).
 	public class Animator : Behaviour
 	{
-		sealed class State { public string name; public int hash; public float time; public double stamp; }
+		sealed class State { public string name; public int hash; public float time; public double stamp; public bool isDefault; }
 
 		static readonly Dictionary<int, string> s_names = new Dictionary<int, string>();
 		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
@@ -132,24 +135,31 @@ namespace UnityEngine
 			if (layer < 0) layer = 0;
 			State old;
 			m_states.TryGetValue(layer, out old);
-			if (old != null && old.hash == hash && float.IsNegativeInfinity(time)) return;
+			bool same = old != null && !old.isDefault && old.hash == hash;
+			if (same && float.IsNegativeInfinity(time)) return;
 			string name;
 			lock (s_names) s_names.TryGetValue(hash, out name);
 			var s = new State { name = name ?? hash.ToString(), hash = hash, time = float.IsNegativeInfinity(time) ? 0f : time, stamp = Time.s_time };
 			var behaviours = runtimeAnimatorController != null ? runtimeAnimatorController.m_behaviours.ToArray() : new StateMachineBehaviour[0];
-			if (old != null && old.hash != hash) foreach (var b in behaviours) b.OnStateExit(this, Info(old), layer);
+			if (old != null && !same) foreach (var b in behaviours) b.OnStateExit(this, Info(old), layer);
 			m_states[layer] = s;
-			if (old == null || old.hash != hash) foreach (var b in behaviours) b.OnStateEnter(this, Info(s), layer);
+			if (!same) foreach (var b in behaviours) b.OnStateEnter(this, Info(s), layer);
 		}
 
 		AnimatorStateInfo Info(State s)
 		{
 			if (s == null) return new AnimatorStateInfo();
 			Fold(s);
-			return new AnimatorStateInfo { m_name = s.name, m_hash = s.hash, m_time = s.time, m_speed = m_speed, m_length = 1f };
+			return new AnimatorStateInfo { m_name = s.name, m_hash = s.hash, m_time = s.time, m_speed = m_speed, m_length = 1f, m_default = s.isDefault };
 		}
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { State s; m_states.TryGetValue(layerIndex, out s); return Info(s); }
+		// A layer that has played nothing is in its default state, running from the first time it is looked at.
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			State s;
+			if (!m_states.TryGetValue(layerIndex, out s)) m_states[layerIndex] = s = new State { isDefault = true, stamp = Time.s_time };
+			return Info(s);
+		}
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public bool IsInTransition(int layerIndex) { return false; }
 

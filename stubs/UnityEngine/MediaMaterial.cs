@@ -31,6 +31,12 @@ namespace UnityEngine
 		public int renderQueue { get => m_Queue >= 0 ? m_Queue : shader != null ? shader.renderQueue : 2000; set => m_Queue = value; }
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+		// Kept as Unity does, in the texture's scale-offset vector "_MainTex_ST" (x, y: scale).
+		public Vector2 mainTextureScale
+		{
+			get { var v = HasProperty("_MainTex_ST") ? GetVector("_MainTex_ST") : new Vector4(1, 1, 0, 0); return new Vector2(v.x, v.y); }
+			set { var v = HasProperty("_MainTex_ST") ? GetVector("_MainTex_ST") : new Vector4(1, 1, 0, 0); SetVector("_MainTex_ST", new Vector4(value.x, value.y, v.z, v.w)); }
+		}
 		public string[] shaderKeywords
 		{
 			get { var a = new string[m_Keywords.Count]; m_Keywords.CopyTo(a); return a; }
@@ -169,6 +175,7 @@ namespace UnityEngine
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public int[] triangles { get; set; } = new int[0];
 		public int vertexCount => vertices.Length;
+		public int blendShapeCount => 0;
 		public Bounds bounds { get; set; }
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }
 		public void RecalculateBounds()

@@ -4,8 +4,7 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody { get { for (var t = transform; t != null; t = t.parent) { var r = t.gameObject.GetComponent<Rigidbody>(); if (!ReferenceEquals(r, null)) return r; } return null; } }
+		public Rigidbody attachedRigidbody { get { for (var t = transform; t != null; t = t.parent) { var r = t.gameObject.GetComponents<Rigidbody>(); if (r.Length > 0) return r[0]; } return null; } }
 	}
 
 	public class CharacterController : Collider
@@ -20,18 +19,24 @@ namespace UnityEngine
 	{
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
-		public float mass { get; set; } = 1f;
 		public float angularDrag { get; set; } = 0.05f;
 		public Vector3 velocity { get; set; }
-		// A force over one fixed step changes the velocity; nothing simulates the body further.
-		public void AddForce(Vector3 force) { if (!isKinematic) velocity += force / mass * Time.fixedDeltaTime; }
+		// A force over one fixed step changes the velocity (mass 1); nothing simulates the body further.
+		public void AddForce(Vector3 force) { if (!isKinematic) velocity += force * Time.fixedDeltaTime; }
+		// Pushes away from the point (lowered by upwardsModifier), weaker with distance, none beyond the radius.
+		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
+		{
+			var d = transform.position - (explosionPosition - Vector3.up * upwardsModifier);
+			float dist = d.magnitude;
+			if (explosionRadius > 0f && dist > explosionRadius) return;
+			AddForce(d.normalized * explosionForce * (explosionRadius > 0f ? 1f - dist / explosionRadius : 1f));
+		}
 	}
 
 	public struct ContactPoint
 	{
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
-		public Collider thisCollider { get; internal set; }
 		public Collider otherCollider { get; internal set; }
 	}
 
@@ -46,7 +51,6 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public static class Physics

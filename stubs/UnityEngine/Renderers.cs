@@ -10,28 +10,24 @@ namespace UnityEngine
 		public Mesh sharedMesh { get; set; }
 		public Bounds localBounds { get; set; }
 		public bool updateWhenOffscreen { get; set; }
-		public Transform[] bones { get; set; } = new Transform[0];
 		public void SetBlendShapeWeight(int index, float value)
 		{
 			if (index >= m_weights.Length) System.Array.Resize(ref m_weights, index + 1);
 			m_weights[index] = value;
 		}
-		public float GetBlendShapeWeight(int index) { return index < m_weights.Length ? m_weights[index] : 0f; }
 	}
 
 	public class LineRenderer : Renderer
 	{
 		Vector3[] m_positions = new Vector3[0];
 
-		public int positionCount { get { return m_positions.Length; } set { System.Array.Resize(ref m_positions, value); } }
-		public void SetVertexCount(int count) { positionCount = count; }
+		public void SetVertexCount(int count) { System.Array.Resize(ref m_positions, count); }
 		public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
-		public Vector3 GetPosition(int index) { return m_positions[index]; }
 	}
 
 	public class TrailRenderer : Renderer { }
 
-	// No particles are simulated; the system keeps its settings and play state.
+	// No particles are simulated; the system keeps its settings.
 	public class ParticleSystem : Component
 	{
 		public float startLifetime { get; set; } = 5f;
@@ -40,14 +36,12 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public float intensity { get; set; } = 1f;
-		public Color color { get; set; } = Color.white;
 	}
 
 	public class Projector : Behaviour
 	{
 		public float aspectRatio { get; set; } = 1f;
 		public float orthographicSize { get; set; } = 10f;
-		public Material material { get; set; }
 	}
 
 	public class WindZone : Component

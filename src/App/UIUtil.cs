@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenlavan;
+
+namespace App
+{
+	/// <summary>
+	/// Button helpers over UIManager: click handlers, disabling, the back key.
+	/// </summary>
+	public static class UIUtil
+	{
+		/// <summary>Calls cb with cbParams when the button on go is clicked (uGUI Button, else NGUI UIButton).</summary>
+		public static void AddEventHandler(GameObject go, UIManager.EventCallback cb, object[] cbParams = null, Action<Exception> exceptionCallback = null)
+		{
+			if (null == go) return;
+			var libType = null == go.GetComponent<Button>() && null != go.GetComponent<UIButton>() ? UIManager.LibraryType.NGUI : UIManager.LibraryType.uGUI;
+			SingletonGO<UIManager>.GetInstance().SetButtonEvent(libType, go, cb, exceptionCallback, cbParams ?? new object[0]);
+		}
+
+		public static void AddEventHandler(IEnumerable<Behaviour> buttons, UIManager.EventCallback cb, object[] cbParams = null, Action<Exception> exceptionCallback = null)
+		{
+			if (null == buttons) return;
+			foreach (var button in buttons)
+			{
+				if (null != button) AddEventHandler(button.gameObject, cb, cbParams, exceptionCallback);
+			}
+		}
+
+		/// <summary>Buttons for which isDisable answers true stop taking clicks; the others take them.</summary>
+		public static void SetButtonDisable(IEnumerable<Behaviour> buttons, Func<Behaviour, bool> isDisable)
+		{
+			foreach (var button in buttons)
+			{
+				if (null == button) continue;
+				var selectable = button as Selectable ?? button.GetComponent<Selectable>();
+				if (null != selectable) selectable.interactable = !isDisable(button);
+			}
+		}
+
+		/// <summary>The back key was released this frame and no dialog takes it first.</summary>
+		public static bool CheckBackButton()
+		{
+			if (!Input.GetKeyUp(KeyCode.Escape)) return false;
+			var uiMgr = SingletonGO<UIManager>.Instance;
+			return null == uiMgr || (uiMgr.EventEnabled && null == uiMgr.GetDisplayDialog());
+		}
+	}
+
+	public static class LVUtil
+	{
+		/// <summary>
+		/// Makes the list view object `name` under parent: one line of cells in dir, each cell the
+		/// size of itemPrefab's RectTransform.
+		/// </summary>
+		public static T InitListView<T>(ListViewBase.Direction dir, Transform parent, string name, GameObject itemPrefab) where T : ListViewBase
+		{
+			var go = new GameObject(name);
+			go.AddComponent<RectTransform>().SetParent(parent, false);
+			var view = go.AddComponent<T>();
+			var cell = null != itemPrefab ? itemPrefab.GetComponent<RectTransform>() : null;
+			Vector2 size = null != cell ? cell.sizeDelta : new Vector2(100f, 100f);
+			view.SetGridLayout(dir, (int)size.x, (int)size.y, 1);
+			return view;
+		}
+	}
+
+	public static class ListViewUtility
+	{
+		/// <summary>Sets the text of the Text at path under the list item.</summary>
+		public static void LVUtil_setListItemLabel(Component item, string path, string text)
+		{
+			var t = null != item ? item.transform.Find(path) : null;
+			var label = null != t ? t.GetComponent<Text>() : null;
+			if (null != label) label.text = text;
+		}
+	}
+}
