@@ -36,12 +36,7 @@ namespace Host
 			settingsObject.SetActive(true);
 			new GameObject("EventSystem").AddComponent<EventSystem>();
 
-			// App.Bootstrap joins the build with the boot path; until then the scene holds the settings alone.
-			var bootstrap = Type.GetType("App.Bootstrap, Game");
-			if (bootstrap != null)
-			{
-				new GameObject("Bootstrap").AddComponent(bootstrap);
-			}
+			new GameObject("Bootstrap").AddComponent<App.Bootstrap>();
 		}
 
 		/// <summary>Sets the engine up as the player does at launch and loads the first scene.</summary>
