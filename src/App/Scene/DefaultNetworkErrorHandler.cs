@@ -7,8 +7,8 @@ namespace App.Scene
 {
 	/// <summary>
 	/// The default response notification (set by EndPoint on the root scene): a lost session logs in again and
-	/// retries, a network error or time-out asks to retry, maintenance and an old app version say so, anything
-	/// else goes back to the title.
+	/// retries, a network error or time-out asks to retry; maintenance, an old app version, a refused address and a
+	/// server exception say so and go back to the title. Other answers are the request's own.
 	/// </summary>
 	[SLua.DoNotToLua]
 	public class DefaultNetworkErrorHandler : MonoBehaviour, IAPIResponseNotification
@@ -37,9 +37,14 @@ namespace App.Scene
 				return titleDialog("Network_Maintenance").AsEnhanced();
 			case "invalid_supported_version":
 				return titleDialog("Network_InvalidSupportedVersion").AsEnhanced();
-			default:
-				AppDebug.DebugLog.PrintWarning("Network", "{0}: {1} ({2})", apiName, response.result_info, response.result_code);
+			case "invalid_ip":
+				return titleDialog("Network_InvalidIp").AsEnhanced();
+			case "api_exception":
 				return titleDialog("Network_UnknownException").AsEnhanced();
+			default:
+				// Answers of the request itself (same_version, error codes) are left to its caller.
+				AppDebug.DebugLog.PrintWarning("Network", "{0}: {1} ({2})", apiName, response.result_info, response.result_code);
+				return null;
 			}
 		}
 
