@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Zenlavan;
+using Zenlavan.WebAPI;
 using Zenlavan.WebAPI.Request;
 
 namespace App
@@ -11,7 +12,7 @@ namespace App
 	/// files, then requested from the server ("Get&lt;table&gt;", with the held version; the server
 	/// answers new crypted data, which is cached, or same_version).
 	/// </summary>
-	public class AppMasterDataManager : SingletonGO<AppMasterDataManager>
+	public class AppMasterDataManager : SingletonGO<AppMasterDataManager>, IAPIResponseNotification
 	{
 		static readonly Type[] Tables =
 		{
@@ -37,7 +38,13 @@ namespace App
 		/// <summary>Requests every table from the server, then calls cb.</summary>
 		public void Request(Func<object> cb)
 		{
-			StartCoroutine(run(type => MasterDataManager.GetInstance(true).GetMasterDataWithType(type, new GetMasterDataRequest("Get" + type.Name, null), null, null), cb));
+			StartCoroutine(run(type => MasterDataManager.GetInstance(true).GetMasterDataWithType(type, new GetMasterDataRequest("Get" + type.Name, null, null, null, this), null, null), cb));
+		}
+
+		/// <summary>"same_version" (the cached table is current) is no error; others go to the default handler.</summary>
+		public EnhancedEnumerator ResponseNotifyHandler(string apiName, APIContext context)
+		{
+			return "same_version" == context.Response.result_info ? EnhancedEnumerator.NOP() : null;
 		}
 
 		IEnumerator run(Func<Type, EnhancedEnumerator> step, Func<object> cb)

@@ -16,6 +16,9 @@ namespace App
 			m_Data = SingletonGO<LocalParamManager>.GetInstance().GetData<TData>() ?? new Dictionary<string, LocalParamBase>();
 		}
 
+		/// <summary>The table was loaded and has rows.</summary>
+		public bool HasData { get { return 0 < m_Data.Count; } }
+
 		/// <summary>The row with this index, or null.</summary>
 		public TData Get(string index)
 		{

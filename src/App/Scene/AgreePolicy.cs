@@ -124,7 +124,12 @@ namespace App.Scene
 			while (wait.MoveNext()) { yield return null; }
 			if (null == response || string.Empty != response.result_info)
 			{
+				// An account the server refuses: say so and go back to the title.
 				AppDebug.DebugLog.PrintError("Login", "Login failed: {0}", null != response ? response.result_info : "no response");
+				LocalSystem<NowLoading>.Instance.EndLoading();
+				var dialog = CmnDialogUtil.CreateOneButtonWithTextIdCoroutine(0, "Network_UnknownException", 0, "Network_Title", null);
+				while (dialog.MoveNext()) { yield return null; }
+				AppInterface.Reboot();
 				yield break;
 			}
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Zenlavan;
 
@@ -14,8 +13,8 @@ namespace Game.Tests
 	/// <summary>The start against the game server stand-in: Boot to Home with a new account, then a reboot to Home with the saved one.</summary>
 	public class BootTests : IDisposable
 	{
+		const string AGREE = "/UIRootMain/CmnDialog/Window/Button_R";	// the terms dialog's Agree button
 		readonly Process m_Server;
-		readonly string m_Url;
 
 		public BootTests()
 		{
@@ -26,7 +25,7 @@ namespace Game.Tests
 			listener.Start();
 			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
-			m_Url = "http://127.0.0.1:" + port;
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
 
 			string root = AppContext.BaseDirectory;
 			while (!File.Exists(Path.Combine(root, "Game.sln"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
@@ -36,8 +35,7 @@ namespace Game.Tests
 			});
 			string line;
 			while ((line = m_Server.StandardOutput.ReadLine()) != null && !line.StartsWith("GameServer listening")) { }
-			m_Server.OutputDataReceived += (s, e) => { };
-			m_Server.BeginOutputReadLine();
+			m_Server.StandardOutput.ReadToEndAsync();	// keeps its log lines flowing
 		}
 
 		public void Dispose()
@@ -47,55 +45,44 @@ namespace Game.Tests
 		}
 
 		/// <summary>Runs frames until Home is up, noting the scenes in turn and pressing Agree on the terms dialog.</summary>
-		static List<string> RunToHome()
+		static List<string> RunToHome(out bool asked)
 		{
 			var scenes = new List<string>();
-			var tapped = new HashSet<Button>();
+			var tapped = new HashSet<GameObject>();
+			var oldRoot = CurrentRoot();
 			Frames.RunUntil(() =>
 			{
-				var root = Singleton<Zenlavan.SceneManager>.Instance.RootScene;
+				var root = CurrentRoot();
+				if (root == oldRoot) return false;	// the scenes of the last boot until the reboot
 				var scene = null != root ? root.GetSubScene<SceneBase>(true) : null;
 				if (null != scene && (0 == scenes.Count || scenes[scenes.Count - 1] != scene.GetType().Name)) scenes.Add(scene.GetType().Name);
-				foreach (var button in UnityEngine.Object.FindObjectsOfType<Button>())
-				{
-					var text = button.GetComponentInChildren<Text>();
-						if (null != text && text.text.Contains("Policy_Agree") && tapped.Add(button)) Host.Command.Tap(PathOf(button.transform));
-				}
-				return scene is App.Scene.Home && null != GameObject.Find("UI_Canvas_Home") && !LocalSystemIsLoading();
+				var agree = GameObject.Find(AGREE);
+				if (null != agree && agree.activeInHierarchy && tapped.Add(agree)) Host.Command.Tap(AGREE);
+				return scene is App.Scene.Home && null != GameObject.Find("/UIRootMain/UI_Canvas_Home") && !App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive();
 			}, 60);
+			asked = 0 < tapped.Count;
 			return scenes;
 		}
 
-		static bool LocalSystemIsLoading()
+		static SceneBase CurrentRoot()
 		{
-			return App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive();
-		}
-
-		static string PathOf(Transform t)
-		{
-			return null == t.parent ? "/" + t.name : PathOf(t.parent) + "/" + t.name;
+			return Singleton<Zenlavan.SceneManager>.IsInstance ? Singleton<Zenlavan.SceneManager>.Instance.RootScene : null;
 		}
 
 		[Fact]
 		public void BootsToHomeAndReusesTheSavedAccountAfterAReboot()
 		{
-			// The first scene as the start builds it, with the server address of this run.
-			EngineLoop.FirstSceneName = Host.FirstScene.Name;
-			EngineLoop.FirstSceneBuilder = () =>
-			{
-				Host.FirstScene.Build();
-				var network = Settings.SettingObject.GetInstance().Current.NetworkSetting;
-				network.ServerURL = network.ServerURL_SSL = m_Url;
-			};
-			UnityEngine.SceneManagement.SceneManager.LoadScene(Host.FirstScene.Name);
+			Host.FirstScene.Launch();
 
-			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "GetMasterData", "Home" }, RunToHome());
+			bool asked;
+			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "GetMasterData", "Home" }, RunToHome(out asked));
 			string account = Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id;
 			Assert.False(string.IsNullOrEmpty(account));
 
 			// Back to the first scene: the saved account logs in and the agreed terms are not asked again.
 			Assert.True(App.AppInterface.Reboot());
-			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "GetMasterData", "Home" }, RunToHome());
+			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "GetMasterData", "Home" }, RunToHome(out asked));
+			Assert.False(asked);
 			Assert.Equal(account, Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id);
 		}
 	}
