@@ -53,11 +53,9 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			int frameLimit = int.MaxValue;
-			bool paced = true;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--frames" && i + 1 < args.Length) frameLimit = int.Parse(args[++i]);
-				else if (args[i] == "--fast") paced = false;
 			}
 
 			var lines = new BlockingCollection<string>();
@@ -76,16 +74,16 @@ namespace Host
 			{
 				while (waitFrames == 0 && lines.TryTake(out var line))
 				{
-					if (!Command.Run(line.Trim(), ref waitFrames)) return 0;
+					if (!Command.Run(line.Trim(), ref waitFrames)) frameLimit = 0;
 				}
 				if (waitFrames > 0) waitFrames--;
 				EngineLoop.RunFrame();
-				if (paced)
-				{
-					var ahead = (frame + 1) * EngineLoop.FrameStep * 1000 - clock.Elapsed.TotalMilliseconds;
-					if (ahead > 0) Thread.Sleep((int)ahead);
-				}
+				// Frames keep to real time, as on the device: the server answers in real time.
+				var ahead = (frame + 1) * EngineLoop.FrameStep * 1000 - clock.Elapsed.TotalMilliseconds;
+				if (ahead > 0) Thread.Sleep((int)ahead);
 			}
+			// The player's process ends with it, worker threads and all.
+			Environment.Exit(0);
 			return 0;
 		}
 	}
@@ -137,7 +135,7 @@ namespace Host
 			ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerDownHandler);
 			ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerClickHandler);
-			if (go.GetComponent<UIButton>() != null)
+			if (Array.Exists(go.GetComponents<Component>(), c => c is UIButton))
 			{
 				go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			}
@@ -147,7 +145,7 @@ namespace Host
 		public static void Type(string path, string text)
 		{
 			var go = Find(path);
-			var input = go == null ? null : go.GetComponent<InputField>();
+			var input = go == null ? null : (InputField)Array.Find(go.GetComponents<Component>(), c => c is InputField);
 			if (input == null) return;
 			input.ActivateInputField();
 			input.text = text;
@@ -169,19 +167,20 @@ namespace Host
 		{
 			var go = t.gameObject;
 			if (!go.activeInHierarchy) return;
-			underUi |= go.GetComponent<Canvas>() != null || go.GetComponent<UIPanel>() != null;
+			// The components the object has, without asking for one: a placeholder would grow what is asked of it.
+			var components = go.GetComponents<Component>();
+			foreach (var c in components) underUi |= c is Canvas || c is UIPanel;
 			if (underUi)
 			{
 				sb.Append(' ', depth * 2).Append(go.name);
-				var text = go.GetComponent<Text>();
-				var label = go.GetComponent<UILabel>();
-				var input = go.GetComponent<InputField>();
-				if (text != null) sb.Append(" \"").Append(text.text).Append('"');
-				if (label != null) sb.Append(" \"").Append(label.text).Append('"');
-				if (input != null) sb.Append(" [").Append(input.text).Append(']');
-				if (go.GetComponent<Button>() != null || go.GetComponent<UIButton>() != null) sb.Append(" (button)");
-				var toggle = go.GetComponent<Toggle>();
-				if (toggle != null) sb.Append(toggle.isOn ? " (on)" : " (off)");
+				foreach (var c in components)
+				{
+					if (c is Text text) sb.Append(" \"").Append(text.text).Append('"');
+					else if (c is UILabel label) sb.Append(" \"").Append(label.text).Append('"');
+					else if (c is InputField input) sb.Append(" [").Append(input.text).Append(']');
+					else if (c is Button || c is UIButton) sb.Append(" (button)");
+					else if (c is Toggle toggle) sb.Append(toggle.isOn ? " (on)" : " (off)");
+				}
 				sb.Append('\n');
 			}
 			for (int i = 0; i < t.childCount; i++)

@@ -15,7 +15,7 @@ namespace App.WebAPI
         /// Sent unchanged as the equip parameter; its accepted values are defined by the server.
         /// </summary>
         public int m_Equip;     // 絶対装備中かどうか(-1 or 1 or 2)
-        public enum E_FLAG { IN_COSTUME = -1, EQUIP = 1 }   // equip: -1 every owned costume, 1 equipped only
+        public enum E_FLAG { IN_COSTUME = -1, EQUIP = 2 }   // equip: -1 every owned costume, 2 equipped only
         public API_GetCostumeData() : base() { }
         public API_GetCostumeData(
             int ownerId, int equip, System.Action<string, int, API_GetCostumeData.ResultList> cbComplete, System.Func<string, int, EnhancedEnumerator> cbError) : this()
