@@ -2,7 +2,6 @@ namespace App
 {
 	using UnityEngine;
 	using System.Collections;
-	using AppDebug = Zenlavan.AppDebug;
 
     /// <summary>
     /// Plays random idle motions on the child character's Animator by setting the "IdleType"

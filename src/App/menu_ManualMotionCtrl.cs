@@ -4,7 +4,6 @@ namespace App
 
 
     using Zenlavan;
-    using AppDebug = Zenlavan.AppDebug;
 
     /// <summary>
     /// ホームシーンの画面にて動かないモデルを操作する

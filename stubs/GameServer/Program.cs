@@ -221,6 +221,16 @@ namespace GameServer
 			}
 			case "GetAppearanceData":
 				return new JsonObject { ["dataList"] = Owner(Session(form), api, form).DeepClone() };
+			case "TutorialUnitClear":
+			{
+				// The cleared tutorial leaves the player's unachieved list; no reward is given here.
+				JsonArray unachieved = Session(form).Data["GetUnachievedTutorial"]["dataList"].AsArray();
+				foreach (JsonNode t in unachieved)
+				{
+					if ((int)t == int.Parse(Get(form, "tutorial_id"))) { unachieved.Remove(t); break; }
+				}
+				return new JsonObject { ["dataList"] = new JsonArray() };
+			}
 			case "GetCostumeData":
 			{
 				Player p = Session(form);

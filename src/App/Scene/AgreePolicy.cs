@@ -151,6 +151,10 @@ namespace App.Scene
 			}
 			AppDebug.DebugLog.PrintNC("Login ok: gameuser_id {0}", account.gameuser_id);
 
+			// The tutorials the player has not cleared yet.
+			var tutorial = SingletonGO<TutorialManager>.Instance.Load();
+			while (tutorial.MoveNext()) { yield return null; }
+
 			SingletonGO<UserDataManager>.Instance.Initialize();
 			LocalSystem<NowLoading>.Instance.EndLoading();
 			Exit(new EntrySceneController<GetMasterData>(new EntrySceneController<Home>(Home.eFrom.TITLE)));
