@@ -21,7 +21,6 @@ namespace Game.Tests
 			EngineLoop.Reset();
 			// A new process makes the singletons' root, kept across scene loads, on first use; an earlier test's Reset removed it.
 			UnityEngine.Object.DontDestroyOnLoad(new GameObject("Singleton"));
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "boot-tests-" + Guid.NewGuid().ToString("N")));
 
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();

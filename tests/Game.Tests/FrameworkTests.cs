@@ -13,6 +13,13 @@ namespace Game.Tests
 	/// <summary>Frames of the stand-in's loop, as the start runs them.</summary>
 	static class Frames
 	{
+		/// <summary>The tests' save data goes to a folder of their own, before the game first asks for its paths.</summary>
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void UseOwnDataFolder()
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+		}
+
 		/// <summary>Runs frames until done, for at most the given real seconds (files and HTTP answer in real time).</summary>
 		public static bool RunUntil(Func<bool> done, double seconds = 10)
 		{
