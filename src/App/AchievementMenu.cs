@@ -355,7 +355,7 @@ namespace App
                 yield break;
             }
             
-            LocalSystem<NowLoading>.Instance.StartLoadingS();
+            LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
             
             // m_HomeScene must be set through SetHomeScene before any tab is set up, since it is
             // used here without a null check.
@@ -394,7 +394,7 @@ namespace App
             this.SetInteractable( true );
             m_HomeScene.SetInteractable(true);
             
-            LocalSystem<NowLoading>.Instance.EndLoading();
+            LocalSystem<Scene.NowLoading>.Instance.EndLoading();
             
             // cbEnd runs only when the list was rebuilt; if m_ListView is null the coroutine ends
             // early and the tab is never brought back in.

@@ -95,7 +95,7 @@ public class AnimNEARTHROW_NPC : AnimBase
 			case STEP.END:
 				// The Turn parameter is damped over 0.1 seconds toward the behaviour's turn
 				// amount.
-				Owner.Anmt.SetFloat(CHARACTER.ChrDefine.APROP.Turn, Owner.Behaviour.m_TurnAmount,0.1f,Time.deltaTime);
+				Owner.Anmt.SetFloat(ChrDefine.APROP.Turn, Owner.Behaviour.m_TurnAmount,0.1f,Time.deltaTime);
 				AnimEndCheck();
 				break;
 		}

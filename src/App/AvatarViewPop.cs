@@ -247,7 +247,7 @@ namespace App
 				{
 					var but = comp as UnityEngine.UI.Button;
 					but.interactable = b;
-				}
+				}, false
 			);
 		}
 
@@ -276,7 +276,7 @@ namespace App
 				yield break;
 			}
 
-			LocalSystem< NowLoading >.Instance.StartLoadingS();
+			LocalSystem< Scene.NowLoading >.Instance.StartLoadingS();
 
 			SetInteractable( false );
 
@@ -295,7 +295,7 @@ namespace App
 
 				// One unit is added to the loading total here, and EndProgressDelay(1) below
 				// completes it.
-				NowLoading.AddProgressTotal( 1 );
+				Scene.NowLoading.AddProgressTotal( 1 );
 				coroutine.Add( Zenlavan.ResourceLoader.LoadPrefab( "cmn/chr.assetbundle", "ChrCreatePref", posPoint.transform, true )
 					, ( obj )=>
 					{
@@ -314,7 +314,7 @@ namespace App
 
 						return null;
 					});
-				coroutine.Add( NowLoading.EndProgressDelay( 1 ) );
+				coroutine.Add( Scene.NowLoading.EndProgressDelay( 1 ) );
 
 				coroutine.Add( CoroutineManager.While
 					(
@@ -357,7 +357,7 @@ namespace App
 
 
 			//	ロード終了.
-			LocalSystem< NowLoading >.Instance.EndLoading();
+			LocalSystem< Scene.NowLoading >.Instance.EndLoading();
 
 			SetInteractable( true );
 		}

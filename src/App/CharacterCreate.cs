@@ -1,6 +1,5 @@
 using UnityEngine;
 using AppDebug;
-using CHARACTER;
 
 namespace App
 {

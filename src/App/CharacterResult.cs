@@ -1,6 +1,5 @@
 using UnityEngine;
 using AppDebug;
-using CHARACTER;
 
 namespace App
 {
@@ -207,10 +206,10 @@ public class CharacterResult : MonoBehaviour, IChrModelSetupMessage {
 		SetupInit();
 		
 		// 起動ロゴ後にここに来る
-		if(null != NowLoading.Instance)
+		if(null != Scene.NowLoading.Instance)
 		{
 			// Loading ends only after colour, scale and IsInit are all set.
-			NowLoading.Instance.EndLoading();
+			Scene.NowLoading.Instance.EndLoading();
 		}
 	}
 	

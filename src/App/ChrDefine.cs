@@ -544,6 +544,7 @@ namespace App {
 		/// @brief パーツ定数.
 		/// 装備パーツの定数.
 		public enum ePart {
+			INVALID = -1,
 			NON = 0,	//!< なし
 			HAR,		//!< ハーネス.
 			FAC,		//!< 頭部.

@@ -221,7 +221,7 @@ namespace App
 				{
 					// Each started load adds one to the progress total, matched by EndProgress
 					// once the enumerator finishes.
-					NowLoading.AddProgressTotal( count : 1 );
+					Scene.NowLoading.AddProgressTotal( count : 1 );
 					if( m_LoadPartsProc != null )
 					{
 						m_LoadPartsProc.End();
@@ -257,7 +257,7 @@ namespace App
 					m_LoadPartsProc = null;
 					// ローディング完了.
 					this.ChangeLoaded();
-					NowLoading.EndProgress( count : 1 );
+					Scene.NowLoading.EndProgress( count : 1 );
 					this.m_LoadStep = eLoadStep.END;
 				}
 				// If the enumerator was already cleared in LOAD, nothing advances and false is

@@ -62,7 +62,32 @@ namespace App
 			var cell = null != itemPrefab ? itemPrefab.GetComponent<RectTransform>() : null;
 			Vector2 size = null != cell ? cell.sizeDelta : new Vector2(100f, 100f);
 			view.SetGridLayout(dir, (int)size.x, (int)size.y, 1);
+			// The view fills parent; rows go under Viewport/Content of its ScrollRect.
+			var rt = (RectTransform)go.transform;
+			rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.sizeDelta = Vector2.zero;
+			var uiView = view as ListViewBase_uGUI;
+			if (null != uiView)
+			{
+				uiView.Viewport = NewFill("Viewport", rt);
+				uiView.Viewport.gameObject.AddComponent<RectMask2D>();
+				uiView.Content = NewFill("Content", uiView.Viewport);
+			}
+			// Rows are recycled within the view's rect plus one cell on each side.
+			var recycled = view as RecycledListViewBase;
+			if (null != recycled)
+			{
+				Rect r = rt.rect;
+				recycled.Initialize(itemPrefab, typeof(ListItem), -1, new Rect(r.x - size.x, r.y - size.y, r.width + size.x * 2f, r.height + size.y * 2f));
+			}
 			return view;
+		}
+
+		private static RectTransform NewFill(string name, Transform parent)
+		{
+			var rt = new GameObject(name).AddComponent<RectTransform>();
+			rt.SetParent(parent, false);
+			rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.sizeDelta = Vector2.zero;
+			return rt;
 		}
 	}
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using App.CrossPlatformInput;
 using AppDebug;
-using ChrDefine;
+using static App.ChrDefine;
 using Debug = AppDebug.Debug;
 
 

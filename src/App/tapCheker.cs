@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ChrDefine;
+using static App.ChrDefine;
 using App.CrossPlatformInput;
 using AppDebug;
 using Debug = AppDebug.Debug;
