@@ -2,6 +2,7 @@ using UnityEngine;
 using UIUtil = App.UIUtil;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using Zenlavan;
 using App.WebAPI;
 
 namespace App

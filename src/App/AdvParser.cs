@@ -60,7 +60,7 @@ namespace App
                             .GetInstance(forceCreate: true)
                             .AddCreateTaskJsonToObject(
                                 type: typeof(AdvDefine.TextSrc[]),
-                                json: document,
+                                jsonText: document,
                                 callback: null
                             );
 

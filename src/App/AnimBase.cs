@@ -115,6 +115,11 @@ namespace App {
       this.mAnimStepTime = 0.0f;
     }
 
+    /// <summary>Moves on to the following step.</summary>
+    public void NextStep() {
+      NextStep(this.mAnimStep + 1);
+    }
+
     /// <summary>
     /// The values are explicit and listed in order, and NUM is the count. A new entry must be
     /// inserted before NUM and the ones after it renumbered.

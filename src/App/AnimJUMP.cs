@@ -30,7 +30,7 @@ namespace App
 			// ジャンプのスタミナ計算
 			Owner.SetupStaminaFromAction( "chr_jump", Owner.ParamCurrent.JumpStaminaRate );
 			
-			Owner.ReqVoice( "PB_0025", isQueuing:true );
+			Owner.ReqVoice( "PB_0025", isMineOnly:true );
 		}
 		
 		//..............................................

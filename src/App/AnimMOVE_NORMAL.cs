@@ -84,7 +84,7 @@ namespace App
 								m_TiredVoice.Stop();
 							}
 							
-							m_RunVoice	= Owner.ReqVoice( "PB_0017", isQueuing:true );		// 雑魚
+							m_RunVoice	= Owner.ReqVoice( "PB_0017", isMineOnly:true );		// 雑魚
 						}
 						
 						// 纏いの移動スタミナ更新
@@ -101,7 +101,7 @@ namespace App
 						{
 							if( m_TiredVoice.IsStop() )
 							{
-								m_TiredVoice	= Owner.ReqVoice( "PB_0018", isQueuing:true );		// 雑魚
+								m_TiredVoice	= Owner.ReqVoice( "PB_0018", isMineOnly:true );		// 雑魚
 							}
 						}
 						else if( m_TiredVoice.IsPlay() )

@@ -264,7 +264,7 @@ namespace App
 
 			// The loading screen is closed in the second step whether or not profile data came
 			// back; the popup opens only on a non-null result.
-			LocalSystem<NowLoading>.Instance.StartLoadingS();
+			LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 
 			UserProfileData profileData = null;
 			CoroutineManager.BeginSerializer()
@@ -275,7 +275,7 @@ namespace App
 				})
 				.Add(CoroutineManager.Function(() =>
 				{
-					LocalSystem<NowLoading>.Instance.EndLoading();
+					LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 					if (profileData != null) { m_MainScene.OpenUserProfilePop(profileData); }
 					return null;
 				}), null).AsStart("OpenButtonClickCallback");

@@ -278,14 +278,14 @@ namespace App
 			(Behaviour comp) => {
 				(comp as Button).interactable = b;
 			},
-			incationSelf : false,
-			incationChildren : true);
+			withCache : false,
+			includeInactive : true);
 			m_UIPartsRoot.ApplyComponentAction<Toggle>(
 			(Behaviour comp) => {
 				(comp as Toggle).interactable = b;
 			},
-			incationSelf : false,
-			incationChildren : true);
+			withCache : false,
+			includeInactive : true);
 		}
 	}
 }

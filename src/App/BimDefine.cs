@@ -12,7 +12,8 @@ namespace App {
       HOMING,
       FIXING,
       STRANGE,
-      MAX
+      MAX,
+      NUM = MAX
     };
     public enum eSpType {
       NONE = -1,

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 using App.WebAPI;
 using Zenlavan;
+using App.Scene;
 using AppDebug;
 
 

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 
 using App.WebAPI;
 using Zenlavan;
+using App.Scene;
 using System.Collections;
 
 namespace App

@@ -32,7 +32,7 @@ namespace App
             //  action：2
             //  hold : 4
             //---------------------------------------------
-            this.callbackFilterFlag = (int)(CallbackType.Hold | CallbackType.Action);
+            this.callbackFilterFlag = (int)(CallbackTypeFlag.Canceled | CallbackTypeFlag.Action);
 			m_Animator = GetComponentInChildren<Animator> ();
 
             m_BtnGo = FindChildGameObject("UI_Layout_POP_Dialog/BG");

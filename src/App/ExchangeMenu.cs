@@ -486,7 +486,7 @@ namespace App
 
             // The home scene and this menu stay non-interactable from here until the list is
             // rebuilt, so no tab or item can be pressed mid-reload.
-            LocalSystem<NowLoading>.Instance.StartLoadingS();
+            LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 
 
             m_HomeScene.SetInteractable(false);
@@ -539,7 +539,7 @@ namespace App
 
                     // Keys are "item" plus the position in the filtered list, so a skipped null
                     // entry leaves a gap in the numbering.
-                    m_ListView.AddItemData("item" + i, data);
+                    m_ListView.AddItemData<ListItemData>("item" + i, data);
                 }
             }
             m_ListView.RepositionItem();
@@ -548,7 +548,7 @@ namespace App
             SetInteractable(true);
             m_HomeScene.SetInteractable(true);
 
-            LocalSystem<NowLoading>.Instance.EndLoading();
+            LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 
 
             if (cbEnd != null)
@@ -1031,7 +1031,7 @@ namespace App
             m_TicketListView.SetItemDataChangedCallback(TicketItemDataChangedCallback);
 
             // リサイクルチケット追加
-            m_TicketListView.AddItemData("recycleTicket", eTicketType.RECYCLE);
+            m_TicketListView.AddItemData<ListItemData>("recycleTicket", eTicketType.RECYCLE);
 
             m_TicketListView.RepositionItem();
             m_TicketListView.ScrollPosition = new Vector2(0, 1);
@@ -1141,7 +1141,7 @@ namespace App
             }
 
             // The loading screen started here is closed only by the exchange success callback.
-            LocalSystem<NowLoading>.Instance.StartLoadingS();
+            LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 
 
             switch (type)
@@ -1266,7 +1266,7 @@ namespace App
 
 
             // Closes the loading screen opened in UseTicket. The error callback never calls this.
-            LocalSystem<NowLoading>.Instance.EndLoading();
+            LocalSystem<Scene.NowLoading>.Instance.EndLoading();
         }
 
         private Zenlavan.EnhancedEnumerator ApiExchangeCostumeCBError(string result_info, int result_code)

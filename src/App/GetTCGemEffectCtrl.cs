@@ -283,12 +283,12 @@ namespace App
             // m_SoundCtrl is set in Awake; null here means Awake has not run yet.
             if (null == m_SoundCtrl)  
             {
-                return null;  
+                return default(SoundPlayBack);  
             }  
             if (string.IsNullOrEmpty( index ))
             {
                AppDebug.Debug.LogWarning("ReqSound index is null");
-               return null;
+               return default(SoundPlayBack);
             }
             return m_SoundCtrl.ReqSE(index);
         }

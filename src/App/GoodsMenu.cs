@@ -140,16 +140,16 @@ namespace App
 											(Behaviour comp) => {
 												(comp as Button).interactable = b;
 											},
-											incationSelf : false,
-											incationChildren : true);
+											withCache : false,
+											includeInactive : true);
 			
 			// トグル
 			m_UIPartsRoot.ApplyComponentAction<Toggle>(
 											(Behaviour comp) => {
 												(comp as Toggle).interactable = b;
 											},
-											incationSelf : false,
-											incationChildren : true);
+											withCache : false,
+											includeInactive : true);
 
 			
 		}
@@ -352,7 +352,7 @@ namespace App
 			if(null == m_ListView) {
 				yield break;
 			}
-			LocalSystem<NowLoading>.Instance.StartLoadingS();
+			LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 
 			m_HomeScene.SetInteractable(false);
 			SetInteractable(false);
@@ -421,7 +421,7 @@ namespace App
 			// order of being turned off.
 			SetInteractable(true);
 			m_HomeScene.SetInteractable(true);
-			LocalSystem<NowLoading>.Instance.EndLoading();
+			LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 
 			if (null != cbEnd)
 			{

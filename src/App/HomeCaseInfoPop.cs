@@ -115,12 +115,12 @@ namespace App
 			
 			// The loading overlay is ended only after the release coroutine finishes. The
 			// callbacks and any error dialog run inside it, so they come first.
-			NowLoading.Instance.StartLoadingS();
+			Scene.NowLoading.Instance.StartLoadingS();
 
 			var serializer = CoroutineManager.BeginSerializer()
 				.Add(ReleaseCase())		// リリース
 				.Add(CoroutineManager.Function(()=>{		// 解放
-					NowLoading.Instance.EndLoading();
+					Scene.NowLoading.Instance.EndLoading();
 					this.MenuOut(null, null);
 					return null;
 				}));

@@ -51,7 +51,7 @@ namespace App
 				}
 
 
-				LocalSystem<NowLoading>.Instance.StartLoadingS();
+				LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 
 				// Resource Get Start.
 				UIManager uim 						= SingletonGO<UIManager>.GetInstance();
@@ -85,7 +85,7 @@ namespace App
 
 								return null;})
 						
-						.Add(ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_AvatarItem"),
+						.Add(ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_AvatarItem", null, false),
 						     
 								(obj) =>
 								{
@@ -117,7 +117,7 @@ namespace App
 					m_HomeScene.SetInteractable(true);
 				}
 
-				LocalSystem<NowLoading>.Instance.EndLoading();
+				LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 		
 				CreateListView();
 
@@ -190,7 +190,7 @@ namespace App
 					// menu simply exits.
 					if(costumeSb.Length > 0)
 					{
-						LocalSystem<NowLoading>.Instance.StartLoadingS();
+						LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 
 						// costume情報書き換え
 						IEnumerator setCoroutine = SetCostume(costumeSb.ToString());
@@ -302,7 +302,7 @@ namespace App
 					yield return null;
 				}	
 				chr.GetModelCtrl.ChangeLayerCharacter();
-				LocalSystem<NowLoading>.Instance.EndLoading();
+				LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 			}
 
 			private void ApiSetCostumeCBComplete(string result_info, int result_code, API_SetCostume.ResultList result)

@@ -42,7 +42,7 @@ namespace App
 				}
 				
 
-				LocalSystem<NowLoading>.Instance.StartLoadingS();
+				LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 				// Resource Get Start.
 				UIManager uim 						= SingletonGO<UIManager>.GetInstance();
 				Transform root						= uim.GetRootContent("UIRootMain");
@@ -57,24 +57,24 @@ namespace App
 					.Add(
 						CoroutineManager.BeginSerializer()
 						// - param.
-						.Add(NowLoading.AddProgressTotal(1))
+						.Add(Scene.NowLoading.AddProgressTotal(1))
 						.Add(SingletonGO<LocalParamManager>.Instance.LoadData<ChrCreateParam>())
-						.Add(NowLoading.EndProgressDelay(1))
+						.Add(Scene.NowLoading.EndProgressDelay(1))
 						
 						// - parts.
-						.Add(NowLoading.AddProgressTotal(1))
+						.Add(Scene.NowLoading.AddProgressTotal(1))
 						.Add(SingletonGO<LocalParamManager>.Instance.LoadData<ChrCreatePartsParam>())
-						.Add(NowLoading.EndProgressDelay(1))
+						.Add(Scene.NowLoading.EndProgressDelay(1))
 						
 						// - color.
-						.Add(NowLoading.AddProgressTotal(1))
+						.Add(Scene.NowLoading.AddProgressTotal(1))
 						.Add(SingletonGO<LocalParamManager>.Instance.LoadData<ChrCreateColorParam>())
-						.Add(NowLoading.EndProgressDelay(1))
+						.Add(Scene.NowLoading.EndProgressDelay(1))
 						
 						// - Voice Param.
-						.Add(NowLoading.AddProgressTotal(1))
+						.Add(Scene.NowLoading.AddProgressTotal(1))
 						.Add(SingletonGO<LocalParamManager>.Instance.LoadData<VoiceParam>())
-						.Add(NowLoading.EndProgressDelay(1))
+						.Add(Scene.NowLoading.EndProgressDelay(1))
 
 						// -
 						.Add(ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Canvas_Character_Create", root.parent, true),
@@ -107,7 +107,7 @@ namespace App
 					m_HomeScene.SetInteractable(true);
 				}
 				
-				LocalSystem<NowLoading>.Instance.EndLoading();
+				LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 				return null;
 			}
 
@@ -226,7 +226,7 @@ namespace App
 					yield break;
 				}
 
-				LocalSystem<NowLoading>.Instance.StartLoadingS();
+				LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 				ChrTemplateData temp;
 				ChrTemplateData.LoadToUserDataNav(out temp);
 
@@ -243,7 +243,7 @@ namespace App
 				LocalSystem<HomeCamera>.Instance.ResetCamPosition();
 				
 				chr.GetModelCtrl.ChangeLayerCharacter();
-				LocalSystem<NowLoading>.Instance.EndLoading();
+				LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 				
 				if(cbEnd != null) cbEnd();
 			}

@@ -150,7 +150,7 @@ namespace App {
 
 		private NpcDefine.eApproach m_Approach;
 
-		SoundPlayBack m_MoveSE = null;
+		SoundPlayBack? m_MoveSE = null;
 
 		///==============================================================
 
@@ -391,8 +391,8 @@ namespace App {
 
 			AnimReq(AnimBase.eANIMNO.IDLE);
 			if(LocalSystem<CharacterManager>.Instance.IsMainChr(this.gameObject)) {
-				if(LocalSystem<NowLoading>.Instance != null) {	// ホームは通らないので
-					LocalSystem<NowLoading>.Instance.EndLoading();
+				if(LocalSystem<Scene.NowLoading>.Instance != null) {	// ホームは通らないので
+					LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 				}
 			}
 			m_IsChrInitMove = true;
@@ -455,7 +455,7 @@ namespace App {
 			}
 
 			if(null != m_MoveSE) {
-				m_MoveSE.Stop();
+				m_MoveSE.Value.Stop();
 			}
 
 			GetTriggerCtrl.SetTrg(SkillDefine.Trigger.ON_DIE);

@@ -39,7 +39,7 @@ namespace App
 					m_HomeScene.SetBackBtnHandler(OnBackMenu, OnCancelMenu, this);
 				}
 				
-				LocalSystem<NowLoading>.Instance.StartLoadingS();
+				LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 				// Resource Get Start.
 				UIManager uim 						= SingletonGO<UIManager>.GetInstance();
 				Transform root						= uim.GetRootContent("UIRootMain");
@@ -119,7 +119,7 @@ namespace App
 					cfg = SingletonGO<ConfigManager>.Instance.ResetCache();
 				}
 
-				LocalSystem<NowLoading>.Instance.EndLoading();
+				LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 				return null;
 			}
 
@@ -187,7 +187,7 @@ namespace App
 					AppDebug.Debug.Log("Save Option Data");
 
 
-					LocalSystem<NowLoading>.Instance.StartLoadingS();
+					LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 					
 					ApplyNowData();
 										
@@ -198,7 +198,7 @@ namespace App
 						yield return null;
 					}
 										
-					LocalSystem<NowLoading>.Instance.EndLoading();
+					LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 				}
 
 

@@ -284,7 +284,7 @@ namespace App
 
             if (!isMaster)
             {
-                LocalSystem<NowLoading>.Instance.IsWaitHost = true;
+                LocalSystem<Scene.NowLoading>.Instance.IsWaitHost = true;
             }
 
             //ルームに入った時点で

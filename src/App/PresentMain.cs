@@ -47,7 +47,7 @@ namespace App
 					m_HomeScene.SetCameraTargetMain();
 				}
 
-				LocalSystem<NowLoading>.Instance.StartLoadingS();
+				LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 				// Resource Get Start.
 				UIManager uim 						= SingletonGO<UIManager>.GetInstance();
 				Transform root						= uim.GetRootContent("UIRootMain");
@@ -78,7 +78,7 @@ namespace App
 								
 								return null;})
 						
-						.Add(ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_AvatarItem"),
+						.Add(ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_AvatarItem", null, false),
 						     
 								(obj) =>{
 									AssetBundleAssetObject abAsset = obj as AssetBundleAssetObject;
@@ -132,7 +132,7 @@ namespace App
 					m_HomeScene.SetInteractable(true);
 				}
 
-				LocalSystem<NowLoading>.Instance.EndLoading();
+				LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 		
 				CreateListView();
 

@@ -673,7 +673,7 @@ namespace App
 
             // Input stays locked from here until the list is filled; if the coroutine stops before
             // the end, loading and input stay locked.
-            LocalSystem<NowLoading>.Instance.StartLoadingS();   //ロード中
+            LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();   //ロード中
             this.m_HomeScene.SetInteractable(false);
             this.SetInteractable(false);
 
@@ -736,7 +736,7 @@ namespace App
             this.SetInteractable(true);
             this.m_HomeScene.SetInteractable(true);
 
-            LocalSystem<NowLoading>.Instance.EndLoading();      //ロード終了
+            LocalSystem<Scene.NowLoading>.Instance.EndLoading();      //ロード終了
 
             if (cbEnd != null)
             {
@@ -1240,7 +1240,7 @@ namespace App
             this.m_PopAnim.ResetTrigger("Out");
             this.m_PopAnim.SetTrigger("Out");
 
-            LocalSystem<NowLoading>.Instance.StartLoadingS();   //ロード中
+            LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();   //ロード中
 
             // The API takes costume IDs as a string; a single ID is sent here.
             this.StartCoroutine(this.ExecPresent(this.m_SelectCostumeId.ToString()));
@@ -1467,7 +1467,7 @@ namespace App
 
             // Hides the loading indicator started in OnPopYesButton before showing the result
             // popup.
-            LocalSystem<NowLoading>.Instance.EndLoading();      // ぐるぐるを消す
+            LocalSystem<Scene.NowLoading>.Instance.EndLoading();      // ぐるぐるを消す
 
             this.SetResultPopHustleContent();
             this.m_ResultPopAnim.ResetTrigger("IN");
@@ -1481,7 +1481,7 @@ namespace App
         {
             // The indicator is cleared on every error code; only the two known codes show a
             // dialog, and any other returns null.
-            LocalSystem<NowLoading>.Instance.EndLoading();      // ぐるぐるを消す
+            LocalSystem<Scene.NowLoading>.Instance.EndLoading();      // ぐるぐるを消す
 
             switch (result_code)
             {

@@ -5,7 +5,7 @@ using Zenlavan;
 
 using SLua;
 using App.WebAPI;
-using App.BattleState;
+using static App.NetworkDefine;
 
 namespace App
 {
@@ -42,7 +42,7 @@ namespace App
 					m_HomeScene.SetInteractable(false);
 				}
 				
-				LocalSystem<NowLoading>.Instance.StartLoadingS();
+				LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 				// Resource Get Start.
 				UIManager uim 						= SingletonGO<UIManager>.GetInstance();
 				Transform root						= uim.GetRootContent("UIRootMain");
@@ -88,7 +88,7 @@ namespace App
 
 			private object parallelCallback()
 			{
-				LocalSystem<NowLoading>.Instance.EndLoading();
+				LocalSystem<Scene.NowLoading>.Instance.EndLoading();
 				
 				// m_ProfileData stays null if the server result is not a UserProfileData, and it
 				// is passed on as is.
@@ -132,7 +132,7 @@ namespace App
 			private object OnCancelMenu(GameObject target, object[] cbParams)
 			{
 				// Cancel is ignored while loading is shown.
-				if(LocalSystem<NowLoading>.Instance.IsActive())
+				if(LocalSystem<Scene.NowLoading>.Instance.IsActive())
 				{
 					return null;
 				}

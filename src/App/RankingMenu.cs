@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Zenlavan;
+using App.Scene;
 using App.WebAPI;
 
 namespace App

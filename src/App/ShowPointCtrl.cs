@@ -25,7 +25,9 @@ namespace App
             GetItem,
             BimPowerUp,
             StatusRecover,
-            AddDamage
+            AddDamage,
+            LostPoint,
+            None
         }
 
         public List<GameObject> m_PointWindow;

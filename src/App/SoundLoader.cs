@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using AppDebug;
+using DebugLog = AppDebug.DebugLog;
 using Zenlavan;
 
 using App;

@@ -14,6 +14,7 @@ namespace App
 		public static class NeedsBit
 		{
 			public const uint User = (uint)E_UD_UPDATE.FLG_PLAYER;
+			public const uint Id = (uint)E_UD_UPDATE.FLG_INVENTORY, Costume = (uint)E_UD_UPDATE.FLG_COSTUME, Item = (uint)E_UD_UPDATE.FLG_INVENTORY, Case = (uint)E_UD_UPDATE.FLG_CASE, Mtrl = (uint)E_UD_UPDATE.FLG_INVENTORY, Gem = (uint)E_UD_UPDATE.FLG_PLAYER;
 		}
 
 		public enum ENEED_UPDATE : uint

@@ -96,6 +96,12 @@ namespace App
 			return TimeZoneInfo.ConvertTimeFromUtc(DateTime.SpecifyKind(utc, DateTimeKind.Utc), TimeZoneInfo.Local);
 		}
 
+		/// <summary>Date and time as shown to the player, e.g. "2017/04/01 09:30".</summary>
+		public static string ToPattern(this DateTime date)
+		{
+			return date.ToString("yyyy/MM/dd HH:mm");
+		}
+
 		/// <summary>"1d 02h 03m 04s": each number followed by head+unit+foot; leading zero units dropped.</summary>
 		public static string GetTimeStr(TimeSpan time, bool withSec = true, string unitHead = null, string unitFoot = null, bool withDay = true)
 		{

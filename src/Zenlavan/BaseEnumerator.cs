@@ -481,6 +481,11 @@ namespace Zenlavan
         {
             return EnhancedEnumerator.Create(enumerator);
         }
+        /// <summary>Wraps a value as the final result of a coroutine.</summary>
+        public static EndEnumerator AsEndEnumerator(this object current)
+        {
+            return new EndEnumerator(current);
+        }
         /// <summary>
         /// Wait丸投げ用拡張関数の呼び出し群.
         /// </summary>

@@ -112,7 +112,7 @@ namespace Zenlavan
 		/// </param>
 		/// <param name="includeInactive"> Inactive 状態のオブジェクトも含めるか. </param>
 		[SLua.DoNotToLua]
-		public void ApplyComponentAction<TComp>(Action<Behaviour> action, bool withCache, bool includeInactive = true) where TComp : Behaviour
+		public void ApplyComponentAction<TComp>(Action<Behaviour> action, bool withCache = false, bool includeInactive = true) where TComp : Behaviour
 		{
 			this.ApplyComponentAction(typeof(TComp), action, withCache, includeInactive);
 		}

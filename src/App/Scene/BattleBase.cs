@@ -128,7 +128,7 @@ namespace App.Scene
 			while (ee.MoveNext()) yield return ee.Current;
 
 			// Marks the enhanced enumerator as done for the serializer.
-			yield return new EndEnumerator();
+			yield return new EndEnumerator(null);
 		}
 
 		/// <summary>

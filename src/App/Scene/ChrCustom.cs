@@ -171,7 +171,7 @@ namespace App.Scene
 					}
 				}
 
-	        	if (m_CurrentGender != ChrDefine.eGender.Male) { gender = 2; }
+	        	if (m_CurrentGender != ChrDefine.eGender.MALE) { gender = 2; }
 
 	        	// Both parts are needed; the pair is sent as one string, e.g. top 12 and btm 34
 	        	// become "12*34".
@@ -269,8 +269,8 @@ namespace App.Scene
 		public IEnumerator SetAppearance(object[] data)
 		{
 			var api = new WebAPI.API_SetAppearanceData(
-				profileId:1,
-				appearanceParams:data,
+				owner_id:1,
+				data:data,
 				cbComplete:ApiSetAppearanceCBComplete,
 				cbError:ApiSetAppearanceCBError
 				);
@@ -294,8 +294,8 @@ namespace App.Scene
 		public IEnumerator SetCostume(string costumeIds, int gender)
 		{
 			var api = new WebAPI.API_SetCostume(
-				costumeIds:costumeIds,
-				genderId:gender,
+				costume_ids:costumeIds,
+				owner_id:gender,
 				cbComplete:ApiSetCostumeCBComplete,
 				cbError:ApiSetCostumeCBError
 				);

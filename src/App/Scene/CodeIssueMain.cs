@@ -1,4 +1,5 @@
 namespace App.Scene {
+	using Zenlavan;
 
 	/// <summary>
 	/// Popup scene that issues an account takeover code, shows it with its expiry, and lets the
@@ -217,14 +218,14 @@ namespace App.Scene {
 			// Only moves to the confirmation window; a new code is requested by OnIssueOK.
 			this.m_DispAnimator.SetTrigger("Pressed");
 
-			Scene.SoundPlayer.OK();
+			App.SoundPlayer.OK();
 			return null;
 		}
 
 
 		// 引き継ぎコード作成OK
 		private System.Object OnIssueOK( UnityEngine.GameObject target, params object []cbParams ) {
-			Scene.SoundPlayer.OK();
+			App.SoundPlayer.OK();
 			LocalSystem<Scene.NowLoading>.Instance.StartLoadingS();
 
 			(Zenlavan.CoroutineManager.BeginSerializer()
@@ -250,7 +251,7 @@ namespace App.Scene {
 		private System.Object OnCancelIssue( UnityEngine.GameObject target, params object []cbParams ) {
 			this.m_DispAnimator.SetTrigger("Default");
 
-			Scene.SoundPlayer.OK();
+			App.SoundPlayer.OK();
 			return null;
 		}
 
@@ -263,14 +264,14 @@ namespace App.Scene {
 				Zenlavan.PluginInterface.SetClipboardString( string.Empty, string.Format( "{0}\n{1}", this.m_StartTakeoverRes.uid, this.m_StartTakeoverRes.code ) );
 			}
 
-			Scene.SoundPlayer.OK();
+			App.SoundPlayer.OK();
 			return null;
 		}
 
 		// ポップアップを閉じる為の処理.
 		private System.Object OnCancel( UnityEngine.GameObject target, params object []cbParams ) {
 			this.StartCoroutine( this.CloseCoroutine() );
-			Scene.SoundPlayer.CANCEL();
+			App.SoundPlayer.CANCEL();
 
 			return null;
 		}
@@ -333,7 +334,7 @@ namespace App.Scene {
 			if( this.m_StartTakeoverRes == null ){
 				coroutineWk = CmnDialogUtil.CreateOneButtonWithTextIdCoroutine( 1000, "CodeIssueError", 6, "Network_Close",
 					( Zenlavan.DialogBase dlg, Zenlavan.DialogBase.CallbackType cbType, params object []cbprm ) => {
-						Scene.SoundPlayer.OK();
+						App.SoundPlayer.OK();
 						this.OnCancel(null, null);
 						return null;
 					}
@@ -369,21 +370,21 @@ namespace App.Scene {
 				case "invalid_old_code":
 					return CmnDialogUtil.CreateOneButtonWithTextIdCoroutine( 1000, "StartTakeoverError", 6, "Network_Close",
 						( Zenlavan.DialogBase dlg, Zenlavan.DialogBase.CallbackType cbType, params object []cbprm ) => {
-							Scene.SoundPlayer.OK();
+							App.SoundPlayer.OK();
 							return null;
 						}
 					);
 				case "not_supported":
 					return CmnDialogUtil.CreateOneButtonWithTextIdCoroutine( 1000, "StartTakeoverError", 6, "Network_Close",
 						( Zenlavan.DialogBase dlg, Zenlavan.DialogBase.CallbackType cbType, params object []cbprm ) => {
-							Scene.SoundPlayer.OK();
+							App.SoundPlayer.OK();
 							return null;
 						}
 					);
 				case "invalid_state":
 					return CmnDialogUtil.CreateOneButtonWithTextIdCoroutine( 1000, "TakeoverError_Exp", 6, "Network_Close",
 						( Zenlavan.DialogBase dlg, Zenlavan.DialogBase.CallbackType cbType, params object []cbprm ) => {
-							Scene.SoundPlayer.OK();
+							App.SoundPlayer.OK();
 							return null;
 						}
 					);

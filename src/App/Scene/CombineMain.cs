@@ -1,4 +1,5 @@
 namespace App.Scene {
+	using Zenlavan;
 
 	/// <summary>
 	/// Costume-combining menu scene: loads the avatar canvas, the list item prefab and two popups,
@@ -63,7 +64,7 @@ namespace App.Scene {
 									}
 						)
 
-						.Add(	Zenlavan.ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_AvatarItem"),
+						.Add(	Zenlavan.ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_AvatarItem", null, false),
 									obj => {
 												Zenlavan.AssetBundleAssetObject abAssetObj = obj as Zenlavan.AssetBundleAssetObject;
 												if( null != abAssetObj ){

@@ -1,4 +1,5 @@
 namespace App.Scene {
+	using Zenlavan;
 
 	/// <summary>
 	/// Ticket-exchange menu scene, built on the same avatar canvas and item prefab as the combine
@@ -54,7 +55,7 @@ namespace App.Scene {
 									}
 						)
 
-						.Add(	Zenlavan.ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_AvatarItem"),
+						.Add(	Zenlavan.ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_AvatarItem", null, false),
 									obj => {
 												Zenlavan.AssetBundleAssetObject abAssetObj = obj as Zenlavan.AssetBundleAssetObject;
 												if( null != abAssetObj ){
@@ -77,7 +78,7 @@ namespace App.Scene {
 						)
 
 						// チケットポップ
-						.Add( Zenlavan.ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_CharacterTicket"),
+						.Add( Zenlavan.ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_CharacterTicket", null, false),
 									obj => {
 												Zenlavan.AssetBundleAssetObject inputCodeObj = obj as Zenlavan.AssetBundleAssetObject;
 												if( null != inputCodeObj ){

@@ -1,4 +1,5 @@
 namespace App.Scene {
+	using Zenlavan;
 
 	/// <summary>
 	/// Owned-goods list scene; it is kept out of the Lua bindings like CodeIssueMain.
@@ -43,7 +44,7 @@ namespace App.Scene {
 										return null;
 									}
 						)
-						.Add(	Zenlavan.ResourceLoader.LoadPrefab("UI/Menu/Other.assetbundle", "UI_Parts_PropertyItem"),
+						.Add(	Zenlavan.ResourceLoader.LoadPrefab("UI/Menu/Other.assetbundle", "UI_Parts_PropertyItem", null, false),
 									obj => {
 												Zenlavan.AssetBundleAssetObject abAssetObj = obj as Zenlavan.AssetBundleAssetObject;
 												if( null != abAssetObj ){

@@ -2,6 +2,7 @@ namespace App.Scene {
     using App.WebAPI;
     using Zenlavan;
     using Zenlavan.WebAPI;
+    using Zenlavan.WebAPI.Request;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -37,6 +37,11 @@ namespace App.WebAPI {
 			base.setRequestParam(request);
 		}
 
+		/// <summary>Values of ResultData.result (1 = contracted, as in GetSponsorData's result).</summary>
+		public static class Result {
+			public const int OK = 1;
+		}
+
 		//=================================================================================================//
 		//Response受け取り用定義
 		[Serializable]

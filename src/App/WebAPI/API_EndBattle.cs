@@ -113,6 +113,14 @@ namespace App.WebAPI {
 			public int caseId = -1;
 		}
 
+		/// <summary>Ranking event points gained in the battle, per event.</summary>
+		[Serializable]
+		public class GetPointData
+		{
+			public int eventId;
+			public int point;
+		}
+
 		#endregion
 
 		public struct ERR
