@@ -48,11 +48,9 @@ namespace App.Scene
                     })
                     .Add(ResourceLoader.LoadPrefab("UI/Menu/Ranking.assetbundle", "UI_Parts_Ranking_Item", null, false), (obj) =>
                     {
+                        // A bundle gives the asset wrapped; the Resources fallback gives the prefab itself.
                         AssetBundleAssetObject aobj = obj as AssetBundleAssetObject;
-                        if (null != aobj)
-                        {
-                            m_RankingMenu.SetListItemPref(aobj.Asset as GameObject);
-                        }
+                        m_RankingMenu.SetListItemPref(null != aobj ? aobj.Asset as GameObject : obj as GameObject);
                         return null;
                     })
                 )
