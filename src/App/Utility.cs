@@ -199,8 +199,8 @@ namespace App
 		}
 		static IEnumerator safeUUAGC()
 		{
-			var op = Resources.UnloadUnusedAssets();
-			while (!op.isDone) yield return null;
+			var unload = ResourceUtility.SafeUnloadUnusedAssets();
+			while (unload.MoveNext()) yield return null;
 			GC.Collect();
 			yield return new EndEnumerator(true);
 		}

@@ -52,15 +52,8 @@ namespace App.Scene
 		private IEnumerator retryDialog(string textId, APIContext context)
 		{
 			AppDebug.DebugLog.PrintNC("Network error dialog: {0} ({1})", textId, context.Response.result_info);
-			bool isEnd = false;
-			CmnDialogUtil.CreateOneButtonWithTextId(0, textId, 0, "Network_Retry", (dlg, cbType, cbParams) =>
-			{
-				if (DialogBase.CallbackType.Action != cbType) { return null; }
-				SoundPlayer.OK();
-				isEnd = true;
-				return null;
-			});
-			while (!isEnd) { yield return null; }
+			var wait = waitButton(textId, "Network_Retry");
+			while (wait.MoveNext()) { yield return null; }
 			context.Retry();
 		}
 
@@ -68,8 +61,16 @@ namespace App.Scene
 		private IEnumerator titleDialog(string textId)
 		{
 			AppDebug.DebugLog.PrintNC("Network error dialog: {0}", textId);
+			var wait = waitButton(textId, "Network_Title");
+			while (wait.MoveNext()) { yield return null; }
+			AppInterface.Reboot();
+		}
+
+		/// <summary>Opens a one-button dialog and waits until its button is pressed.</summary>
+		private static IEnumerator waitButton(string textId, string btnTextId)
+		{
 			bool isEnd = false;
-			CmnDialogUtil.CreateOneButtonWithTextId(0, textId, 0, "Network_Title", (dlg, cbType, cbParams) =>
+			CmnDialogUtil.CreateOneButtonWithTextId(0, textId, 0, btnTextId, (dlg, cbType, cbParams) =>
 			{
 				if (DialogBase.CallbackType.Action != cbType) { return null; }
 				SoundPlayer.OK();
@@ -77,7 +78,6 @@ namespace App.Scene
 				return null;
 			});
 			while (!isEnd) { yield return null; }
-			AppInterface.Reboot();
 		}
 	}
 }
