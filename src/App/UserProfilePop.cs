@@ -220,9 +220,8 @@ namespace App
 				} )
 				.Add( ResourceLoader.LoadPrefab( "UI/Menu/Achievement.assetbundle", "UI_Parts_Achievement_Award_Item", null, false ), ( obj ) =>
 				{
-					//	A bundle gives the asset wrapped; the Resources fallback gives the prefab itself.
 					AssetBundleAssetObject aobj = obj as AssetBundleAssetObject;
-					m_AwardPop.SetListItemPref( null != aobj ? aobj.Asset as GameObject : obj as GameObject );
+					m_AwardPop.SetListItemPref( null != aobj ? aobj.Asset as GameObject : null );
 					m_AwardPop.CreateListView();
 					m_AwardPop.SetupListView( m_Profile );
 					m_AwardPop.MenuIN();

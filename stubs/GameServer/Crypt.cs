@@ -65,7 +65,7 @@ namespace GameServer
 		}
 
 		/// <summary>Scrambles data in place with the text key: whole for up to 32 KiB, else in spaced blocks under a running XOR.</summary>
-		static void Scramble(byte[] data, string key)
+		public static void Scramble(byte[] data, string key)
 		{
 			int[] keys = KeyList(key);
 			int n = keys.Length;
@@ -74,6 +74,15 @@ namespace GameServer
 				Block(data, 0, data.Length, Keys[keys[n - 1] % Keys.Length], keys);
 				return;
 			}
+			ScrambleBlocks(data, key);
+		}
+
+		/// <summary>Scrambles data in place with the text key in spaced blocks under a running XOR, whatever its size (pack entries).</summary>
+		public static void ScrambleBlocks(byte[] data, string key)
+		{
+			if (data.Length == 0) return;
+			int[] keys = KeyList(key);
+			int n = keys.Length;
 			XorStream(data, keys[0]);
 			int blockSize = keys[n - 1] % 0x65 + 0x3E8;
 			int gap = Math.Max(blockSize, data.Length / (keys[n - 1 - 1 % n] % 7 + 0x1E));

@@ -46,7 +46,7 @@ namespace GameServer
 	}
 
 	/// <summary>The server; a test may also run it inside its own process with Start and Stop.</summary>
-	public class Server
+	public partial class Server
 	{
 		public readonly string BaseUrl;
 		HttpListener _listener;
@@ -108,6 +108,7 @@ namespace GameServer
 				if (table["dataList"] is JsonArray list) table["dataNum"] = list.Count;
 				_master[TableName(Path.GetFileNameWithoutExtension(file))] = table.ToJsonString(Plain);
 			}
+			BuildPacks();
 		}
 
 		static JsonNode ReadJson(string path)
@@ -146,16 +147,19 @@ namespace GameServer
 			}
 			else
 			{
-				// Download server: files under data/files, by URL path (/download/..., /version/..., /material/...).
-				string path = Path.GetFullPath(Path.Combine(_dataDir, "files", req.Url.AbsolutePath.TrimStart('/')));
-				if (!path.StartsWith(Path.GetFullPath(Path.Combine(_dataDir, "files"))) || !File.Exists(path))
+				// Download server: the packs, else files under data/files, by URL path (/download/..., /version/..., /material/...).
+				if (!_downloads.TryGetValue(req.Url.AbsolutePath.Trim('/'), out body))
 				{
-					ctx.Response.StatusCode = 404;
-					ctx.Response.Close();
-					Console.WriteLine("GET {0} -> 404", req.Url.AbsolutePath);
-					return;
+					string path = Path.GetFullPath(Path.Combine(_dataDir, "files", req.Url.AbsolutePath.TrimStart('/')));
+					if (!path.StartsWith(Path.GetFullPath(Path.Combine(_dataDir, "files"))) || !File.Exists(path))
+					{
+						ctx.Response.StatusCode = 404;
+						ctx.Response.Close();
+						Console.WriteLine("GET {0} -> 404", req.Url.AbsolutePath);
+						return;
+					}
+					body = File.ReadAllBytes(path);
 				}
-				body = File.ReadAllBytes(path);
 			}
 			ctx.Response.ContentLength64 = body.Length;
 			ctx.Response.OutputStream.Write(body, 0, body.Length);

@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine assets): Resources, TextAsset, AssetBundle — text files are real, everything else a named placeholder.
+// Stand-in for Unity (UnityEngine assets): Resources, TextAsset, AssetBundle — text files are real, a bundle's views are built from its bytes, everything else a named placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -99,11 +99,49 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, Object> m_assets = new Dictionary<string, Object>();
 		readonly List<string> m_names = new List<string>();
+		// The views the bundle's bytes hold: asset name -> its lines "path: Type Type" (path "." is the root).
+		readonly Dictionary<string, List<string>> m_views = new Dictionary<string, List<string>>();
 
 		public bool isStreamedSceneAssetBundle { get { return false; } }
 
 		// Like Unity, the bundle is ready on a later frame, not at once.
-		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest { m_bundle = binary != null ? new AssetBundle() : null, m_doneFrame = Time.frameCount + 1 }; }
+		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest { m_bundle = binary != null ? Read(binary) : null, m_doneFrame = Time.frameCount + 1 }; }
+
+		// The bytes of a bundle here: a first line "AssetBundle <id>", then for each view "== <asset name>" and its lines.
+		static AssetBundle Read(byte[] binary)
+		{
+			var bundle = new AssetBundle();
+			List<string> view = null;
+			foreach (var raw in Encoding.UTF8.GetString(binary).Split('\n'))
+			{
+				var line = raw.Trim();
+				if (line.StartsWith("== ")) bundle.m_views[line.Substring(3).Trim()] = view = new List<string>();
+				else if (view != null && line.Length > 0 && !line.StartsWith("//")) view.Add(line);
+			}
+			return bundle;
+		}
+
+		// A view: a placeholder prefab whose listed objects are RectTransforms with the listed components.
+		static Object View(string name, List<string> lines, Type type)
+		{
+			var go = GameObject.Asset(name);
+			go.AddComponent<RectTransform>();
+			foreach (var line in lines)
+			{
+				int colon = line.IndexOf(':');
+				var path = (colon < 0 ? line : line.Substring(0, colon)).Trim();
+				var t = path == "." ? go.transform : go.transform.Find(path);
+				if (colon < 0) continue;
+				foreach (var typeName in line.Substring(colon + 1).Split(' ', StringSplitOptions.RemoveEmptyEntries))
+				{
+					var comp = Array.Find(typeof(GameObject).Assembly.GetTypes(), c => c.Name == typeName && typeof(Component).IsAssignableFrom(c));
+					if (comp == null) throw new ArgumentException("view " + name + ": no component " + typeName);
+					t.gameObject.AddComponent(comp);
+				}
+			}
+			if (type == typeof(Object) || type == typeof(GameObject)) return go;
+			return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : Resources.MakeAsset(name, type);
+		}
 		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc) { return LoadFromMemoryAsync(binary); }
 
 		// Assets are placeholders named after the asset path (text assets: the real files under Resources/).
@@ -115,7 +153,8 @@ namespace UnityEngine
 			var key = type.FullName + ":" + name;
 			Object o;
 			if (m_assets.TryGetValue(key, out o) && o != null) return o;
-			return m_assets[key] = Resources.MakeAsset(name, type);
+			List<string> view;
+			return m_assets[key] = m_views.TryGetValue(name, out view) ? View(name, view, type) : Resources.MakeAsset(name, type);
 		}
 		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
 		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
@@ -142,7 +181,7 @@ namespace UnityEngine
 		static AssetBundleRequest Request(Object[] assets) { return new AssetBundleRequest { m_assets = assets, m_done = true }; }
 
 		public bool Contains(string name) { return true; }
-		public string[] GetAllAssetNames() { return new string[0]; }
+		public string[] GetAllAssetNames() { return new List<string>(m_views.Keys).ToArray(); }
 		public void Unload(bool unloadAllLoadedObjects)
 		{
 			if (unloadAllLoadedObjects) foreach (var o in m_assets.Values) DestroyImmediate(o);

@@ -170,6 +170,8 @@ namespace UnityEngine
 		{
 			var list = new List<Component>();
 			CollectInChildren(type, includeInactive, list);
+			// A placeholder with none of them below it grows one on itself, as GetComponentInChildren does.
+			if (list.Count == 0 && m_placeholder && (includeInactive || activeInHierarchy || m_isAsset) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) list.Add(GetComponent(type));
 			return list.ToArray();
 		}
 		void CollectInChildren(Type type, bool includeInactive, List<Component> list)

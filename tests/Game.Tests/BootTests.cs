@@ -10,10 +10,13 @@ using Zenlavan;
 
 namespace Game.Tests
 {
-	/// <summary>The start against the game server stand-in: Boot to Home with a new account, then a reboot to Home with the saved one.</summary>
+	/// <summary>The start against the game server stand-in: Boot, the title's packs and login, Home; the saved account; the takeover.</summary>
 	public class BootTests : IDisposable
 	{
 		const string AGREE = "/UIRootMain/CmnDialog/Window/Button_R";	// the terms dialog's Agree button
+		const string START = "/UIRootMain/UI_Canvas_Title/UI_Layout_Title/Button_Start";
+		const string TAKEOVER = "/UIRootMain/UI_Canvas_Title/UI_Layout_Title/Button_Takeover";
+		const string CODE_INPUT = "/UIRootMain/UI_Canvas_POP_CodeInput/UI_Layout_POP_CodeInput/Window/Point/Set";
 		readonly Process m_Server;
 
 		public BootTests()
@@ -45,8 +48,22 @@ namespace Game.Tests
 			EngineLoop.Reset();
 		}
 
-		/// <summary>Runs frames until Home is up, noting the scenes in turn and pressing Agree on the terms dialog.</summary>
+		/// <summary>Runs frames until Home is up, noting the scenes in turn, pressing Agree on the terms dialog and Start on the title.</summary>
 		static List<string> RunToHome(out bool asked)
+		{
+			var scenes = RunToTitle(out asked);
+			Host.Command.Tap(START);
+			Frames.RunUntil(() =>
+			{
+				var scene = CurrentRoot().GetSubScene<SceneBase>(true);
+				if (null != scene && scenes[scenes.Count - 1] != scene.GetType().Name) scenes.Add(scene.GetType().Name);
+				return scene is App.Scene.Home && null != GameObject.Find("/UIRootMain/UI_Canvas_Home") && !App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive();
+			}, 60);
+			return scenes;
+		}
+
+		/// <summary>Runs frames until the title's buttons are up, noting the scenes in turn and pressing Agree on the terms dialog.</summary>
+		static List<string> RunToTitle(out bool asked)
 		{
 			var scenes = new List<string>();
 			var tapped = new HashSet<GameObject>();
@@ -59,7 +76,7 @@ namespace Game.Tests
 				if (null != scene && (0 == scenes.Count || scenes[scenes.Count - 1] != scene.GetType().Name)) scenes.Add(scene.GetType().Name);
 				var agree = GameObject.Find(AGREE);
 				if (null != agree && agree.activeInHierarchy && tapped.Add(agree)) Host.Command.Tap(AGREE);
-				return scene is App.Scene.Home && null != GameObject.Find("/UIRootMain/UI_Canvas_Home") && !App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive();
+				return scene is App.Scene.Title && null != GameObject.Find(START) && !App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive();
 			}, 60);
 			asked = 0 < tapped.Count;
 			return scenes;
@@ -76,13 +93,13 @@ namespace Game.Tests
 			Host.FirstScene.Launch();
 
 			bool asked;
-			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "GetMasterData", "Home" }, RunToHome(out asked));
+			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, RunToHome(out asked));
 			string account = Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id;
 			Assert.False(string.IsNullOrEmpty(account));
 
 			// Back to the first scene: the saved account logs in and the agreed terms are not asked again.
 			Assert.True(App.AppInterface.Reboot());
-			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "GetMasterData", "Home" }, RunToHome(out asked));
+			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, RunToHome(out asked));
 			Assert.False(asked);
 			Assert.Equal(account, Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id);
 		}

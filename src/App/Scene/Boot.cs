@@ -25,10 +25,10 @@ namespace App.Scene
 			var uiMgr = UIManager.GetInstance();
 			if (null == uiMgr.GetRootContent(UI_ROOT))
 			{
-				var root = new GameObject(UI_ROOT);
+				var root = new GameObject(UI_ROOT, typeof(RectTransform));
 				DontDestroyOnLoad(root);
 				root.AddComponent<Canvas>();
-				var content = new GameObject("Content");
+				var content = new GameObject("Content", typeof(RectTransform));
 				content.transform.SetParent(root.transform, false);
 				uiMgr.AddRootObject(root, content.transform);
 			}
@@ -42,11 +42,10 @@ namespace App.Scene
 			SingletonGO<AssetBundleManager>.GetInstance(true);
 			Singleton<DownloadResourceManager>.GetInstance(true);
 
-			var loader = ResourceLoader.LoadPrefab("UI/Menu/Common.assetbundle", "UI_Dialog", null, false);
+			// The dialog is built in: it is needed before the title downloads the packs.
+			var loader = ResourceLoader.LoadPrefabFromResources("UI/Menu/Common.assetbundle", "UI_Dialog", null, false);
 			while (loader.MoveNext()) { yield return null; }
-			var assetObject = loader.Current as AssetBundleAssetObject;
-			var dialogPrefab = null != assetObject ? assetObject.Asset as GameObject : loader.Current as GameObject;
-			UIManager.GetInstance().InitDialog(dialogPrefab);
+			UIManager.GetInstance().InitDialog(loader.Current as GameObject);
 
 			LocalizeLoader.Initialize();
 			var localize = LocalizeLoader.SetupBuiltin();

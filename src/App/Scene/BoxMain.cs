@@ -49,9 +49,8 @@ namespace App.Scene
                     })
                     .Add(ResourceLoader.LoadPrefab("UI/Menu/Box.assetbundle", "UI_Parts_Box_Item", null, false), (obj) =>
                     {
-                        // A bundle gives the asset wrapped; the Resources fallback gives the prefab itself.
                         AssetBundleAssetObject aobj = obj as AssetBundleAssetObject;
-                        m_BoxMenu.SetListItemPref(null != aobj ? aobj.Asset as GameObject : obj as GameObject);
+                        m_BoxMenu.SetListItemPref(null != aobj ? aobj.Asset as GameObject : null);
                         return null;
                     })
                 )

@@ -31,8 +31,6 @@ namespace App.Scene
 			BATTLE,
 		}
 
-		// The menu buttons of the Home layout (UI_Canvas_Home: UI_Layout_Home/Menu/<name>); each name is a MstMainMenu index.
-		static readonly string[] MENU_BUTTONS = { "BattleTutorial", "BattleAlone", "BattleTraining", "Character", "Camp", "Goods", "Achievement", "BBall", "CodeIssue" };
 		const string LAYOUT = "UI_Layout_Home";
 		const string HEADER = "UI_Parts_Header";
 
@@ -77,13 +75,12 @@ namespace App.Scene
 			m_UIPartsRoot = m_UIHomeGo.AddComponent<UIPartsRoot>();
 
 			var uiMgr = UIManager.GetInstance();
-			foreach (string name in MENU_BUTTONS)
+			// The menu buttons of the layout (UI_Layout_Home/Menu); each button's name is a MstMainMenu index.
+			GameObject menu = m_UIPartsRoot.FindChildGameObject(LAYOUT + "/Menu");
+			foreach (Button button in null != menu ? menu.GetComponentsInChildren<Button>(true) : new Button[0])
 			{
-				GameObject go = m_UIPartsRoot.FindChildGameObject(LAYOUT + "/Menu/" + name);
-				if (null == go) { continue; }
-				var button = go.GetComponent<Button>();
-				uiMgr.SetButtonEvent(UIManager.LibraryType.uGUI, go, OnMenuButton, null);
-				button.interactable = !IsDisableMenu(name);
+				uiMgr.SetButtonEvent(UIManager.LibraryType.uGUI, button.gameObject, OnMenuButton, null);
+				button.interactable = !IsDisableMenu(button.name);
 				m_MenuButtons.Add(button);
 			}
 			GameObject back = m_UIPartsRoot.FindChildGameObject(HEADER + "/Window/Button_Back");

@@ -48,9 +48,8 @@ namespace App.Scene
                     })
                     .Add(ResourceLoader.LoadPrefab("UI/Menu/Ranking.assetbundle", "UI_Parts_Ranking_Item", null, false), (obj) =>
                     {
-                        // A bundle gives the asset wrapped; the Resources fallback gives the prefab itself.
                         AssetBundleAssetObject aobj = obj as AssetBundleAssetObject;
-                        m_RankingMenu.SetListItemPref(null != aobj ? aobj.Asset as GameObject : obj as GameObject);
+                        m_RankingMenu.SetListItemPref(null != aobj ? aobj.Asset as GameObject : null);
                         return null;
                     })
                 )
