@@ -129,7 +129,11 @@ namespace UnityEngine
 			return r is T t ? t : Result<T>(name);
 		}
 
-		public void Call(string methodName, params object[] args) { }
+		// The clipboard that the game's activity fills is shown on the console, as OpenURL's address is.
+		public void Call(string methodName, params object[] args)
+		{
+			if (m_ClassName == Activity && methodName == "setClipboardString") Console.Out.WriteLine("Clipboard: " + args[1]);
+		}
 		public T Call<T>(string methodName, params object[] args) => Answer<T>(methodName, args);
 		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(methodName, args);
