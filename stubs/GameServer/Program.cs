@@ -235,6 +235,42 @@ namespace GameServer
 				}
 				return new JsonObject { ["dataList"] = new JsonArray() };
 			}
+			case "StartTakeover":
+				return StartTakeover(form);
+			case "EndTakeover":
+				return EndTakeover(form);
+			case "GetCostumeList":
+				return GetCostumeList(form);
+			case "ExchangeCostume":
+				return ExchangeCostume(form, res);
+			case "PresentCostume":
+				return PresentCostume(form, res);
+			case "ResearchSponsor":
+				return ResearchSponsor(form, res);
+			case "ContactSponsor":
+				return ContactSponsor(form, res);
+			case "ContractSponsor":
+				return ContractSponsor(form, res);
+			case "GetSponsorData":
+				return GetSponsorData(form);
+			case "GetPresentList":
+				return GetPresentList(form);
+			case "GetPresent":
+				return GetPresent(form, res);
+			case "GetAchievementList":
+				return GetAchievementList(form);
+			case "GetMissionList":
+				return GetMissionList(form);
+			case "GetRankingList":
+				return GetRankingList(form, res);
+			case "GetRankingEventList":
+				return GetRankingEventList(form);
+			case "GetUserDataDetail":
+				return GetUserDataDetail(form, res);
+			case "GetBetaPointFromGarnorexId":
+				return GetBetaPointFromGarnorexId(form, res);
+			case "GetBetaPointFromTakeoverCode":
+				return GetBetaPointFromTakeoverCode(form, res);
 			case "GetCostumeData":
 			{
 				Player p = Session(form);
@@ -314,16 +350,18 @@ namespace GameServer
 				return Convert.ToHexString(h.ComputeHash(Encoding.UTF8.GetBytes(id))).Substring(0, 16).ToLowerInvariant();
 		}
 
+		/// <summary>A known player answers to its Password, which EndTakeover may have changed; a new one is seeded with its own userUid.</summary>
 		Player FindPlayer(string id, string password)
 		{
-			if (password != PasswordOf(id)) return null;
 			Player p;
 			if (!_players.TryGetValue(id, out p))
 			{
+				if (password != PasswordOf(id)) return null;
 				p = new Player { Id = id, Password = password, Data = _seed.DeepClone().AsObject() };
+				p.Data["GetUserData"]["userUid"] = UidOf(id);
 				_players[id] = p;
 			}
-			return p;
+			return password == p.Password ? p : null;
 		}
 
 		void StartSession(Player p, JsonObject res)

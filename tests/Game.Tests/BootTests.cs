@@ -82,6 +82,12 @@ namespace Game.Tests
 			return scenes;
 		}
 
+		/// <summary>Runs frames until the object at the path is active, for at most the given real seconds.</summary>
+		static bool RunUntilShown(string path, double seconds = 20)
+		{
+			return Frames.RunUntil(() => { var go = GameObject.Find(path); return null != go && go.activeInHierarchy; }, seconds);
+		}
+
 		static SceneBase CurrentRoot()
 		{
 			return Singleton<Zenlavan.SceneManager>.IsInstance ? Singleton<Zenlavan.SceneManager>.Instance.RootScene : null;
@@ -101,6 +107,53 @@ namespace Game.Tests
 			Assert.True(App.AppInterface.Reboot());
 			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, RunToHome(out asked));
 			Assert.False(asked);
+			Assert.Equal(account, Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id);
+		}
+
+		[Fact]
+		public void TheTitleDownloadsThePacksAndATakeoverCodeFromCodeIssueMovesTheAccount()
+		{
+			Host.FirstScene.Launch();
+			bool asked;
+			RunToHome(out asked);
+			// The resource group's pack is on this device and serves the menus' asset bundles.
+			Assert.True(File.Exists(FileManager.GetPathFromDataPath(FileManager.DataPath.LibraryCaches, "Resource/resource000")));
+			Assert.True(Singleton<PackFileManager>.Instance.ContainsFileId(ResourceLoader.PackGroup, "ui/menu/home"));
+			string account = Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id;
+
+			// CodeIssue issues a code as it opens; its copy button puts "uid\ncode" on the clipboard.
+			Host.Command.Tap("/UIRootMain/UI_Canvas_Home/UI_Layout_Home/Menu/CodeIssue");
+			string copy = "/UIRootMain/UI_Canvas_POP_CodeIssue/UI_Layout_POP_CodeIssue/Window/Point/Set/Window/Button_N_Child";
+			Assert.True(RunUntilShown(copy));
+			Frames.RunUntil(() => false, 1);
+			var console = Console.Out;
+			var output = new StringWriter();
+			Console.SetOut(output);
+			Host.Command.Tap(copy);
+			Console.SetOut(console);
+			string[] clipboard = output.ToString().Substring(output.ToString().IndexOf("Clipboard: ") + 11).Trim().Split('\n');
+
+			// Another device: no saved account, so the title logs in with a new one.
+			File.Delete(FileManager.GetPathFromDataPath(FileManager.DataPath.Documents, Zenlavan.WebAPI.Request.Login.GetAccountDataFileName()));
+			Assert.True(App.AppInterface.Reboot());
+			RunToTitle(out asked);
+			Assert.NotEqual(account, Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id);
+			Host.Command.Tap(TAKEOVER);
+			Assert.True(RunUntilShown(CODE_INPUT + "/Window/Button_Y_Child"));
+
+			// Nothing typed: the code's own message.
+			Host.Command.Tap(CODE_INPUT + "/Window/Button_Y_Child");
+			Assert.True(RunUntilShown("/UIRootMain/CmnDialog/Window/Message"));
+			Assert.Equal("Takeover_EmptyUID", GameObject.Find("/UIRootMain/CmnDialog/Window/Message").GetComponent<UnityEngine.UI.Text>().text);
+			Host.Command.Tap("/UIRootMain/CmnDialog/Window/Button_C");
+
+			// The code from CodeIssue: the account is saved, and the reboot logs in with it.
+			Host.Command.Type(CODE_INPUT + "/Window/Button_Name/Window/InputField", clipboard[0]);
+			Host.Command.Type(CODE_INPUT + "/Window/Button_Code/Window/InputField", clipboard[1]);
+			Host.Command.Tap(CODE_INPUT + "/Window/Button_Y_Child");
+			Assert.True(Frames.RunUntil(() => account == Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id, 20));
+			Host.Command.Tap(CODE_INPUT + "/Window_OK/Button_Y_Child");
+			RunToHome(out asked);
 			Assert.Equal(account, Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id);
 		}
 	}
