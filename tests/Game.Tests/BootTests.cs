@@ -7,19 +7,21 @@ using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 using Zenlavan;
+using static Game.Tests.Steps;
 
 namespace Game.Tests
 {
-	/// <summary>The start against the game server stand-in: Boot, the title's packs and login, Home; the saved account; the takeover.</summary>
-	public class BootTests : IDisposable
+	/// <summary>
+	/// The program as the start runs it, against the game server stand-in: launched once for the test process, as the player's
+	/// process is (its setup runs once a process); each test goes on from there, rebooting as the game does.
+	/// </summary>
+	public class ProgramFixture : IDisposable
 	{
-		const string AGREE = "/UIRootMain/CmnDialog/Window/Button_R";	// the terms dialog's Agree button
-		const string START = "/UIRootMain/UI_Canvas_Title/UI_Layout_Title/Button_Start";
-		const string TAKEOVER = "/UIRootMain/UI_Canvas_Title/UI_Layout_Title/Button_Takeover";
-		const string CODE_INPUT = "/UIRootMain/UI_Canvas_POP_CodeInput/UI_Layout_POP_CodeInput/Window/Point/Set";
+		public readonly List<string> FirstScenes;
+		public readonly bool FirstAsked;
 		readonly Process m_Server;
 
-		public BootTests()
+		public ProgramFixture()
 		{
 			EngineLoop.Reset();
 			// A new process makes the singletons' root, kept across scene loads, on first use; an earlier test's Reset removed it.
@@ -40,6 +42,9 @@ namespace Game.Tests
 			string line;
 			while ((line = m_Server.StandardOutput.ReadLine()) != null && !line.StartsWith("GameServer listening")) { }
 			m_Server.StandardOutput.ReadToEndAsync();	// keeps its log lines flowing
+
+			Host.FirstScene.Launch();
+			FirstScenes = Steps.RunToHome(null, out FirstAsked);
 		}
 
 		public void Dispose()
@@ -47,11 +52,23 @@ namespace Game.Tests
 			m_Server.Kill(true);
 			EngineLoop.Reset();
 		}
+	}
+
+	[CollectionDefinition("Program")]
+	public class ProgramCollection : ICollectionFixture<ProgramFixture> { }
+
+	/// <summary>What a player does on the way: the terms, the title, Home.</summary>
+	public static class Steps
+	{
+		public const string AGREE = "/UIRootMain/CmnDialog/Window/Button_R";	// the terms dialog's Agree button
+		public const string START = "/UIRootMain/UI_Canvas_Title/UI_Layout_Title/Button_Start";
+		public const string TAKEOVER = "/UIRootMain/UI_Canvas_Title/UI_Layout_Title/Button_Takeover";
+		public const string HOME_MENU = "/UIRootMain/UI_Canvas_Home/UI_Layout_Home/Menu";
 
 		/// <summary>Runs frames until Home is up, noting the scenes in turn, pressing Agree on the terms dialog and Start on the title.</summary>
-		static List<string> RunToHome(out bool asked)
+		public static List<string> RunToHome(SceneBase oldRoot, out bool asked)
 		{
-			var scenes = RunToTitle(out asked);
+			var scenes = RunToTitle(oldRoot, out asked);
 			Host.Command.Tap(START);
 			Frames.RunUntil(() =>
 			{
@@ -62,16 +79,18 @@ namespace Game.Tests
 			return scenes;
 		}
 
-		/// <summary>Runs frames until the title's buttons are up, noting the scenes in turn and pressing Agree on the terms dialog.</summary>
-		static List<string> RunToTitle(out bool asked)
+		/// <summary>
+		/// Runs frames until the title's buttons are up, noting the scenes in turn and pressing Agree on the terms dialog; the
+		/// scenes of oldRoot, the root before a reboot, are not noted.
+		/// </summary>
+		public static List<string> RunToTitle(SceneBase oldRoot, out bool asked)
 		{
 			var scenes = new List<string>();
 			var tapped = new HashSet<GameObject>();
-			var oldRoot = CurrentRoot();
 			Frames.RunUntil(() =>
 			{
 				var root = CurrentRoot();
-				if (root == oldRoot) return false;	// the scenes of the last boot until the reboot
+				if (null != oldRoot && ReferenceEquals(root, oldRoot)) return false;	// the scenes of the last boot until the reboot
 				var scene = null != root ? root.GetSubScene<SceneBase>(true) : null;
 				if (null != scene && (0 == scenes.Count || scenes[scenes.Count - 1] != scene.GetType().Name)) scenes.Add(scene.GetType().Name);
 				var agree = GameObject.Find(AGREE);
@@ -83,29 +102,52 @@ namespace Game.Tests
 		}
 
 		/// <summary>Runs frames until the object at the path is active, for at most the given real seconds.</summary>
-		static bool RunUntilShown(string path, double seconds = 20)
+		public static bool RunUntilShown(string path, double seconds = 20)
 		{
 			return Frames.RunUntil(() => { var go = GameObject.Find(path); return null != go && go.activeInHierarchy; }, seconds);
 		}
 
-		static SceneBase CurrentRoot()
+		/// <summary>Back to the first scene, as the game's own reboot does, and on to Home.</summary>
+		public static void RebootToHome()
+		{
+			bool asked;
+			var oldRoot = CurrentRoot();
+			Assert.True(App.AppInterface.Reboot());
+			RunToHome(oldRoot, out asked);
+		}
+
+		public static SceneBase CurrentRoot()
 		{
 			return Singleton<Zenlavan.SceneManager>.IsInstance ? Singleton<Zenlavan.SceneManager>.Instance.RootScene : null;
+		}
+	}
+
+	/// <summary>The start: Boot, the title's packs and login, Home; the saved account; the takeover.</summary>
+	[Collection("Program")]
+	public class BootTests
+	{
+		const string CODE_INPUT = "/UIRootMain/UI_Canvas_POP_CodeInput/UI_Layout_POP_CodeInput/Window/Point/Set";
+		readonly ProgramFixture m_Program;
+
+		public BootTests(ProgramFixture program)
+		{
+			m_Program = program;
 		}
 
 		[Fact]
 		public void BootsToHomeAndReusesTheSavedAccountAfterAReboot()
 		{
-			Host.FirstScene.Launch();
-
+			// The first start: a new account.
+			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, m_Program.FirstScenes);
+			Assert.True(m_Program.FirstAsked);
 			bool asked;
-			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, RunToHome(out asked));
 			string account = Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id;
 			Assert.False(string.IsNullOrEmpty(account));
 
 			// Back to the first scene: the saved account logs in and the agreed terms are not asked again.
+			var oldRoot = CurrentRoot();
 			Assert.True(App.AppInterface.Reboot());
-			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, RunToHome(out asked));
+			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, RunToHome(oldRoot, out asked));
 			Assert.False(asked);
 			Assert.Equal(account, Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id);
 		}
@@ -113,19 +155,17 @@ namespace Game.Tests
 		[Fact]
 		public void TheTitleDownloadsThePacksAndATakeoverCodeFromCodeIssueMovesTheAccount()
 		{
-			Host.FirstScene.Launch();
 			bool asked;
-			RunToHome(out asked);
+			RebootToHome();
 			// The resource group's pack is on this device and serves the menus' asset bundles.
 			Assert.True(File.Exists(FileManager.GetPathFromDataPath(FileManager.DataPath.LibraryCaches, "Resource/resource000")));
 			Assert.True(Singleton<PackFileManager>.Instance.ContainsFileId(ResourceLoader.PackGroup, "ui/menu/home"));
 			string account = Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id;
 
 			// CodeIssue issues a code as it opens; its copy button puts "uid\ncode" on the clipboard.
-			Host.Command.Tap("/UIRootMain/UI_Canvas_Home/UI_Layout_Home/Menu/CodeIssue");
+			Host.Command.Tap(HOME_MENU + "/CodeIssue");
 			string copy = "/UIRootMain/UI_Canvas_POP_CodeIssue/UI_Layout_POP_CodeIssue/Window/Point/Set/Window/Button_N_Child";
 			Assert.True(RunUntilShown(copy));
-			Frames.RunUntil(() => false, 1);
 			var console = Console.Out;
 			var output = new StringWriter();
 			Console.SetOut(output);
@@ -135,8 +175,9 @@ namespace Game.Tests
 
 			// Another device: no saved account, so the title logs in with a new one.
 			File.Delete(FileManager.GetPathFromDataPath(FileManager.DataPath.Documents, Zenlavan.WebAPI.Request.Login.GetAccountDataFileName()));
+			var oldRoot = CurrentRoot();
 			Assert.True(App.AppInterface.Reboot());
-			RunToTitle(out asked);
+			RunToTitle(oldRoot, out asked);
 			Assert.NotEqual(account, Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id);
 			Host.Command.Tap(TAKEOVER);
 			Assert.True(RunUntilShown(CODE_INPUT + "/Window/Button_Y_Child"));
@@ -152,8 +193,9 @@ namespace Game.Tests
 			Host.Command.Type(CODE_INPUT + "/Window/Button_Code/Window/InputField", clipboard[1]);
 			Host.Command.Tap(CODE_INPUT + "/Window/Button_Y_Child");
 			Assert.True(Frames.RunUntil(() => account == Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id, 20));
+			oldRoot = CurrentRoot();
 			Host.Command.Tap(CODE_INPUT + "/Window_OK/Button_Y_Child");
-			RunToHome(out asked);
+			RunToHome(oldRoot, out asked);
 			Assert.Equal(account, Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id);
 		}
 	}
