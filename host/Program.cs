@@ -39,11 +39,20 @@ namespace Host
 			new GameObject("Bootstrap").AddComponent<App.Bootstrap>();
 		}
 
+		/// <summary>The error scene, where the settings' exception and security-error redirects lead: the ErrorScene object.</summary>
+		public const string ErrorSceneName = "Error";
+
+		public static void BuildErrorScene()
+		{
+			new GameObject("ErrorScene").AddComponent<App.ErrorScene>();
+		}
+
 		/// <summary>Sets the engine up as the player does at launch and loads the first scene.</summary>
 		public static void Launch()
 		{
 			EngineLoop.FirstSceneName = Name;
 			EngineLoop.FirstSceneBuilder = Build;
+			EngineLoop.SceneBuilders[ErrorSceneName] = BuildErrorScene;
 			UnityEngine.SceneManagement.SceneManager.LoadScene(Name);
 		}
 	}

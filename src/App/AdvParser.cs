@@ -8,7 +8,7 @@ namespace App
     using System.Collections.Generic;
     using System.Xml;
     using UberLogger;
-    using Debug = AppDebug.Debug;
+    using DebugLog = AppDebug.DebugLog;
 
     public class AdvParser
     {

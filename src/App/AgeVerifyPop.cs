@@ -240,7 +240,7 @@ namespace App
 
 							gameObject.SetActive(false);
 							return null;
-						})), "MenuOut", null, null);
+						})), "MenuOut");
 		}
 
 		// メニュー表示中？

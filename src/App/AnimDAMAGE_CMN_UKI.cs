@@ -26,7 +26,7 @@ namespace App
 			Owner.m_AnmF.setFLAG( ChrDefine.eANMF.NO_WAIT_TRANSITION | ChrDefine.eANMF.FALL );
 			// The take-on type is set here so that landing from this airborne state is handled as
 			// a death landing.
-			Owner.CHRCTRL_SET_TAKEONTYPE( ChrDefine.eTAKEON.DEAD_DEFAULT );
+			Owner.CHRCTRL_SET_TAKEONTYPE( (int)ChrDefine.eTAKEON.DEAD_DEFAULT );
 		}
 		
 		//==============================================================================

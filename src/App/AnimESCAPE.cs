@@ -27,7 +27,7 @@ namespace App
 			Owner.SET_ACTION_ANMF( ChrDefine.eANMF.NO_WAIT_LOOP | ChrDefine.eANMF.NO_WAIT_TRANSITION | ChrDefine.eANMF.NO_WAIT_UPDATE );
 			Owner.m_ChrF.orFLAG( ChrDefine.eCHRF.EVADE_MOVE );
 			Owner.m_NotF.orFLAG( ChrDefine.eNOTF.ESCAPE );
-			Owner.CHRCTRL_SET_TAKEONTYPE( ChrDefine.eTAKEON.NUTCRACKER );
+			Owner.CHRCTRL_SET_TAKEONTYPE( (int)ChrDefine.eTAKEON.NUTCRACKER );
 			Owner.SetupStaminaFromAction( "chr_dodge", 1.0f );
 			// Crouch push capsule is used for the dodge so collision matches the low pose.
 			OwnerChr.SetCrouchPushCalsule();

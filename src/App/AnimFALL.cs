@@ -40,7 +40,7 @@ namespace App
 				NextStep( AnimStep + 1 );
 				// The take-on type is set after the motion request so a landing during this fall
 				// uses the FALL type.
-				Owner.CHRCTRL_SET_TAKEONTYPE( ChrDefine.eTAKEON.FALL );
+				Owner.CHRCTRL_SET_TAKEONTYPE( (int)ChrDefine.eTAKEON.FALL );
 				break;
 			case STEP.LOOP:
 				// Vertical speed drives the jump blend parameter each frame, so the pose changes

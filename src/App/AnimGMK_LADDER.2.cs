@@ -273,7 +273,7 @@ namespace App
 						Utility.clrFLAG( ref Owner.m_NotF, ChrDefine.NOT_F.NO_MOVE );
 
 						// カメラを背中に
-						if ( LocalSystem<CharacterManager>.Instance.IsMainChr( gameObject ) )
+						if ( LocalSystem<CharacterManager>.Instance.IsMainChr( Owner.gameObject ) )
 						{
 							LocalSystem<CameraManager>.Instance.ResetCameraRev();
 						}
@@ -452,7 +452,7 @@ namespace App
 						m_InitPos = m_Gimmick.transform.position - m_Gimmick.transform.forward * REVZOfs;
 
 						// カメラを正面に固定
-						if ( LocalSystem<CharacterManager>.Instance.IsMainChr( gameObject ) )
+						if ( LocalSystem<CharacterManager>.Instance.IsMainChr( Owner.gameObject ) )
 						{
 							LocalSystem<CameraManager>.Instance.ResetCamera();
 						}

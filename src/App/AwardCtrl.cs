@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 
-using AppDebug = AppDebug.Debug;
 
 namespace App
 {
+    using AppDebug = AppDebug.Debug;
     /// <summary>
     /// Tracks one owner's awards: their completion flags, plus a queue of awards earned in
     /// pre-battle or immediate checks that are still waiting to be shown.

@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 
-using AppDebug = AppDebug.Debug;
 
 namespace App
 {
+    using AppDebug = AppDebug.Debug;
     public class AwardUtil
     {
         #region createCondInfo

@@ -4,7 +4,7 @@ namespace App {
 	/// <summary>
 	/// キャラ定義.
 	/// </summary>
-	public class ChrDefine {
+	public partial class ChrDefine {
 
 		public const float MALE_HEIGHT = 1.72f;		//!< 男性キャラの高さ
 		public const float FEMALE_HEIGHT = 1.57f;	//!< 女性キャラの高さ
@@ -127,6 +127,10 @@ namespace App {
 			/// replaced by the new value instead of being merged into it.
 			/// </summary>
 			public const uint ANMCLEAR		= 0;		//!< クリアして設定
+			public const uint AUTO_CANCEL		= _14;	//!< 入力で自動キャンセル
+			public const uint INVINCIBLE		= _15;	//!< 無敵
+			public const uint MOTION_REQ		= _16;	//!< モーションリクエスト中
+			public const uint WAKEUP_EFF_REQ	= _20;	//!< 起き上がり演出リクエスト
 			/// <summary>
 			/// This covers the basic posture and locomotion bits. It excludes JUMP, the action and
 			/// attack bits, and the damage bits.
@@ -190,6 +194,7 @@ namespace App {
 			/// It names the character bits that belong to the animation change and start order.
 			/// </summary>
 			public const uint ANMCLEAR		= ANMCHG | ANMSTARTORDER;
+			public const uint REQ_AIM_CAM_INIT	= _08;	//!< 構えカメラ初期化リクエスト
 			/// <summary>
 			/// This lists the bits to be reset on initialisation. ANMNO, ANMNOSTD, ONLYSELF and
 			/// CHILD are deliberately left out, so those bits survive the reset.
@@ -439,6 +444,7 @@ namespace App {
 			/// range. It must therefore stay a uint.
 			/// </summary>
 			public const uint ANMCLEAR		= DEFAULT | DMG | TDOWN | ACTION | INPUTMOVE | MOVE | TAKEON | GUARDFRM;	//!< クリアして設定
+			public const uint OPEN_CLOSE_AIM	= _06;	//!< 構えの開閉中
 		}
 
 		/*!
@@ -482,6 +488,8 @@ namespace App {
 			/// TAKEON, FALL and the frame-window bits.
 			/// </summary>
 			public const uint ANMCLEAR		= HIT | GHIT | DAMAGE | CLOSEBIM | CROUCH | HOLEDBIM;	//!< クリアして設定
+			public const uint GRANADE_CREATE	= _16;	//!< グレネード生成済み
+			public const uint THROW_CANCEL		= _17;	//!< 投げキャンセル
 			/// <summary>
 			/// This mask overlaps ANMCLEAR on HIT, GHIT and DAMAGE, while it adds the positional
 			/// bits and the hit and damage frame bits.
@@ -584,6 +592,9 @@ namespace App {
 			NONE	= -2,			//!< 何も変更しなので途中で何か設定した場合はそのまま使うの場合向け.
 			FLOATOFF = -3,			//!< 空中補正を切る.
 			DISABLE = -4,			//!< 常時持ち上げ状態禁止.
+			DEAD_DEFAULT = 13,	//!< 浮きからの着地はダウン(AnimBase.eANIMNO.DAMAGE_CMN_UKI_DOWN).
+			FALL = 4,			//!< 落下からの着地(AnimBase.eANIMNO.TAKEON).
+			NUTCRACKER = NONE,						//!< 回避中の着地は遷移しない.
 		}
 	}
 }

@@ -1895,7 +1895,7 @@ namespace App
 				{
 					// Voice index comes from the saved appearance data, not the model, since the
 					// model holds no voice.
-					if(data.EGender == AppearanceCtrl.eGender.MALE)
+					if(data.EGender == ChrDefine.eGender.MALE)
 					{
 						// 男
 						for(int i = 0;i < this.m_ParamCtrl.MaleVoiceList.Count;++i)

@@ -2,7 +2,6 @@ namespace App {
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Debug = AppDebug.Debug;
 
 public class NpcSpawnManager : LocalSystem<NpcSpawnManager> {
 

@@ -838,7 +838,7 @@ namespace App
 						return null;
 					}
 
-					Spec spc = mstInfo.modelDisp;
+					int spc = mstInfo.modelDisp;
 					// OpenDemo takes the amounts before and after opening: present minus gained is
 					// the prior balance, for example present 1500 and gained 300 start the count
 					// at 1200.

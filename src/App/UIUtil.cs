@@ -52,7 +52,7 @@ namespace App
 	{
 		/// <summary>
 		/// Makes the list view object `name` under parent: one line of cells in dir, each cell the
-		/// size of itemPrefab's RectTransform.
+		/// size of itemPrefab's RectTransform; vertical lists run downward (a negative cell height), the first row at the top.
 		/// </summary>
 		public static T InitListView<T>(ListViewBase.Direction dir, Transform parent, string name, GameObject itemPrefab) where T : ListViewBase
 		{
@@ -61,7 +61,7 @@ namespace App
 			var view = go.AddComponent<T>();
 			var cell = null != itemPrefab ? itemPrefab.GetComponent<RectTransform>() : null;
 			Vector2 size = null != cell ? cell.sizeDelta : new Vector2(100f, 100f);
-			view.SetGridLayout(dir, (int)size.x, (int)size.y, 1);
+			view.SetGridLayout(dir, (int)size.x, ListViewBase.Direction.Vertical == dir ? -(int)size.y : (int)size.y, 1);
 			// The view fills parent; rows go under Viewport/Content of its ScrollRect.
 			var rt = (RectTransform)go.transform;
 			rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.sizeDelta = Vector2.zero;

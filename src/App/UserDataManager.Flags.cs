@@ -11,6 +11,12 @@ namespace App
 			public const uint USER_PLAYER_DATACHARACTER = (uint)(E_UD_UPDATE.FLG_PLAYER | E_UD_UPDATE.FLG_COSTUME);
 		}
 
+		/// <summary>The user data bits the shop names.</summary>
+		public static class Flag
+		{
+			public const uint Player = (uint)E_UD_UPDATE.FLG_PLAYER;
+		}
+
 		public static class NeedsBit
 		{
 			public const uint User = (uint)E_UD_UPDATE.FLG_PLAYER;

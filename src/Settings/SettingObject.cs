@@ -638,7 +638,7 @@ namespace Settings
 		/// </summary>
 		void Update()
 		{
-			if (Debug.isDebugBuild)
+			if (AppDebug.Debug.isDebugBuild)
 			{
 				UberLogger.Logger.IsDebugInfoDebugBuild = !DebugSetting.EnableNonDebugLogMode;
 			}

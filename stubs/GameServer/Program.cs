@@ -271,6 +271,52 @@ namespace GameServer
 				return GetBetaPointFromGarnorexId(form, res);
 			case "GetBetaPointFromTakeoverCode":
 				return GetBetaPointFromTakeoverCode(form, res);
+			case "Seed":
+				return Seed(form);
+			case "CheckXigncode":
+				return CheckXigncode(form, res);
+			case "SetDeckData":
+				return SetDeckData(form, res);
+			case "SetMainDeck":
+				return SetMainDeck(form, res);
+			case "LevelupSkillUnit":
+				return LevelupSkillUnit(form, res);
+			case "GetWatchList":
+				return GetWatchList(form);
+			case "SetWatch":
+				return SetWatch(form, res);
+			case "ReleaseWatch":
+				return ReleaseWatch(form, res);
+			case "GetSpecialIssuance":
+				return GetSpecialIssuance(form, res);
+			case "GetIssuance":
+				return GetIssuance(form, res);
+			case "LogOutPut":
+				return LogOutPut(form);
+			case "GetShopList":
+				return GetShopList(form);
+			case "ProductBuy":
+				return ProductBuy(form, res);
+			case "Gacha":
+				return Gacha(form, res);
+			case "SetAdultStatus":
+				return SetAdultStatus(form, res);
+			case "GetNoticeList":
+				return GetNoticeList(form);
+			case "NotDisplayNotice":
+				return NotDisplayNotice(form);
+			case "OpenCase":
+				return OpenCase(form, res);
+			case "ReleaseCase":
+				return ReleaseCase(form, res);
+			case "SetCostume":
+				return SetCostume(form, res);
+			case "LockCostume":
+				return LockCostume(form, res);
+			case "CombineCostume":
+				return CombineCostume(form, res);
+			case "SetAppearanceData":
+				return SetAppearanceData(form, res);
 			case "GetCostumeData":
 			{
 				Player p = Session(form);

@@ -105,6 +105,7 @@ public class Room : RoomInfo
 	}
 
 	public new bool IsOpen { get { return base.IsOpen; } set { base.IsOpen = value; } }
+	public new bool IsVisible { get { return base.IsVisible; } set { base.IsVisible = value; } }
 
 	public bool SetCustomProperties(Hashtable propertiesToSet)
 	{

@@ -121,7 +121,7 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		// A view: a placeholder prefab whose listed objects are RectTransforms with the listed components.
+		// A view: a placeholder prefab whose listed objects are RectTransforms with the listed components (and "inactive" for one saved inactive).
 		static Object View(string name, List<string> lines, Type type)
 		{
 			var go = GameObject.Asset(name);
@@ -134,6 +134,8 @@ namespace UnityEngine
 				if (colon < 0) continue;
 				foreach (var typeName in line.Substring(colon + 1).Split(' ', StringSplitOptions.RemoveEmptyEntries))
 				{
+					// "inactive": the object is saved inactive in the prefab.
+					if (typeName == "inactive") { t.gameObject.SetActive(false); continue; }
 					var comp = Array.Find(typeof(GameObject).Assembly.GetTypes(), c => c.Name == typeName && typeof(Component).IsAssignableFrom(c));
 					if (comp == null) throw new ArgumentException("view " + name + ": no component " + typeName);
 					t.gameObject.AddComponent(comp);

@@ -12,6 +12,8 @@ namespace UnityEngine
 		public static float FrameStep = 1f / 30f;
 		public static string FirstSceneName = "Main";
 		public static Action FirstSceneBuilder;
+		// The other scenes of the build that have objects, by name (the others load empty).
+		public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
 		public static bool QuitRequested { get; internal set; }
 
 		static readonly List<GameObject> s_objects = new List<GameObject>();

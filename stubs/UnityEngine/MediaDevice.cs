@@ -97,11 +97,15 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) => false;
 	}
 
-	// No Java VM. The Unity activity answers what a device answers about the app's own process; every other call
+	// No Java VM. The Unity activity answers what a device answers about the app's own process, and the device keeps the
+	// alarms of the local notifications that the game's notification plugin sets (none is ever shown); every other call
 	// (the in-app-purchase manager's included: nothing is ever bought) does nothing and answers default values.
 	public class AndroidJavaObject : IDisposable
 	{
 		const string Activity = "com.unity3d.player.UnityPlayerActivity";
+		const string Notifications = "jp.co.evnodor.plugin.NotificationManager";
+		// The scheduled alarms: "tag/id" -> their data.
+		static readonly System.Collections.Generic.Dictionary<string, string> s_alarms = new System.Collections.Generic.Dictionary<string, string>();
 		readonly string m_ClassName;
 		public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
 
@@ -126,6 +130,12 @@ namespace UnityEngine
 						try { r = new DriveInfo(Path.GetFullPath((string)args[0])).AvailableFreeSpace; } catch (Exception) { r = -1L; }
 						break;
 				}
+			else if (m_ClassName == Notifications)
+				switch (name)
+				{
+					case "checkNotificationAlarm": lock (s_alarms) r = s_alarms.ContainsKey(args[0] + "/" + args[1]); break;
+					case "getNotificationAlarmData": lock (s_alarms) r = s_alarms.TryGetValue(args[0] + "/" + args[1], out var data) ? data : string.Empty; break;
+				}
 			return r is T t ? t : Result<T>(name);
 		}
 
@@ -133,6 +143,18 @@ namespace UnityEngine
 		public void Call(string methodName, params object[] args)
 		{
 			if (m_ClassName == Activity && methodName == "setClipboardString") Console.Out.WriteLine("Clipboard: " + args[1]);
+			if (m_ClassName != Notifications) return;
+			lock (s_alarms)
+				switch (methodName)
+				{
+					case "setNotificationAlarmRepeating": s_alarms[args[0] + "/" + args[1]] = (string)args[5]; break;
+					case "notificationAlarmCancel": s_alarms.Remove(args[0] + "/" + args[1]); break;
+					case "notificationAlarmCancelIds":
+						foreach (int id in (int[])args[0])
+							foreach (var key in new System.Collections.Generic.List<string>(s_alarms.Keys))
+								if (key.EndsWith("/" + id)) s_alarms.Remove(key);
+						break;
+				}
 		}
 		public T Call<T>(string methodName, params object[] args) => Answer<T>(methodName, args);
 		public void CallStatic(string methodName, params object[] args) { }

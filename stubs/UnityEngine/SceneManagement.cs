@@ -96,6 +96,7 @@ namespace UnityEngine.SceneManagement
 			int prev = s_active;
 			s_active = d.handle;
 			if (first && EngineLoop.FirstSceneBuilder != null) EngineLoop.FirstSceneBuilder();
+			else if (!first && EngineLoop.SceneBuilders.TryGetValue(name, out var build)) build();
 			if (mode == LoadSceneMode.Additive) s_active = prev;
 			if (first) EngineLoop.RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
 		}

@@ -44,6 +44,7 @@ namespace UnityEngine
 		}
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+		public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{

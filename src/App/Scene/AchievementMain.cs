@@ -144,5 +144,34 @@ namespace App.Scene
             m_AchievementMenu.SetupDefault();
             m_AchievementMenu.MenuIN();
         }
+
+        /// <summary>The time left to a deadline, as the other timers show it (a deadline passed shows zero).</summary>
+        public string GetAchievementTimeStr(TimeSpan leftTime)
+        {
+            return Utility.GetTimeStr(leftTime < TimeSpan.Zero ? TimeSpan.Zero : leftTime, false);
+        }
+
+        /// <summary>One reward as text: the item's name (text "RewardItem_&lt;itemType&gt;" of the achievement sheet) and count.</summary>
+        public string GetRewardStr(RewardInfo info)
+        {
+            return string.Format("{0} x{1}", Utility.GetText(2400, "RewardItem_" + info.itemType), info.itemCount);
+        }
+
+        /// <summary>The rewards as text, one a line.</summary>
+        public string GetRewardListStr(RewardInfo[] list)
+        {
+            if (null == list) { return string.Empty; }
+            return string.Join("\n", Array.ConvertAll(list, GetRewardStr));
+        }
+
+        /// <summary>A reward's icon from the image's sprite list ("UI_Menu_Achievement_Reward_&lt;itemType&gt;"), as the menu's category icons.</summary>
+        public void SetIcon(UnityEngine.UI.Image image, RewardInfo info)
+        {
+            UISpriteList spriteList = image.GetComponent<UISpriteList>();
+            if (null != spriteList)
+            {
+                image.sprite = spriteList.Get("UI_Menu_Achievement_Reward_" + info.itemType);
+            }
+        }
     }
 }

@@ -174,7 +174,7 @@ namespace App.Scene
                     {
                         this.m_StartBtn = button.GetComponentInChildren<Button>(true);
                         UIUtil.AddEventHandler(
-                            this.m_StartBtn,
+                            this.m_StartBtn.gameObject,
                             this.OnBattle,
                             null
                         );

@@ -51,6 +51,12 @@ namespace App.Scene
 			var localize = LocalizeLoader.SetupBuiltin();
 			while (localize.MoveNext()) { yield return null; }
 
+			// The options kept in the save data become the config in use.
+			var config = SingletonGO<SaveDataManager>.Instance.Load<ConfigSave>();
+			while (config.MoveNext()) { yield return null; }
+			var apply = SingletonGO<ConfigManager>.Instance.ApplyConfig(SingletonGO<SaveDataManager>.Instance.GetData<ConfigSave>(), false);
+			while (apply.MoveNext()) { yield return null; }
+
 			AppDebug.DebugLog.PrintNC("Boot end");
 			Exit(new EntrySceneController<EndPoint>());
 		}

@@ -23,7 +23,7 @@ namespace App.Scene
 	/// ({ scene type, sParam, button }); Home then enters the next menu.
 	/// </summary>
 	[SLua.DoNotToLua]
-	public class Home : SceneBase
+	public partial class Home : SceneBase
 	{
 		public enum eFrom
 		{
@@ -90,11 +90,14 @@ namespace App.Scene
 				uiMgr.SetButtonEvent(UIManager.LibraryType.uGUI, back, OnBackButton, null);
 			}
 			uiMgr.SetDefaultCancelDelegate(OnCancel);
+			var parts = startHomeParts(rootMain);
+			while (parts.MoveNext()) { yield return parts.Current; }
 			RefleshHeader();
 
 			LocalSystem<NowLoading>.Instance.EndLoading();
 			SetInteractable(true);
 			AppDebug.DebugLog.PrintNC("Home ready");
+			StartCoroutine(showNotices());
 		}
 
 		protected override void UpdateScene()
@@ -108,6 +111,7 @@ namespace App.Scene
 			{
 				Destroy(m_UIHomeGo);
 			}
+			destroyHomeParts();
 		}
 
 		/// <summary>A menu ended: its exit parameters name the next menu (or Home itself).</summary>
@@ -253,6 +257,7 @@ namespace App.Scene
 		public void SetInteractable(bool b)
 		{
 			m_IsInteractable = b;
+			setPartsInteractable(b);
 			foreach (var button in m_MenuButtons)
 			{
 				if (null != button) { button.interactable = b && !IsDisableMenu(button.name); }
@@ -276,23 +281,10 @@ namespace App.Scene
 			if (isIn) { RefleshHeader(); }
 		}
 
-		/// <summary>The header's name, points, class and currencies from the player data.</summary>
+		/// <summary>The header shows the player data again (HomeHeaderMenu reads it).</summary>
 		public void RefleshHeader()
 		{
-			if (null == m_UIPartsRoot) { return; }
-			UDPlayerData playerData = SingletonGO<UserDataManager>.Instance.GetData<UDPlayerData>();
-			if (null == playerData || null == playerData.PlayerData) { return; }
-			setHeaderText("Name/Text_Name", playerData.PlayerData.nickname);
-			setHeaderText("BP/Text_BPNum", playerData.PlayerData.btooomPoint.ToString());
-			setHeaderText("Class/Text_Class_Num", playerData.PlayerData.stage.ToString());
-			setHeaderText("Gold/Text_Gold_Num", playerData.PlayerData.money.ToString());
-			setHeaderText("Item/Text_Item_Num", playerData.PlayerData.totalPaidPoint.ToString());
-		}
-
-		private void setHeaderText(string path, string text)
-		{
-			var label = m_UIPartsRoot.FindComponent<Text>(HEADER + "/Window/" + path);
-			if (null != label) { label.text = text; }
+			if (null != m_HeaderMenu) { m_HeaderMenu.StartUserDataMonitor(); }
 		}
 
 		public void SetMainChrState(HomeChrState state)
@@ -333,6 +325,12 @@ namespace App.Scene
 			while (coroutine.MoveNext()) { yield return coroutine.Current; }
 			coroutine = tutorial.TutorialClear(kind);
 			while (coroutine.MoveNext()) { yield return coroutine.Current; }
+		}
+
+		/// <summary>The navigator speaks a line: the cue on the voice channel.</summary>
+		public void PlayNaviVoice(string cueName)
+		{
+			SoundPlayer.Voice(cueName);
 		}
 	}
 }

@@ -36,7 +36,7 @@ namespace UnityEngine.EventSystems
 	{
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public int pointerId;
-		public Vector2 position, pressPosition;
+		public Vector2 position, pressPosition, delta;
 		public int clickCount;
 		public bool dragging;
 		public GameObject pointerDrag;

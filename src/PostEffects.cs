@@ -1,7 +1,11 @@
-// Stand-in for Unity Standard Assets ImageEffects (the game's PostEffects base, PostEffectsBase-like): support state, material creation and registration with the game's PostEffectManager; nothing is drawn headless.
 using System;
 using UnityEngine;
+using Zenlavan;
 
+/// <summary>
+/// Base of the game's image effects (after Standard Assets' PostEffectsBase): support state, material
+/// creation and registration with App.PostEffectManager, which can switch an effect type off.
+/// </summary>
 public class PostEffects : MonoBehaviour
 {
 	protected Camera m_Camera;
@@ -48,12 +52,9 @@ public class PostEffects : MonoBehaviour
 	// The player swaps in the loaded shader of the same name; here every shader name already is one object (Shader.Find).
 	protected void RemapShader(ref Shader shader) { }
 
-	// Registers with the game's own App.PostEffectManager singleton (assembly Game, not referenced here): AddData(type, effect, isAwake).
+	/// <summary>Registers this effect with App.PostEffectManager (AddData(type, effect, isAwake)).</summary>
 	protected void RegisterManager(bool isAwake)
 	{
-		Type t = Type.GetType("App.PostEffectManager, Game");
-		if (t == null) return;
-		object mgr = t.BaseType.GetMethod("GetInstance").Invoke(null, new object[] { true });
-		t.GetMethod("AddData").Invoke(mgr, new object[] { GetType(), this, isAwake });
+		SingletonGO<App.PostEffectManager>.GetInstance(true).AddData(GetType(), this, isAwake);
 	}
 }
