@@ -72,11 +72,14 @@ namespace App
 				uiView.Viewport.gameObject.AddComponent<RectMask2D>();
 				uiView.Content = NewFill("Content", uiView.Viewport);
 			}
-			// Rows are recycled within the view's rect plus one cell on each side.
+			// Rows are recycled within the view's rect plus one cell on each side; along the list the area takes in every
+			// row, since nothing is drawn here and a placeholder view is only one cell long.
 			var recycled = view as RecycledListViewBase;
 			if (null != recycled)
 			{
 				Rect r = rt.rect;
+				if (ListViewBase.Direction.Vertical == dir) { r.yMin = float.MinValue / 4f; r.yMax = float.MaxValue / 4f; }
+				else { r.xMin = float.MinValue / 4f; r.xMax = float.MaxValue / 4f; }
 				recycled.Initialize(itemPrefab, typeof(ListItem), -1, new Rect(r.x - size.x, r.y - size.y, r.width + size.x * 2f, r.height + size.y * 2f));
 			}
 			return view;
