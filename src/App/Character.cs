@@ -309,11 +309,11 @@ namespace App
 			{
 				m_ScoreCtrl.m_Info.Init();
 			}
-			m_LPassiveSkillCtrl.FirstReset();
-			m_ActiveSkillCtrl.FirstReset();
+			// Effects are cleared first; the passive skills then put theirs on again.
 			m_EffectiveCtrl.FirstReset();
 			m_TriggerCtrl.FirstReset();
 			m_ResidentEftCtrl.FirstReset();
+			m_ActiveSkillCtrl.FirstReset();
 			m_LPassiveSkillCtrl.FirstReset();
 			if (null != Anmt)
 			{

@@ -15,19 +15,8 @@ namespace App
 	/// a worn or locked one). The combine button asks in the pop window, sends CombineCostume and shows the
 	/// base's new level, experience and CP in the result pop-up.
 	/// </summary>
-	public class CombineMenu : MonoBehaviour
+	public class CombineMenu : CostumeListMenuBase
 	{
-		const string LAYOUT = "UI_Layout_Avatar";
-
-		UIPartsRoot m_UIPartsRoot = null;
-		Home m_HomeScene = null;
-		GameObject m_ListItemPref = null;
-		ListView m_ListView = null;
-		Animator m_MenuAnm = null;
-		bool m_IsMenuIn = false;
-		ChrDefine.ePart m_CurrentPart = ChrDefine.ePart.NON;
-		readonly Dictionary<ListItem, CostumeData> m_Items = new Dictionary<ListItem, CostumeData>();
-
 		int m_BaseId = -1;
 		readonly List<int> m_FeedIds = new List<int>();
 
@@ -40,17 +29,7 @@ namespace App
 		Text m_ResultText = null;
 		API_CombineCostume.ResultList m_Result = null;
 
-		/// <summary>The Home scene that opened the menu.</summary>
-		public void SetHomeScene(Home home)
-		{
-			m_HomeScene = home;
-		}
-
-		/// <summary>The prefab of one list row (UI_Parts_AvatarItem).</summary>
-		public void SetListItemPref(GameObject pref)
-		{
-			m_ListItemPref = pref;
-		}
+		protected override string ListViewName { get { return "CombineListView"; } }
 
 		/// <summary>The confirmation pop-up (UI_Canvas_POP_Character): Button_Y combines, Button_N closes.</summary>
 		public void SetPopWindow(GameObject go)
@@ -89,40 +68,10 @@ namespace App
 			updateCombineWindow();
 		}
 
-		void Awake()
+		/// <summary>A tab change lists that part; the picks stay.</summary>
+		protected override void OnSelectTab(ChrDefine.ePart part)
 		{
-			m_UIPartsRoot = gameObject.AddComponent<UIPartsRoot>();
-			m_MenuAnm = m_UIPartsRoot.FindComponent<Animator>(LAYOUT);
-			addTab("Button_UP", ChrDefine.ePart.TOP);
-			addTab("Button_Down", ChrDefine.ePart.BTM);
-			addTab("Button_Item", ChrDefine.ePart.ACC);
-		}
-
-		void addTab(string name, ChrDefine.ePart part)
-		{
-			Toggle toggle = m_UIPartsRoot.FindComponent<Toggle>(LAYOUT + "/Tab_List/" + name);
-			if (null != toggle)
-			{
-				toggle.onValueChanged.AddListener(b => { if (b) { StartCoroutine(setupPart(part, false, null)); } });
-			}
-		}
-
-		static ChrDefine.ePart partOf(CostumeData data)
-		{
-			ChrDefine.ePart part;
-			return System.Enum.TryParse(data.part, true, out part) ? part : ChrDefine.ePart.NON;
-		}
-
-		/// <summary>Makes the list view in the menu's scroll view.</summary>
-		public void CreateListView()
-		{
-			if (null != m_ListView) { return; }
-			GameObject scroll = m_UIPartsRoot.FindChildGameObject(LAYOUT + "/Tab_Anim/ScrollView_All/ScrollView");
-			if (null == scroll) { return; }
-			m_ListView = LVUtil.InitListView<ListView>(ListViewBase.Direction.Vertical, scroll.transform, "CombineListView", m_ListItemPref);
-			m_ListView.SetInitializeItemCallback(OnItemDataChanged);
-			m_ListView.SetItemDataChangedCallback(OnItemDataChanged);
-			m_ListView.SetPointerClickCallback(OnItemClick);
+			StartCoroutine(setupPart(part, false, null));
 		}
 
 		/// <summary>Shows the tops, then calls cbEnd.</summary>
@@ -143,80 +92,20 @@ namespace App
 			updateCombineWindow();
 			var serializer = SingletonGO<UserDataManager>.Instance.GetDataSerializer((uint)(UserDataManager.Type.EQUIP | UserDataManager.Type.COSTUME)).GetEnumerator();
 			while (serializer.MoveNext()) { yield return serializer.Current; }
-			if (null != m_ListView)
-			{
-				m_ListView.RemoveItemDataAll();
-				m_ListView.RemoveItemAll();
-				m_Items.Clear();
-				UDCostume costume = SingletonGO<UserDataManager>.Instance.GetData<UDCostume>();
-				if (null != costume)
-				{
-					foreach (CostumeData data in costume.GetCostumeData(part) ?? new List<CostumeData>())
-					{
-						if (null != data) { m_ListView.AddItemData<ListItemData>("item" + data.costumeId, data); }
-					}
-				}
-				m_ListView.RepositionItem();
-				m_ListView.ScrollPosition = new Vector2(0f, 1f);
-			}
+			listCostumes(part);
 			if (null != cbEnd) { cbEnd(); }
 		}
 
-		/// <summary>Input on or off for the menu's buttons and the list.</summary>
-		public void SetInteractable(bool b)
+		/// <summary>A row's base and feed marks.</summary>
+		protected override void updateMarks(ListItem item, CostumeData data)
 		{
-			if (null == m_UIPartsRoot) { return; }
-			m_UIPartsRoot.ApplyComponentAction<Button>(comp => (comp as Button).interactable = b, false, true);
-			m_UIPartsRoot.ApplyComponentAction<Toggle>(comp => (comp as Toggle).interactable = b, false, true);
-			if (null != m_ListView) { m_ListView.InputDisabled = !b; }
-		}
-
-		/// <summary>The menu slides in.</summary>
-		public void MenuIN()
-		{
-			SetInteractable(true);
-			if (m_IsMenuIn) { return; }
-			if (null != m_MenuAnm)
-			{
-				m_MenuAnm.ResetTrigger("Fade_IN");
-				m_MenuAnm.SetTrigger("Fade_IN");
-			}
-			m_IsMenuIn = true;
-		}
-
-		object OnItemDataChanged(GameObject target, object[] cbParams)
-		{
-			ListItem item = cbParams[0] as ListItem;
-			ListItemData itemData = cbParams[1] as ListItemData;
-			CostumeData data = null != itemData ? itemData.ItemData as CostumeData : null;
-			if (null == item || null == data) { return null; }
-			m_Items[item] = data;
-			updateItem(item, data);
-			return null;
-		}
-
-		void updateItem(ListItem item, CostumeData data)
-		{
-			ListViewUtility.LVUtil_setListItemLabel(item, "Fade/Text_Name", nameOf(data));
-			ListViewUtility.LVUtil_setListItemLabel(item, "Fade/Lv/Text_LvNum", data.level.ToString());
-			ListViewUtility.LVUtil_setListItemLabel(item, "Fade/CP/Text_CPNum", data.cp.ToString());
-			Transform mark = item.transform.Find("Fade/Icon_Base");
-			if (null != mark) { mark.gameObject.SetActive(data.costumeId == m_BaseId); }
-			mark = item.transform.Find("Fade/Icon_Select");
-			if (null != mark) { mark.gameObject.SetActive(m_FeedIds.Contains(data.costumeId)); }
-		}
-
-		static string nameOf(CostumeData data)
-		{
-			return null != data.m_MstAvatar ? data.m_MstAvatar.avatarName : data.masterId;
+			setMark(item, "Fade/Icon_Base", data.costumeId == m_BaseId);
+			setMark(item, "Fade/Icon_Select", m_FeedIds.Contains(data.costumeId));
 		}
 
 		/// <summary>The first tap picks the base; later taps pick or drop a feed; a tap on the base drops all picks.</summary>
-		object OnItemClick(GameObject target, object[] cbParams)
+		protected override void OnSelectCostume(CostumeData data)
 		{
-			ListItem item = cbParams[0] as ListItem;
-			CostumeData data;
-			if (null == item || !m_Items.TryGetValue(item, out data)) { return null; }
 			if (m_BaseId < 0)
 			{
 				m_BaseId = data.costumeId;
@@ -236,14 +125,13 @@ namespace App
 				if (0 != data.equip || AvatarMenu.LOCK_STATUS == data.status)
 				{
 					SoundPlayer.CANCEL();
-					return null;
+					return;
 				}
 				m_FeedIds.Add(data.costumeId);
 			}
 			SoundPlayer.OK();
-			foreach (var pair in m_Items) { updateItem(pair.Key, pair.Value); }
+			updateItems();
 			updateCombineWindow();
-			return null;
 		}
 
 		void updateCombineWindow()

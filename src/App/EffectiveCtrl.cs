@@ -58,7 +58,7 @@ namespace App
 				return;
 			}
 			m_EftList.Add(new EftInfo { param = param, type = type, time = param.totalDuration });
-			if (null != m_Owner && null != LocalSystem<SkillLogManager>.Instance && LocalSystem<CharacterManager>.Instance.IsMainChr(m_Owner.gameObject))
+			if (null != m_Owner && null != LocalSystem<SkillLogManager>.Instance && null != LocalSystem<CharacterManager>.Instance && LocalSystem<CharacterManager>.Instance.IsMainChr(m_Owner.gameObject))
 			{
 				LocalSystem<SkillLogManager>.Instance.AddSkill(id);
 			}

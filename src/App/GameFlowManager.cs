@@ -29,6 +29,11 @@ namespace App
 			END,			// 終わり
 		}
 
+		/// <summary>Seconds the result screen has to start.</summary>
+		private const float RESULT_WAIT = 5.0f;
+		/// <summary>Seconds the scores are counted on the result screen.</summary>
+		private const float SCORE_COUNT_TIME = 2.0f;
+
 		/// <summary>Battle length in seconds when the options give none.</summary>
 		public float m_DefaultBattleTime = 300.0f;
 		/// <summary>Seconds between the status checks sent to the server during an online battle.</summary>
@@ -150,8 +155,10 @@ namespace App
 			m_MemberListDispEnd = true;
 			SetStep(eGameStep.READY);
 
-			// -- 開始準備: every character is set up (PUNManager reports SetUpOK).
-			while (null == PunMng || PunMng.CheckAllPlayerStatus(NetworkDefine.GameState.SetUpOK) < PhotonNetwork.playerList.Length)
+			// -- 開始準備: the master gives each player a start point; then every character is set up
+			// (online, PUNManager reports SetUpOK for every player; alone and tutorial do not match).
+			PunMng.SetAllPlayerSpawnPoint();
+			while (!IsAllCharacterReady())
 			{
 				yield return null;
 			}
@@ -213,12 +220,33 @@ namespace App
 			}
 			SetStep(eGameStep.RESULT);
 
-			// -- 結果表示: the result screen counts the scores, when there is one.
-			if (null != FindObjectOfType<ResultUICtrl>())
+			// -- 結果表示: the result screen (when the battle has one) shows the end, counts the scores
+			// and plays the winner; a screen that does not start within RESULT_WAIT seconds is skipped.
+			ResultUICtrl resultUI = FindObjectOfType<ResultUICtrl>();
+			if (null != resultUI)
 			{
-				while (!IsStartScoreCounting)
+				if (m_ResultBaseInfo.isTeamBattle)
 				{
+					resultUI.StartTeamMatchResult();
+				}
+				else
+				{
+					resultUI.StartIndividualMatchResult();
+				}
+				float wait = 0f;
+				while (!IsStartScoreCounting && wait < RESULT_WAIT)
+				{
+					wait += Time.deltaTime;
 					yield return null;
+				}
+				if (IsStartScoreCounting)
+				{
+					yield return new WaitForSeconds(SCORE_COUNT_TIME);
+					IsFinishScoreCounting = true;
+					while (!resultUI.IsResultAnmFinish)
+					{
+						yield return null;
+					}
 				}
 			}
 			IsFinishScoreCounting = true;
@@ -230,6 +258,28 @@ namespace App
 			SetStep(eGameStep.END);
 			PunMng.EndGame();
 			PunMng.MoveBattleResultScene();
+		}
+
+		/// <summary>The own character and every character made are set up (and, online, every player reported SetUpOK).</summary>
+		private bool IsAllCharacterReady()
+		{
+			CharacterManager chrMgr = LocalSystem<CharacterManager>.Instance;
+			if (null == PunMng || null == chrMgr || null == chrMgr.MainChrCore)
+			{
+				return false;
+			}
+			foreach (CharacterCore core in FindObjectsOfType<CharacterCore>())
+			{
+				if (null != core && !core.IsInitialized)
+				{
+					return false;
+				}
+			}
+			if (IsBattleAlone() || IsTutorial())
+			{
+				return true;
+			}
+			return PunMng.CheckAllPlayerStatus(NetworkDefine.GameState.SetUpOK) >= PhotonNetwork.playerList.Length;
 		}
 
 		/// <summary>Why the battle ends now; None while it goes on.</summary>

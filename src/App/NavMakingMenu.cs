@@ -42,11 +42,7 @@ namespace App
 		/// <summary>The navigator's model on the Home stage (HomeModel/NavPos).</summary>
 		public CharacterNav GetChrNav()
 		{
-			if (null == m_Chr)
-			{
-				GameObject pos = GameObject.Find("HomeModel/NavPos");
-				if (null != pos) { m_Chr = pos.GetComponentInChildren<CharacterNav>(); }
-			}
+			if (null == m_Chr) { m_Chr = Home.FindStageModel<CharacterNav>("NavPos"); }
 			return m_Chr;
 		}
 

@@ -317,6 +317,16 @@ namespace GameServer
 				return CombineCostume(form, res);
 			case "SetAppearanceData":
 				return SetAppearanceData(form, res);
+			case "CreateBattleRoom":
+				return CreateBattleRoom(form);
+			case "StartBattle":
+				return StartBattle(form);
+			case "CheckBattleStatus":
+				return CheckBattleStatus(form);
+			case "AssuranceBattle":
+				return AssuranceBattle(form);
+			case "EndBattle":
+				return EndBattle(form);
 			case "GetCostumeData":
 			{
 				Player p = Session(form);

@@ -57,15 +57,15 @@ namespace App.Scene
                                         return new Zenlavan.CoroutineManager.Break(null);
                                     }
 
-                                    m_AvatarMenu = this.m_UIMenuAvatarGo.AddComponent<AvatarMenu>();
-                                    m_AvatarMenu.SetHomeScene(this.m_HomeScene);
-
                                     return null;
                                 }
                             )
                             .Add(
                                 Zenlavan.ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Parts_AvatarItem", null, false),
                                 (obj) => {
+                                    // The menu is added once its row prefab is here: its Start lists the costumes.
+                                    m_AvatarMenu = this.m_UIMenuAvatarGo.AddComponent<AvatarMenu>();
+                                    m_AvatarMenu.SetHomeScene(this.m_HomeScene);
                                     var assetObj = obj as Zenlavan.AssetBundleAssetObject;
                                     if (assetObj != null)
                                     {

@@ -114,6 +114,13 @@ namespace App.Scene
 			}
 		}
 
+		/// <summary>The model T that loadModel put at this position of the Home stage (HomeModel/posName), or null.</summary>
+		public static T FindStageModel<T>(string posName) where T : Component
+		{
+			GameObject pos = GameObject.Find("HomeModel/" + posName);
+			return null != pos ? pos.GetComponentInChildren<T>() : null;
+		}
+
 		private void destroyHomeParts()
 		{
 			foreach (var go in new[] { m_CaseInfoPopGo, m_AdvertisementGo, m_HomeModel, m_EftList, m_EftRoot })

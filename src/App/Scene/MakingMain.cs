@@ -47,6 +47,7 @@ namespace App.Scene
 					.Add(NowLoading.AddProgressTotal(1))
 					.Add(SingletonGO<LocalParamManager>.Instance.LoadData<VoiceParam>())
 					.Add(NowLoading.EndProgressDelay(1))
+					.Add(SingletonGO<UserDataManager>.Instance.GetDataSerializer((uint)E_UD_UPDATE.FLG_APPEARANCE))
 					.Add(ResourceLoader.LoadPrefab("UI/Menu/Character.assetbundle", "UI_Canvas_Character_Create", root.parent, true),
 						(obj) =>
 						{
