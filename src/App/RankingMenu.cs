@@ -536,7 +536,7 @@ namespace App
 								m_MainScene.OpenUserProfilePop(profileData);
 							}
 							return null;
-						})), "OpenButtonClickCallback", null, null);
+						})), "OpenButtonClickCallback");
 			return null;
 		}
 	}

@@ -31,6 +31,8 @@ namespace Game.Tests
 		const string CHARACTER = "/UIRootMain/UI_Canvas_Home_Character/UI_Layout_Home_Character/Window/Character_All";
 		const string AVATAR = "/UIRootMain/UI_Canvas_Avatar/UI_Layout_Avatar";
 		const string AVATAR_LIST = AVATAR + "/Tab_Anim/ScrollView_All/ScrollView/AvatarListView";
+		const string NAV_LIST = AVATAR + "/Tab_Anim/ScrollView_All/ScrollView/NavAvatarListView";
+		const string CAMP = "/UIRootMain/UI_Canvas_Home_Camp/UI_Layout_Home_Camp/Window";
 		const string COMBINE_LIST = AVATAR + "/Tab_Anim/ScrollView_All/ScrollView/CombineListView";
 		const string CREATE = "/UIRootMain/UI_Canvas_Character_Create";
 		const string HEAD = CREATE + "/UI_Layout_Character_Create_3/Button_Head/fade";
@@ -297,6 +299,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheNavigatorsCostumeMenuSendsTheNavigatorsWornCostumesOnLeaving()
+		{
+			RebootToHome();
+			OpenNavAvatar();
+			var nav = SingletonGO<App.UserDataManager>.Instance.GetData<App.UDNavCostume>();
+			var acc = Array.Find(nav.GetNavCostumeList(), c => "ACC" == c.part);
+			Assert.NotNull(acc);
+			string row = NAV_LIST + "/Viewport/Content/item" + acc.costumeId;
+			var before = NavWornIds();
+			Assert.DoesNotContain(acc.costumeId, before);
+
+			// The accessory tab, the accessory put on; leaving sends SetCostume for the navigator (owner 2).
+			ShowTab(NAV_LIST, acc);
+			Host.Command.Tap(row);
+			Assert.True(Shown(row + "/Fade/Icon_E"));
+			LeaveToCamp();
+			var after = NavWornIds();
+			Assert.Contains(acc.costumeId, after);
+			Assert.Equal(before.Count + 1, after.Count);
+
+			// Dressed as before: a second tap takes the accessory off.
+			OpenNavAvatar();
+			ShowTab(NAV_LIST, acc);
+			Assert.True(Shown(row + "/Fade/Icon_E"));
+			Host.Command.Tap(row);
+			Assert.False(Shown(row + "/Fade/Icon_E"));
+			LeaveToCamp();
+			Assert.Equal(before, NavWornIds());
+		}
+
+		[Fact]
 		public void OptionsAreSavedAndStaySetAfterAReboot()
 		{
 			RebootToHome();
@@ -347,6 +380,38 @@ namespace Game.Tests
 			Host.Command.Tap(HEADER + "/Button_Back");
 			Assert.True(Frames.RunUntil(() => !Shown(AVATAR) && Shown(CHARACTER + "/Button_Avatar"), 20));
 			Settle();
+		}
+
+		/// <summary>From Home, the camp's navigator costume menu, until its tops are listed with the worn one marked.</summary>
+		static void OpenNavAvatar()
+		{
+			if (!Shown(CAMP + "/Button_NavAvatar"))
+			{
+				Host.Command.Tap(HOME_MENU + "/Camp");
+				Assert.True(RunUntilShown(CAMP + "/Button_NavAvatar"));
+				Settle();
+			}
+			Host.Command.Tap(CAMP + "/Button_NavAvatar");
+			// The tops listed, the worn one marked once the navigator's worn costumes are read.
+			Assert.True(Frames.RunUntil(() => Shown(NAV_LIST + "/Viewport/Content") && null != WornRow(NAV_LIST), 20));
+			Settle();
+		}
+
+		/// <summary>The header's back button, and on until the camp menu is up again.</summary>
+		static void LeaveToCamp()
+		{
+			Host.Command.Tap(HEADER + "/Button_Back");
+			Assert.True(Frames.RunUntil(() => !Shown(AVATAR) && Shown(CAMP + "/Button_NavAvatar"), 20));
+			Settle();
+		}
+
+		/// <summary>The navigator's worn costume ids as last read, in order.</summary>
+		static System.Collections.Generic.List<int> NavWornIds()
+		{
+			var ids = new System.Collections.Generic.List<int>();
+			foreach (var c in SingletonGO<App.UserDataManager>.Instance.GetData<App.UDNavEquip>().GetNavEquipData()) ids.Add(c.costumeId);
+			ids.Sort();
+			return ids;
 		}
 
 		/// <summary>The shop's avatar gacha from Home: the costume drawn (the newest the player has), named in the result.</summary>
