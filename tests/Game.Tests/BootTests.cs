@@ -104,7 +104,29 @@ namespace Game.Tests
 		/// <summary>Runs frames until the object at the path is active, for at most the given real seconds.</summary>
 		public static bool RunUntilShown(string path, double seconds = 20)
 		{
-			return Frames.RunUntil(() => { var go = GameObject.Find(path); return null != go && go.activeInHierarchy; }, seconds);
+			return Frames.RunUntil(() => Shown(path), seconds);
+		}
+
+		/// <summary>Runs frames until the loading overlay is gone and the menu has had a few frames.</summary>
+		public static void Settle()
+		{
+			for (int i = 0; i < 3; i++) EngineLoop.RunFrame();
+			Assert.True(Frames.RunUntil(() => !App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive(), 20));
+			for (int i = 0; i < 3; i++) EngineLoop.RunFrame();
+		}
+
+		public static bool Shown(string path)
+		{
+			var go = GameObject.Find(path);
+			return null != go && go.activeInHierarchy;
+		}
+
+		/// <summary>The object's text, without growing a Text on a placeholder; null when the object or its text is not there.</summary>
+		public static string TextOf(string path)
+		{
+			var go = GameObject.Find(path);
+			var text = null != go ? Array.Find(go.GetComponents<Component>(), c => c is UnityEngine.UI.Text) as UnityEngine.UI.Text : null;
+			return null != text ? text.text : null;
 		}
 
 		/// <summary>Back to the first scene, as the game's own reboot does, and on to Home.</summary>

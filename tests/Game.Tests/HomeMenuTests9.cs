@@ -511,33 +511,12 @@ namespace Game.Tests
 			return false;
 		}
 
-		/// <summary>Runs frames until the loading overlay is gone and the menu has had a few frames.</summary>
-		static void Settle()
-		{
-			for (int i = 0; i < 3; i++) EngineLoop.RunFrame();
-			Assert.True(Frames.RunUntil(() => !App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive(), 20));
-			for (int i = 0; i < 3; i++) EngineLoop.RunFrame();
-		}
-
-		static bool Shown(string path)
-		{
-			var go = GameObject.Find(path);
-			return null != go && go.activeInHierarchy;
-		}
-
 		/// <summary>The object's component of this type, without growing one on a placeholder.</summary>
 		static T Component<T>(string path) where T : class
 		{
 			var go = GameObject.Find(path);
 			Assert.NotNull(go);
 			return Array.Find(go.GetComponents<Component>(), c => c is T) as T;
-		}
-
-		/// <summary>The object's text; null when the object is not there.</summary>
-		static string TextOf(string path)
-		{
-			var text = null != GameObject.Find(path) ? Component<Text>(path) : null;
-			return null != text ? text.text : null;
 		}
 
 		static bool IsOn(string path)

@@ -57,7 +57,7 @@ namespace Game.Tests
 			Host.Command.Tap(PathOf(row));
 			Host.Command.Tap(AVATAR + "/Status/Button_Y");
 			Host.Command.Tap(CHILD_POP + "/TicketList/Ticket/ScrollView_All/ScrollView/TicketListView/Viewport/Content/recycleTicket/Button_Y");
-			Assert.True(Frames.RunUntil(() => Text("/UIRootMain/UI_Canvas_Avatar/UI_Layout_AvatarStatus_Child/UI_Parts_Camp_Status/Ticket/Text_Num") == (tickets - costume.exchangeRt).ToString(), 20));
+			Assert.True(Frames.RunUntil(() => TextOf("/UIRootMain/UI_Canvas_Avatar/UI_Layout_AvatarStatus_Child/UI_Parts_Camp_Status/Ticket/Text_Num") == (tickets - costume.exchangeRt).ToString(), 20));
 
 			Open(HOME_MENU + "/Goods", "GoodsMain");
 			Assert.True(Frames.RunUntil(() => Idle() && Rows(GOODS_ROWS).Count == owned.Count + 1, 20));
@@ -72,8 +72,8 @@ namespace Game.Tests
 			int before, after;
 			App.CostumeData gift = GiftACostume(out before, out after);
 			Assert.True(after > before);
-			Assert.Contains(" " + gift.recycleTicket + " ", Text(CHILD_POP + "/TicketIcon/Text"));
-			Assert.Equal(after.ToString(), Text("/UIRootMain/UI_Canvas_Avatar/UI_Layout_AvatarStatus_Child/UI_Parts_Camp_Status/Appeal/Text_Num"));
+			Assert.Contains(" " + gift.recycleTicket + " ", TextOf(CHILD_POP + "/TicketIcon/Text"));
+			Assert.Equal(after.ToString(), TextOf("/UIRootMain/UI_Canvas_Avatar/UI_Layout_AvatarStatus_Child/UI_Parts_Camp_Status/Appeal/Text_Num"));
 			Assert.DoesNotContain(Rows(AVATAR_ROWS), r => ((App.CostumeData)Data(r)).costumeId == gift.costumeId);
 		}
 
@@ -101,8 +101,8 @@ namespace Game.Tests
 			RebootToHome();
 			Open(HOME_MENU + "/Camp", "CampMain");
 			string motivation = "/UIRootMain/UI_Canvas_Home_Camp/UI_Layout_AvatarStatus_Child/UI_Parts_Camp_Status/Appeal/Text_Num";
-			Assert.True(Frames.RunUntil(() => !string.IsNullOrEmpty(Text(motivation)), 20));
-			if (int.Parse(Text(motivation)) < 10)
+			Assert.True(Frames.RunUntil(() => !string.IsNullOrEmpty(TextOf(motivation)), 20));
+			if (int.Parse(TextOf(motivation)) < 10)
 			{
 				int before, after;
 				GiftACostume(out before, out after);
@@ -110,9 +110,9 @@ namespace Game.Tests
 			}
 			Host.Command.Tap(CAMP + "/Sales/Button_Sales");
 			string cost = "/UIRootMain/UI_Canvas_POP_Child_Character/UI_Layout_POP_Default/Window/Point/UI_Parts_POP_Character/Cost";
-			Assert.True(Frames.RunUntil(() => Idle() && "600" == Text(cost + "/List_Num/Text_Time/Text_Num"), 20));
+			Assert.True(Frames.RunUntil(() => Idle() && "600" == TextOf(cost + "/List_Num/Text_Time/Text_Num"), 20));
 			Host.Command.Tap(cost + "/Button_Y_Child");
-			Assert.True(Frames.RunUntil(() => Idle() && !string.IsNullOrEmpty(Text(CAMP + "/Sales_ing/Button_Sales2/Fade/Text_TimeNum")), 20));
+			Assert.True(Frames.RunUntil(() => Idle() && !string.IsNullOrEmpty(TextOf(CAMP + "/Sales_ing/Button_Sales2/Fade/Text_TimeNum")), 20));
 			Assert.Equal(App.WebAPI.eSalesStatus.SELLING, SingletonGO<App.UserDataManager>.Instance.GetData<App.UDSponsorData>().GetData().EStatus);
 		}
 
@@ -122,18 +122,18 @@ namespace Game.Tests
 			RebootToHome();
 			Open(HOME_MENU + "/Box", "BoxMain");
 			Assert.True(Frames.RunUntil(() => Idle() && 0 < Rows(BOX_ROWS).Count, 20));
-			int count = int.Parse(Text(BOX + "/Text_Num"));
+			int count = int.Parse(TextOf(BOX + "/Text_Num"));
 			Assert.Equal(count, Rows(BOX_ROWS).Count);
 			string taken = Rows(BOX_ROWS)[0].name;
 
 			Host.Command.Tap(BOX_ROWS + "/" + taken + "/All/Button");
 			Assert.True(RunUntilShown("/UIRootMain/UI_Canvas_POP_Box/UI_Layout_POP_Box/Window/Button_Y"));
 			Host.Command.Tap("/UIRootMain/UI_Canvas_POP_Box/UI_Layout_POP_Box/Window/Button_Y");
-			Assert.True(Frames.RunUntil(() => Idle() && (count - 1).ToString() == Text(BOX + "/Text_Num") && count - 1 == Rows(BOX_ROWS).Count, 20));
+			Assert.True(Frames.RunUntil(() => Idle() && (count - 1).ToString() == TextOf(BOX + "/Text_Num") && count - 1 == Rows(BOX_ROWS).Count, 20));
 			Assert.DoesNotContain(Rows(BOX_ROWS), r => r.name == taken);
 
 			Host.Command.Tap(BOX + "/Button_ReceiveAll");
-			Assert.True(Frames.RunUntil(() => Idle() && "0" == Text(BOX + "/Text_Num") && 0 == Rows(BOX_ROWS).Count, 20));
+			Assert.True(Frames.RunUntil(() => Idle() && "0" == TextOf(BOX + "/Text_Num") && 0 == Rows(BOX_ROWS).Count, 20));
 		}
 
 		/// <summary>Character, Present: the first costume that can be given and has showy points (of the top, bottom or accessory tab) goes to the navigator.</summary>
@@ -152,19 +152,19 @@ namespace Game.Tests
 			Assert.NotNull(row);
 			var gift = (App.CostumeData)Data(row);
 			string motivation = "/UIRootMain/UI_Canvas_Avatar/UI_Layout_AvatarStatus_Child/UI_Parts_Camp_Status/Appeal/Text_Num";
-			string from = Text(motivation) + "  →  ";
-			before = int.Parse(Text(motivation));
+			string from = TextOf(motivation) + "  →  ";
+			before = int.Parse(TextOf(motivation));
 
 			Host.Command.Tap(PathOf(row));
 			Host.Command.Tap(AVATAR + "/Status/Button_Y");
 			Host.Command.Tap("/UIRootMain/UI_Canvas_POP_Character/UI_Layout_POP_Character/Window/ButtonSet1/Button_Y");
-			Assert.True(Frames.RunUntil(() => Idle() && Text(CHILD_POP + "/Present/Text_Num").StartsWith(from), 20));
-			after = int.Parse(Text(CHILD_POP + "/Present/Text_Num").Substring(from.Length));
+			Assert.True(Frames.RunUntil(() => Idle() && TextOf(CHILD_POP + "/Present/Text_Num").StartsWith(from), 20));
+			after = int.Parse(TextOf(CHILD_POP + "/Present/Text_Num").Substring(from.Length));
 			Host.Command.Tap(CHILD_POP + "/Present/Button_Y_Child");
-			Assert.True(Frames.RunUntil(() => !string.IsNullOrEmpty(Text(CHILD_POP + "/TicketIcon/Text")), 20));
+			Assert.True(Frames.RunUntil(() => !string.IsNullOrEmpty(TextOf(CHILD_POP + "/TicketIcon/Text")), 20));
 			Host.Command.Tap(CHILD_POP + "/TicketIcon/Button_Y_Child");
 			int shown = after;
-			Assert.True(Frames.RunUntil(() => Idle() && shown.ToString() == Text(motivation), 20));
+			Assert.True(Frames.RunUntil(() => Idle() && shown.ToString() == TextOf(motivation), 20));
 			return gift;
 		}
 
@@ -205,13 +205,6 @@ namespace Game.Tests
 		static object Data(App.ListItem row)
 		{
 			return ((ListItemData)row.ItemData).ItemData;
-		}
-
-		static string Text(string path)
-		{
-			var go = GameObject.Find(path);
-			var text = null != go ? Array.Find(go.GetComponents<Component>(), c => c is Text) as Text : null;
-			return null != text ? text.text : null;
 		}
 
 		static string PathOf(Component c)

@@ -208,28 +208,6 @@ namespace Game.Tests
 
 		//---------------------------------------------------------------------------------------------
 
-		/// <summary>Runs frames until the loading overlay is gone and the menu has had a few frames.</summary>
-		static void Settle()
-		{
-			for (int i = 0; i < 3; i++) EngineLoop.RunFrame();
-			Assert.True(Frames.RunUntil(() => !App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive(), 20));
-			for (int i = 0; i < 3; i++) EngineLoop.RunFrame();
-		}
-
-		static bool Shown(string path)
-		{
-			var go = GameObject.Find(path);
-			return null != go && go.activeInHierarchy;
-		}
-
-		static string TextOf(string path)
-		{
-			var go = GameObject.Find(path);
-			Assert.NotNull(go);
-			var text = Array.Find(go.GetComponents<Component>(), c => c is Text) as Text;
-			return null != text ? text.text : null;
-		}
-
 		/// <summary>The rows of the list view at the path, top to bottom, with their texts by object name: the list is scrolled from its top to its bottom as a finger would, noting each row as it is shown.</summary>
 		static List<Dictionary<string, string>> Rows(string listPath)
 		{
@@ -240,7 +218,7 @@ namespace Game.Tests
 			{
 				scroll.normalizedPosition = new Vector2(0f, step / 40f);
 				EngineLoop.RunFrame();
-				foreach (var item in Shown(scroll.content))
+				foreach (var item in ShownRows(scroll.content))
 				{
 					if (seen.Add(item.ItemData)) rows.Add(Texts(item.transform, new Dictionary<string, string>()));
 				}
@@ -251,7 +229,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The rows in use, top to bottom.</summary>
-		static List<App.ListItem> Shown(Transform content)
+		static List<App.ListItem> ShownRows(Transform content)
 		{
 			var shown = new List<App.ListItem>();
 			for (int i = 0; i < content.childCount; i++)
@@ -274,7 +252,7 @@ namespace Game.Tests
 		/// <summary>The path of the shown row whose Text_Name is the name.</summary>
 		static string RowPath(string listPath, string name)
 		{
-			foreach (var item in Shown(GameObject.Find(listPath + "/Viewport/Content").transform))
+			foreach (var item in ShownRows(GameObject.Find(listPath + "/Viewport/Content").transform))
 			{
 				var texts = Texts(item.transform, new Dictionary<string, string>());
 				if (texts.ContainsKey("Text_Name") && name == texts["Text_Name"]) return listPath + "/Viewport/Content/" + item.name;
