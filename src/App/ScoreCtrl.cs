@@ -27,18 +27,24 @@ namespace App
 			get { return null != m_Owner ? m_Owner.GetBattleParam() : null; }
 		}
 
-		/// <summary>A kill of the character targetId: recorded, worth the damage points for its kill count.</summary>
+		/// <summary>
+		/// A kill of the character targetId: recorded, worth the support points (damagePoint) for the number of times that
+		/// character has been defeated (damageNum); one not known here counts as defeated once.
+		/// </summary>
 		public void AddKillPoint(int targetId, Vector3 pos)
 		{
 			m_Info.mKillList.Add(targetId);
 			BattleParam param = Param;
+			CharacterManager manager = LocalSystem<CharacterManager>.Instance;
+			Character target = null != manager ? manager.GetCharacter(targetId) as Character : null;
+			int defeated = null != target && null != target.scoreCtrl ? target.scoreCtrl.m_Info.DeathCount : 1;
 			int point = 0;
 			if (null != param && null != param.damageNum && null != param.damagePoint)
 			{
-				// damageNum lists kill counts in rising order; the point of the last step reached counts.
+				// damageNum lists defeat counts in rising order; the point of the last step reached counts.
 				for (int i = 0; i < param.damageNum.Length && i < param.damagePoint.Length; i++)
 				{
-					if (m_Info.KillCount >= param.damageNum[i])
+					if (defeated >= param.damageNum[i])
 					{
 						point = param.damagePoint[i];
 					}

@@ -383,7 +383,7 @@ namespace Game.Tests
 		// ---------------------------------------------------------------- scoring and the result
 
 		[Fact]
-		public void ScoreKillPointsFollowTheKillStepsGaugeIsCappedAndTheResultStringIsPointsCDataDeaths()
+		public void ScoreKillPointsFollowTheVictimsDefeatsGaugeIsCappedAndTheResultStringIsPointsCDataDeaths()
 		{
 			NewCharacterManager();
 			var points = new GameObject("PointManager").AddComponent<PointManager>();
@@ -391,16 +391,21 @@ namespace Game.Tests
 			GiveBattleParam(chr, new BattleParam { damageNum = new[] { 1, 3 }, damagePoint = new[] { 2, 5 }, cdataGaugeMax = 50 });
 			points.AddCharacter(3, 0);
 			var score = chr.gameObject.AddComponent<ScoreCtrl>();
+			Character victim = NewChr(10, 4);
+			StartChrs(victim);
 
-			score.AddKillPoint(10, Vector3.zero);	// 1 kill: 2
-			score.AddKillPoint(11, Vector3.zero);	// 2 kills: 2
-			score.AddKillPoint(12, Vector3.zero);	// 3 kills: 5
+			// A kill is worth the points for how many times the victim has been defeated.
+			victim.scoreCtrl.AddDeath(3);
+			score.AddKillPoint(10, Vector3.zero);	// defeated once: 2
+			victim.scoreCtrl.AddDeath(3);
+			victim.scoreCtrl.AddDeath(3);
+			score.AddKillPoint(10, Vector3.zero);	// defeated 3 times: 5
 			score.AddDamagePoint(30.4f, Vector3.zero);
 			score.AddDamagePoint(40f, Vector3.zero);
 			score.AddDeath(10);
-			Assert.Equal("9,50,1", score.CalcResultPoint());
+			Assert.Equal("7,50,1", score.CalcResultPoint());
 			// Synced to the point manager.
-			Assert.Equal(9, points.GetDynamicPoint(3));
+			Assert.Equal(7, points.GetDynamicPoint(3));
 			Assert.Equal(50, points.GetDataValue(3));
 			Assert.Equal(1, points.GetDeathCnt(3));
 
