@@ -19,29 +19,6 @@ namespace GameServer
 		readonly Dictionary<Player, string> _xcSeeds = new Dictionary<Player, string>();
 		/// <summary>Player -> its last issuance record (GetIssuance answers with it).</summary>
 		readonly Dictionary<Player, JsonObject> _issuances = new Dictionary<Player, JsonObject>();
-		JsonArray _watchOthers;
-
-		/// <summary>An answer with that result_info and result_code, and no data.</summary>
-		static JsonNode ExRefuse(JsonObject res, string info, int code)
-		{
-			res["result_info"] = info;
-			res["result"] = "0";
-			res["result_code"] = code;
-			return null;
-		}
-
-		static int ExInt(JsonNode n)
-		{
-			if (n == null) return 0;
-			string s = n.GetValueKind() == JsonValueKind.String ? (string)n : n.ToJsonString();
-			double d;
-			return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (int)d : 0;
-		}
-
-		JsonArray ExMaster(string table)
-		{
-			return JsonNode.Parse(_master[TableName(table)])["dataList"].AsArray();
-		}
 
 		/// <summary>Seed: a new seed for the anti-cheat engine of the session's player.</summary>
 		JsonNode Seed(Dictionary<string, string> form)
@@ -61,7 +38,7 @@ namespace GameServer
 			Player p = Session(form);
 			string seed;
 			string[] cookie = (Get(form, "cookie") ?? "").Split(':');
-			if (!_xcSeeds.TryGetValue(p, out seed) || cookie.Length != 2 || cookie[0] != seed || cookie[1] != "0") return ExRefuse(res, "xigncode_refused", 330000);
+			if (!_xcSeeds.TryGetValue(p, out seed) || cookie.Length != 2 || cookie[0] != seed || cookie[1] != "0") return Fail(res, "xigncode_refused", 330000);
 			return new JsonObject();
 		}
 
@@ -74,7 +51,7 @@ namespace GameServer
 			Player p = Session(form);
 			JsonArray decks = p.Data["GetDeckList"]["dataList"].AsArray();
 			int deckId;
-			if (!int.TryParse(Get(form, "deck_id"), out deckId) || deckId < 1 || deckId > decks.Count) return ExRefuse(res, "invalid_deck", 181001);
+			if (!int.TryParse(Get(form, "deck_id"), out deckId) || deckId < 1 || deckId > decks.Count) return Fail(res, "invalid_deck", 181001);
 			var panels = new JsonArray();
 			string list = Get(form, "panel_list");
 			foreach (string panel in string.IsNullOrEmpty(list) ? new string[0] : list.Split('*'))
@@ -86,14 +63,14 @@ namespace GameServer
 				{
 					foreach (JsonNode item in p.Data["GetInventoryList"]["dataList"].AsArray())
 					{
-						if (ExInt(item["userInventoryId"]).ToString() == v[1]) owned = item;
+						if (Int(item["userInventoryId"]).ToString() == v[1]) owned = item;
 					}
 				}
-				if (owned == null) return ExRefuse(res, "invalid_panel", 181002);
+				if (owned == null) return Fail(res, "invalid_panel", 181002);
 				panels.Add(new JsonObject
 				{
 					["type"] = v[0], ["socketDir"] = int.Parse(v[2]), ["socketNo"] = int.Parse(v[3]),
-					["inventoryId"] = int.Parse(v[1]), ["level"] = ExInt(owned["level"]),
+					["inventoryId"] = int.Parse(v[1]), ["level"] = Int(owned["level"]),
 				});
 			}
 			decks[deckId - 1]["panelList"] = panels;
@@ -105,7 +82,7 @@ namespace GameServer
 		{
 			Player p = Session(form);
 			int deckId;
-			if (!int.TryParse(Get(form, "deck_id"), out deckId) || deckId < 1 || deckId > p.Data["GetDeckList"]["dataList"].AsArray().Count) return ExRefuse(res, "invalid_deck", 120001);
+			if (!int.TryParse(Get(form, "deck_id"), out deckId) || deckId < 1 || deckId > p.Data["GetDeckList"]["dataList"].AsArray().Count) return Fail(res, "invalid_deck", 120001);
 			p.Data["GetUserData"]["mainDeckId"] = deckId;
 			return new JsonObject();
 		}
@@ -120,43 +97,36 @@ namespace GameServer
 			JsonNode item = null;
 			foreach (JsonNode i in p.Data["GetInventoryList"]["dataList"].AsArray())
 			{
-				if (ExInt(i["userInventoryId"]).ToString() == Get(form, "inventory_id")) item = i;
+				if (Int(i["userInventoryId"]).ToString() == Get(form, "inventory_id")) item = i;
 			}
-			if (item == null) return ExRefuse(res, "not_found", 250003);
+			if (item == null) return Fail(res, "not_found", 250003);
 			int rare = 1;
-			foreach (JsonNode unit in ExMaster("MstSkillUnit"))
+			foreach (JsonNode unit in Master("SkillUnit"))
 			{
-				if ((string)unit["index"] == (string)item["mstId"]) rare = ExInt(unit["rare"]);
+				if ((string)unit["index"] == (string)item["mstId"]) rare = Int(unit["rare"]);
 			}
-			int level = ExInt(item["level"]);
+			int level = Int(item["level"]);
 			JsonNode now = null, next = null;
-			foreach (JsonNode row in ExMaster("MstSkillUnitLevel"))
+			foreach (JsonNode row in Master("SkillUnitLevel"))
 			{
-				if (ExInt(row["level"]) == level) now = row;
-				if (ExInt(row["level"]) == level + 1) next = row;
+				if (Int(row["level"]) == level) now = row;
+				if (Int(row["level"]) == level + 1) next = row;
 			}
-			if (now == null || next == null) return ExRefuse(res, "level_max", 250000);
+			if (now == null || next == null) return Fail(res, "level_max", 250000);
 			JsonObject user = p.Data["GetUserData"].AsObject();
-			int cost = ExInt(now["tcR" + rare]);
-			if (ExInt(user["money"]) < cost) return ExRefuse(res, "money_shortage", 250001);
-			user["money"] = ExInt(user["money"]) - cost;
+			int cost = Int(now["tcR" + rare]);
+			if (Int(user["money"]) < cost) return Fail(res, "money_shortage", 250001);
+			user["money"] = Int(user["money"]) - cost;
 			item["level"] = level + 1;
 			item["exp"] = 0;
 			return new JsonObject
 			{
 				["dataList"] = new JsonObject
 				{
-					["masterId"] = (string)item["mstId"], ["skillUnitLevel"] = level + 1, ["skillUnitExp"] = ExInt(next["expR" + rare]),
-					["nextTc"] = ExInt(next["tcR" + rare]), ["userExp"] = ExInt(user["exp"]), ["userLevel"] = ExInt(user["level"]), ["userNextExp"] = ExInt(user["nextExp"]),
+					["masterId"] = (string)item["mstId"], ["skillUnitLevel"] = level + 1, ["skillUnitExp"] = Int(next["expR" + rare]),
+					["nextTc"] = Int(next["tcR" + rare]), ["userExp"] = Int(user["exp"]), ["userLevel"] = Int(user["level"]), ["userNextExp"] = Int(user["nextExp"]),
 				},
 			};
-		}
-
-		/// <summary>The other players of data/others.json.</summary>
-		JsonArray WatchOthers()
-		{
-			if (_watchOthers == null) _watchOthers = ReadJson(Path.Combine(_dataDir, "others.json"))["dataList"].AsArray();
-			return _watchOthers;
 		}
 
 		/// <summary>
@@ -170,15 +140,15 @@ namespace GameServer
 			int both = 0, watched = 0;
 			foreach (JsonNode id in p.Data["GetRankingList"]["watch"].AsArray())
 			{
-				foreach (JsonNode o in WatchOthers())
+				foreach (JsonNode o in Rows(ref _others, "others"))
 				{
 					if ((string)o["gameuserId"] != (string)id) continue;
 					bool mutual = o["watch"] is JsonArray w && w.ToJsonString().Contains("\"" + p.Id + "\"");
 					if (mutual) both++;
 					list.Add(new JsonObject
 					{
-						["gameuserId"] = (string)o["gameuserId"], ["nickname"] = (string)o["nickname"], ["stage"] = ExInt(o["stage"]),
-						["btooomPoint"] = ExInt(o["btooomPoint"]), ["relation"] = mutual ? 1 : 0,
+						["gameuserId"] = (string)o["gameuserId"], ["nickname"] = (string)o["nickname"], ["stage"] = Int(o["stage"]),
+						["btooomPoint"] = Int(o["btooomPoint"]), ["relation"] = mutual ? 1 : 0,
 					});
 				}
 			}
@@ -196,8 +166,8 @@ namespace GameServer
 			string id = Get(form, "watch_id");
 			JsonArray watch = p.Data["GetRankingList"]["watch"].AsArray();
 			bool known = false;
-			foreach (JsonNode o in WatchOthers()) known |= (string)o["gameuserId"] == id;
-			if (!known || watch.ToJsonString().Contains("\"" + id + "\"")) return ExRefuse(res, "invalid_watch_id", 200020);
+			foreach (JsonNode o in Rows(ref _others, "others")) known |= (string)o["gameuserId"] == id;
+			if (!known || watch.ToJsonString().Contains("\"" + id + "\"")) return Fail(res, "invalid_watch_id", 200020);
 			watch.Add(id);
 			return new JsonObject { ["dataList"] = true };
 		}
@@ -211,7 +181,7 @@ namespace GameServer
 			foreach (JsonNode w in watch) keep.Add((string)w);
 			foreach (string id in (Get(form, "watch_ids") ?? "").Split('*'))
 			{
-				if (!keep.Remove(id)) return ExRefuse(res, "already_released", 200021);
+				if (!keep.Remove(id)) return Fail(res, "already_released", 200021);
 			}
 			watch.Clear();
 			foreach (string id in keep) watch.Add(id);
@@ -227,20 +197,20 @@ namespace GameServer
 			Player p = Session(form);
 			JsonObject user = p.Data["GetUserData"].AsObject();
 			DateTime enable = DateTime.Parse((string)user["getEnableTime"]["date"], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
-			if (DateTime.UtcNow < enable) return ExRefuse(res, "not_yet", 210004);
-			JsonArray units = ExMaster("MstSkillUnit");
+			if (DateTime.UtcNow < enable) return Fail(res, "not_yet", 210004);
+			JsonArray units = Master("SkillUnit");
 			JsonArray inventory = p.Data["GetInventoryList"]["dataList"].AsArray();
 			int row = inventory.Count % units.Count;
 			int newId = 1;
-			foreach (JsonNode i in inventory) newId = Math.Max(newId, ExInt(i["userInventoryId"]) + 1);
+			foreach (JsonNode i in inventory) newId = Math.Max(newId, Int(i["userInventoryId"]) + 1);
 			inventory.Add(new JsonObject { ["userInventoryId"] = newId, ["mstId"] = (string)units[row]["index"], ["level"] = 1, ["exp"] = 0 });
 			p.Data["GetInventoryList"]["dataNum"] = inventory.Count;
 			user["getEnableTime"] = Date(DateTime.UtcNow.AddHours(SPECIAL_ISSUANCE_HOURS));
 			var record = new JsonObject
 			{
-				["error"] = "", ["masterId"] = row + 1, ["type"] = 1, ["status"] = 2, ["stage"] = ExInt(user["stage"]),
-				["getGem"] = ExInt(user["unpaidPoint"]), ["units"] = new JsonArray(new JsonObject { ["userInventoryId"] = newId, ["mstId"] = (string)units[row]["index"] }),
-				["getMoney"] = ExInt(user["money"]), ["route"] = 0, ["presentGem"] = 0, ["presentMoney"] = 0,
+				["error"] = "", ["masterId"] = row + 1, ["type"] = 1, ["status"] = 2, ["stage"] = Int(user["stage"]),
+				["getGem"] = Int(user["unpaidPoint"]), ["units"] = new JsonArray(new JsonObject { ["userInventoryId"] = newId, ["mstId"] = (string)units[row]["index"] }),
+				["getMoney"] = Int(user["money"]), ["route"] = 0, ["presentGem"] = 0, ["presentMoney"] = 0,
 			};
 			_issuances[p] = record;
 			return new JsonObject { ["dataList"] = record.DeepClone() };
@@ -250,7 +220,7 @@ namespace GameServer
 		JsonNode GetIssuance(Dictionary<string, string> form, JsonObject res)
 		{
 			JsonObject record;
-			if (!_issuances.TryGetValue(Session(form), out record)) return ExRefuse(res, "not_found", 210008);
+			if (!_issuances.TryGetValue(Session(form), out record)) return Fail(res, "not_found", 210008);
 			return new JsonObject { ["dataList"] = record.DeepClone() };
 		}
 
