@@ -86,14 +86,7 @@ namespace Game.Tests
 			Assert.True(Frames.RunUntil(() => !Shown(PROFILE), 20));	// closed, Profile ends
 
 			// A listed player's profile from the ranking; opened again, it comes from the cache.
-			Host.Command.Tap(HOME_MENU + "/Ranking");
-			Assert.True(RunUntilShown(RANKING_LIST));
-			Settle();
-			Host.Command.Tap(RANKING + "/Tab_List/Button_Top10");
-			Settle();
-			Host.Command.Tap(RowPath(RANKING_LIST, "Kaito") + "/All/Button_Deck");
-			Assert.True(RunUntilShown(PROFILE + "/Text_Name"));
-			Settle();
+			OpenProfileFromTop("Kaito", PROFILE + "/Text_Name");
 			Assert.Equal(new[] { "Kaito", "000000101", "STAGE 4", "1", "2400", "86" },
 				new[] { "Text_Name", "Text_ID", "Text_Stage", "Text_Rank", "Text_Pt", "Text_BattleNum" }.Select(n => TextOf(PROFILE + "/" + n)).ToArray());
 			Assert.True(int.Parse(TextOf(PROFILE + "/Text_WatchNum")) >= 4);	// three others and this player watch Kaito
@@ -123,14 +116,7 @@ namespace Game.Tests
 			Assert.Equal(expected, Rows(ACHIEVEMENT_LIST).ConvertAll(r => r["Text_Title"] + " " + r["Text_Num"]));
 
 			// Awards: a listed player's profile, its award button.
-			Host.Command.Tap(HOME_MENU + "/Ranking");
-			Assert.True(RunUntilShown(RANKING_LIST));
-			Settle();
-			Host.Command.Tap(RANKING + "/Tab_List/Button_Top10");
-			Settle();
-			Host.Command.Tap(RowPath(RANKING_LIST, "Kaito") + "/All/Button_Deck");
-			Assert.True(RunUntilShown(PROFILE + "/Button_Award"));
-			Settle();
+			OpenProfileFromTop("Kaito", PROFILE + "/Button_Award");
 			Host.Command.Tap(PROFILE + "/Button_Award");
 			Assert.True(RunUntilShown(AWARD_LIST));
 			Settle();
@@ -207,6 +193,19 @@ namespace Game.Tests
 		}
 
 		//---------------------------------------------------------------------------------------------
+
+		/// <summary>Home → Ranking → Top, then the named player's row: that player's profile, once the path in it is shown.</summary>
+		static void OpenProfileFromTop(string name, string shownPath)
+		{
+			Host.Command.Tap(HOME_MENU + "/Ranking");
+			Assert.True(RunUntilShown(RANKING_LIST));
+			Settle();
+			Host.Command.Tap(RANKING + "/Tab_List/Button_Top10");
+			Settle();
+			Host.Command.Tap(RowPath(RANKING_LIST, name) + "/All/Button_Deck");
+			Assert.True(RunUntilShown(shownPath));
+			Settle();
+		}
 
 		/// <summary>The rows of the list view at the path, top to bottom, with their texts by object name: the list is scrolled from its top to its bottom as a finger would, noting each row as it is shown.</summary>
 		static List<Dictionary<string, string>> Rows(string listPath)
