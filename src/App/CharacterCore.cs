@@ -2024,7 +2024,7 @@ namespace App
 			// OnAtkExec with order 0, and any other attribute is ignored.
 			switch( atkColAttr )
 			{
-				case CollisionInfo.eAttr.CHR_ATTACK:
+				case CollisionInfo.eAttr.CHR_DAMAGE:
 				{
 					LocalSystem<HitPostProcessSystem>.Instance.AddHitNode( this.gameObject, hitInfo, orderPrize,
 																			delegate( IHitMessage tgt, BaseEventData y ) {

@@ -130,6 +130,20 @@ namespace App
 			{
 				LocalSystem<TimeManager>.Instance.Init(battleTime);
 			}
+			// The stage's respawn points, the field items and the points that win the battle.
+			if (null != LocalSystem<RespawnPointManager>.Instance)
+			{
+				LocalSystem<RespawnPointManager>.Instance.Init();
+			}
+			if (null != LocalSystem<ItemManager>.Instance)
+			{
+				LocalSystem<ItemManager>.Instance.Init();
+			}
+			BattleParam rule = new LocalParamGetter<BattleParam>().Get("cmn");
+			if (null != LocalSystem<PointManager>.Instance && null != rule)
+			{
+				LocalSystem<PointManager>.Instance.Init(PUNUtil.IsTeamMach() ? rule.winPointTeam : rule.winPointSingle);
+			}
 			if (!IsTutorial())
 			{
 				IEnumerator api = CallApi(new API_CreateBattleRoom(BattleMode,
@@ -163,6 +177,14 @@ namespace App
 				yield return null;
 			}
 			List<CharacterCore> members = LocalSystem<CharacterManager>.Instance.Characters.FindAll(c => c is Character);
+			// Each player's points are kept from here on.
+			foreach (CharacterCore member in members)
+			{
+				if (null != LocalSystem<PointManager>.Instance)
+				{
+					LocalSystem<PointManager>.Instance.AddCharacter(member.UniqueId, 0);
+				}
+			}
 			if (!IsTutorial())
 			{
 				IEnumerator api = CallApi(new API_StartBattle(m_BattleLogId, BattleMode, members.ToArray(), null, OnApiError));

@@ -37,7 +37,7 @@ namespace App
             get { return m_SceneSystems; }
             set { m_SceneSystems = value; }
         }
-        private GameObject m_SceneSystems = null;
+        [SerializeField] private GameObject m_SceneSystems = null;
 
         //ステージマスタ
         private MstStage m_MstStage = null;
@@ -79,7 +79,7 @@ namespace App
             get { return m_hideShowCtrl; }
             set { m_hideShowCtrl = value; }
         }
-        private ControlUI_HideShowCtrl m_hideShowCtrl = null;
+        [SerializeField] private ControlUI_HideShowCtrl m_hideShowCtrl = null;
 
         //ゲームが終了した
         private bool m_IsFinishGame = false;

@@ -6,8 +6,8 @@ namespace App
 {
 	/// <summary>
 	/// The battle's resources: loads the battle's parameter tables, then the prefabs the battle makes
-	/// copies of (the player character "ChrPref", each bullet model and its dummy) into the object
-	/// pools; IsInitialized tells the battle systems they can start. BattleRootDestroy removes the
+	/// copies of (the player character "ChrPref", each bullet model and its dummy, each NPC model and
+	/// the tutorial's mannequin) into the object pools; IsInitialized tells the battle systems they can start. BattleRootDestroy removes the
 	/// battle's objects when the scene is left.
 	/// </summary>
 	public class ResourceManager : LocalSystem<ResourceManager>
@@ -18,6 +18,9 @@ namespace App
 		public string m_ChrPrefabName = "ChrPref";
 		public int m_ChrPoolSize = 8;
 		public int m_BimPoolSize = 8;
+		public int m_NpcPoolSize = 4;
+		/// <summary>Name (and pool key) of the tutorial's mannequin prefab.</summary>
+		public string m_MannequinPrefabName = "ChrMannequinPref";
 
 		private const string LOCALPARAM_BUNDLE = "localparam/data.assetbundle";
 
@@ -84,6 +87,19 @@ namespace App
 				while (load.MoveNext()) yield return load.Current;
 			}
 
+			// The NPCs of the solo battle, and the tutorial's mannequin.
+			foreach (NpcParam npc in new LocalParamGetter<NpcParam>())
+			{
+				if (null == npc || string.IsNullOrEmpty(npc.model))
+				{
+					continue;
+				}
+				load = LoadPool(pool, npc.model, npc.model, m_NpcPoolSize);
+				while (load.MoveNext()) yield return load.Current;
+			}
+			load = LoadPool(pool, m_MannequinPrefabName, m_MannequinPrefabName, 1);
+			while (load.MoveNext()) yield return load.Current;
+
 			IsInitialized = true;
 			AppDebug.DebugLog.PrintNC("ResourceManager initialized");
 		}
@@ -96,7 +112,8 @@ namespace App
 			}
 			EnhancedEnumerator loader = ResourceLoader.LoadPrefab(m_BundleId, prefabName, null, false);
 			while (loader.MoveNext()) yield return loader.Current;
-			GameObject prefab = loader.Current as GameObject;
+			AssetBundleAssetObject asset = loader.Current as AssetBundleAssetObject;
+			GameObject prefab = null != asset ? asset.Asset as GameObject : null;
 			pool.CreatePool(prefab, key, 0, capacity, false, false);
 		}
 

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -102,7 +103,8 @@ namespace UnityEngine
 		// The views the bundle's bytes hold: asset name -> its lines "path: Type Type" (path "." is the root).
 		readonly Dictionary<string, List<string>> m_views = new Dictionary<string, List<string>>();
 
-		public bool isStreamedSceneAssetBundle { get { return false; } }
+		bool m_scene;
+		public bool isStreamedSceneAssetBundle { get { return m_scene; } }
 
 		// Like Unity, the bundle is ready on a later frame, not at once.
 		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { return new AssetBundleCreateRequest { m_bundle = binary != null ? Read(binary) : null, m_doneFrame = Time.frameCount + 1 }; }
@@ -118,14 +120,32 @@ namespace UnityEngine
 				if (line.StartsWith("== ")) bundle.m_views[line.Substring(3).Trim()] = view = new List<string>();
 				else if (view != null && line.Length > 0 && !line.StartsWith("//")) view.Add(line);
 			}
+			// A view "<scene>.unity" is a scene of the bundle: loading that scene makes its objects, as the roots of the scene.
+			foreach (var kv in bundle.m_views)
+			{
+				if (!kv.Key.EndsWith(".unity")) continue;
+				var scene = kv.Key.Substring(0, kv.Key.Length - 6);
+				var lines = kv.Value;
+				bundle.m_scene = true;
+				EngineLoop.SceneBuilders[scene] = () =>
+				{
+					var view = (GameObject)View(scene, lines, typeof(GameObject));
+					foreach (var child in view.transform.m_children.ToArray()) Instantiate(child.gameObject).name = child.name;
+				};
+			}
 			return bundle;
 		}
 
 		// A view: a placeholder prefab whose listed objects are RectTransforms with the listed components (and "inactive" for one saved inactive).
+		// As a prefab names its scripts, a component is found by its type name in the loaded assemblies. "position=x,y,z" and
+		// "rotation=x,y,z" (Euler angles) give the object's local pose; "Type.field=value" a serialized value of its component
+		// (a number, string, bool, enum, a path in the same view for an object or component reference, null for one the prefab leaves unset,
+		// or a list of these separated by commas).
 		static Object View(string name, List<string> lines, Type type)
 		{
 			var go = GameObject.Asset(name);
 			go.AddComponent<RectTransform>();
+			var values = new List<KeyValuePair<Transform, string>>();
 			foreach (var line in lines)
 			{
 				int colon = line.IndexOf(':');
@@ -136,13 +156,74 @@ namespace UnityEngine
 				{
 					// "inactive": the object is saved inactive in the prefab.
 					if (typeName == "inactive") { t.gameObject.SetActive(false); continue; }
-					var comp = Array.Find(typeof(GameObject).Assembly.GetTypes(), c => c.Name == typeName && typeof(Component).IsAssignableFrom(c));
+					if (typeName.Contains('=')) { values.Add(new KeyValuePair<Transform, string>(t, typeName)); continue; }
+					var comp = ComponentType(typeName);
 					if (comp == null) throw new ArgumentException("view " + name + ": no component " + typeName);
 					t.gameObject.AddComponent(comp);
 				}
 			}
+			foreach (var v in values) SetValue(go.transform, v.Key, v.Value);
 			if (type == typeof(Object) || type == typeof(GameObject)) return go;
 			return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : Resources.MakeAsset(name, type);
+		}
+
+		static readonly Dictionary<string, Type> s_componentTypes = new Dictionary<string, Type>();
+		static Type ComponentType(string typeName)
+		{
+			Type found;
+			if (s_componentTypes.TryGetValue(typeName, out found)) return found;
+			foreach (var asm in new[] { typeof(GameObject).Assembly }.Concat(AppDomain.CurrentDomain.GetAssemblies()))
+			{
+				Type[] types;
+				try { types = asm.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException ex) { types = Array.FindAll(ex.Types, t => t != null); }
+				found = Array.Find(types, c => (c.Name == typeName || c.FullName == typeName) && typeof(Component).IsAssignableFrom(c));
+				if (found != null) break;
+			}
+			return s_componentTypes[typeName] = found;
+		}
+
+		static void SetValue(Transform root, Transform t, string entry)
+		{
+			int eq = entry.IndexOf('=');
+			string key = entry.Substring(0, eq), text = entry.Substring(eq + 1);
+			if (key == "position" || key == "rotation")
+			{
+				var f = Array.ConvertAll(text.Split(','), x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture));
+				if (key == "position") t.localPosition = new Vector3(f[0], f[1], f[2]);
+				else t.localRotation = Quaternion.Euler(f[0], f[1], f[2]);
+				return;
+			}
+			int dot = key.LastIndexOf('.');
+			var comp = t.gameObject.GetComponent(ComponentType(key.Substring(0, dot)));
+			System.Reflection.FieldInfo field = null;
+			for (var ct = comp.GetType(); field == null && ct != null; ct = ct.BaseType)
+				field = ct.GetField(key.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+			if (field == null) throw new ArgumentException("view: no field " + key);
+			var ft = field.FieldType;
+			object value;
+			// A list or array: its items separated by commas.
+			var item = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+			if (text == "null") value = null;
+			else if (item != null)
+			{
+				var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+				foreach (var part in text.Split(',', StringSplitOptions.RemoveEmptyEntries)) list.Add(Value(root, item, part));
+				if (ft.IsArray) { var array = Array.CreateInstance(item, list.Count); list.CopyTo(array, 0); value = array; }
+				else value = list;
+			}
+			else value = Value(root, ft, text);
+			field.SetValue(comp, value);
+		}
+
+		static object Value(Transform root, Type ft, string text)
+		{
+			if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
+			{
+				var target = text == "." ? root : root.Find(text);
+				return ft == typeof(GameObject) ? (object)target.gameObject : target.gameObject.GetComponent(ft);
+			}
+			if (ft.IsEnum) return Enum.Parse(ft, text);
+			return Convert.ChangeType(text, ft, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc) { return LoadFromMemoryAsync(binary); }
 

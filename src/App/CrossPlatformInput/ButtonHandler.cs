@@ -4,9 +4,9 @@ namespace App.CrossPlatformInput
 
 	/// <summary>
 	/// An on-screen button (after Standard Assets' ButtonHandler): presses and releases the virtual
-	/// button Name of the battle's CrsInputManager.
+	/// button Name of the battle's CrsInputManager as the pointer goes down and up on it.
 	/// </summary>
-	public class ButtonHandler : MonoBehaviour
+	public class ButtonHandler : MonoBehaviour, UnityEngine.EventSystems.IPointerDownHandler, UnityEngine.EventSystems.IPointerUpHandler
 	{
 		public string Name;
 
@@ -18,6 +18,14 @@ namespace App.CrossPlatformInput
 			}
 		}
 
+		public void OnPointerDown(UnityEngine.EventSystems.PointerEventData eventData)
+		{
+			SetDownState();
+		}
+		public void OnPointerUp(UnityEngine.EventSystems.PointerEventData eventData)
+		{
+			SetUpState();
+		}
 		public void SetUpState()
 		{
 			if (null != LocalSystem<CrsInputManager>.Instance)
