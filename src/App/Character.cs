@@ -325,7 +325,7 @@ namespace App
 		// move
 		//==============================================================
 
-		/// <summary>One frame of the player's (or AI's) input: the behaviour, then the main update and the animator.</summary>
+		/// <summary>One frame of the player's (or AI's) input: the behaviour (a move marks the character's first move), then the main update and the animator.</summary>
 		public void Move(ChrBehaviour chrBehav)
 		{
 			if (!m_IsChrInit)
@@ -337,6 +337,10 @@ namespace App
 				SetupMove();
 			}
 			m_DeferredMoveVel = Vector3.zero;
+			if (Vector3.zero != chrBehav.m_Move)
+			{
+				Utility.orFLAG(ref m_ChrF, ChrDefine.CHRF.FIRST_MOVE);
+			}
 			CalcFowardTurnAmount(chrBehav.m_Move, out chrBehav.m_ForwardAmount, out chrBehav.m_TurnAmount);
 			m_ChrBehaviour.Copy(chrBehav);
 			this.Behaviour = m_ChrBehaviour;

@@ -11,9 +11,10 @@ namespace App
 	/// The course of one battle, step by step: set up (the battle is registered with the server
 	/// and gets its battle log id), members gathered (PUNManager's matching), ready (all characters
 	/// set up; the server is told the battle starts and the own character is placed), battle (the
-	/// clock runs; it ends when time is up or a player reaches the winning points), finish (the
+	/// clock runs, and in the tutorial its steps; it ends when time is up, a player reaches the
+	/// winning points or the tutorial's steps are done), finish (the
 	/// master collects every player's result, the ranking is made, awards are checked and the
-	/// result goes to the server), then the battle scene is left for the result.
+	/// result goes to the server), then the battle scene is left for the result (the tutorial's for the menu).
 	/// </summary>
 	public class GameFlowManager : LocalSystem<GameFlowManager>
 	{
@@ -202,6 +203,10 @@ namespace App
 				LocalSystem<TimeManager>.Instance.StartTime();
 			}
 			SetStep(eGameStep.BATTLE);
+			if (IsTutorial() && null != LocalSystem<BattleTutorialManager>.Instance)
+			{
+				LocalSystem<BattleTutorialManager>.Instance.StartTutorial();
+			}
 
 			// -- 戦闘中: until the time is up or someone reaches the winning points.
 			while (EndReason.None == (m_EndReason = CheckEnd()))
@@ -279,7 +284,15 @@ namespace App
 			}
 			SetStep(eGameStep.END);
 			PunMng.EndGame();
-			PunMng.MoveBattleResultScene();
+			if (IsTutorial())
+			{
+				// The tutorial has no result: it goes back to the menu.
+				PunMng.BackStartMenu();
+			}
+			else
+			{
+				PunMng.MoveBattleResultScene();
+			}
 		}
 
 		/// <summary>The own character and every character made are set up (and, online, every player reported SetUpOK).</summary>
@@ -310,6 +323,10 @@ namespace App
 			if (null != LocalSystem<TimeManager>.Instance && LocalSystem<TimeManager>.Instance.IsTimeUp)
 			{
 				return EndReason.TimeUp;
+			}
+			if (IsTutorial() && null != LocalSystem<BattleTutorialManager>.Instance && LocalSystem<BattleTutorialManager>.Instance.IsTutorialEnd)
+			{
+				return EndReason.TutorialEnd;
 			}
 			PointManager point = LocalSystem<PointManager>.Instance;
 			if (null != point && 0 < point.WinPoint)
