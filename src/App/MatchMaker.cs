@@ -94,6 +94,7 @@ namespace App
 			m_StageIndex = stageIndex;
 			m_IsJoinError = false;
 			m_IsSetFinish = false;
+			m_IsStartJoinRoom = false;
 			PhotonNetwork.offlineMode = false;
 			if (!IsDisconnected)
 			{

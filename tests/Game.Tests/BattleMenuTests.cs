@@ -67,5 +67,43 @@ namespace Game.Tests
 			var b = null != go && go.activeInHierarchy ? Array.Find(go.GetComponents<Component>(), c => c is Button) as Button : null;
 			return null != b && b.interactable;
 		}
+
+		[Fact]
+		public void TheTrainingRoomIsMadeAndJoinedByIdWithOneOfFourAndItsStartDisabled()
+		{
+			RebootToHome();
+			Settle();
+			const string P = "/UIRootMain/UI_Canvas_POP_TrainingBattle_Child/UI_Layout_POP_Default/Window/Point/UI_Parts_TrainingBattle/";
+
+			// Home -> BattleTraining (the banner and the menu's tutorial notice closed on the way) -> Create: the room, alone in it.
+			Assert.True(Frames.RunUntil(() =>
+			{
+				if ("1/4" == TextOf(P + "Id_Display/Text_TimeNum")) return true;
+				if (Tappable(AD_CLOSE)) Host.Command.Tap(AD_CLOSE);
+				else if (Tappable(HOME_MENU + "/BattleTraining")) Host.Command.Tap(HOME_MENU + "/BattleTraining");
+				if (Tappable(DIALOG + "/Button_C")) Host.Command.Tap(DIALOG + "/Button_C");
+				if (Tappable(P + "Select/Button_Y_Child")) Host.Command.Tap(P + "Select/Button_Y_Child");
+				return false;
+			}, 60));
+			Assert.False(Tappable(P + "Id_Display/Button_Y"));	// the start: disabled below two players
+
+			// Back, then join by the room's id (the room is kept in this process), then by an id that no room has.
+			Assert.Equal("1/4", Join(P, "Id_Display/Button_N", TextOf(P + "Id_Display/Text_IDNum"), () => TextOf(P + "Id_Wait/Text_TimeNum")));
+			Assert.Equal("RoomJoinFailed", Join(P, "Id_Wait/Button_N", "1", () => Shown(DIALOG) ? TextOf(DIALOG + "/Message") : null));
+			Host.Command.Tap(DIALOG + "/Button_C");
+			Host.Command.Tap("/UIRootMain/UI_Canvas_POP_TrainingBattle_Child/UI_Layout_POP_Default/Window/Button_N");
+			Assert.True(Frames.RunUntil(() => Tappable(HOME_MENU + "/BattleTraining"), 20));
+		}
+
+		/// <summary>Taps back to Select, then the entry, types the id and searches; runs frames until the answer is there.</summary>
+		static string Join(string P, string back, string id, Func<string> answer)
+		{
+			Host.Command.Tap(P + back);
+			Host.Command.Tap(P + "Select/Button_N1_Child");
+			Host.Command.Type(P + "Id_Input/InputField", id);
+			Host.Command.Tap(P + "Id_Input/Button_Y");
+			Frames.RunUntil(() => !string.IsNullOrEmpty(answer()), 20);
+			return answer();
+		}
 	}
 }
