@@ -187,7 +187,7 @@ namespace Host
 					if (c is Text text) sb.Append(" \"").Append(text.text).Append('"');
 					else if (c is UILabel label) sb.Append(" \"").Append(label.text).Append('"');
 					else if (c is InputField input) sb.Append(" [").Append(input.text).Append(']');
-					else if (c is Button || c is UIButton) sb.Append(" (button)");
+					else if (c is Button || c is UIButton) sb.Append(c is Button b && !b.IsInteractable() ? " (button, disabled)" : " (button)");
 					else if (c is Toggle toggle) sb.Append(toggle.isOn ? " (on)" : " (off)");
 				}
 				sb.Append('\n');
