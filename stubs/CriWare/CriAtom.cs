@@ -57,7 +57,12 @@ public static class CriAtomEx
 	public enum ResumeMode { AllPlayback, PausedPlayback, PreparedPlayback }
 
 	static string s_acf;
-	public static void RegisterAcf(CriFsBinder binder, string acfPath) { s_acf = acfPath; }
+	// A relative path is taken from the streaming assets folder, as a CPK's; the ACF file must exist.
+	public static void RegisterAcf(CriFsBinder binder, string acfPath)
+	{
+		if (!System.IO.File.Exists(System.IO.Path.Combine(CriWare.streamingAssetsPath, acfPath))) Debug.LogError("[CRIWARE] ACF file not found: " + acfPath);
+		else s_acf = acfPath;
+	}
 	public static void UnregisterAcf() { s_acf = null; }
 }
 

@@ -1,5 +1,7 @@
-// Stand-in for the game's download server: the resource packs (a file list and a pack file per group) in the format that the
-// client's DownloadPackFileManager and PackFileManager read, built from data/packs.json and the views under Assets/Views.
+// Stand-in for the game's download server: the packs (a file list and a pack file per group) in the format that the client's
+// DownloadPackFileManager and PackFileManager read, built from data/packs.json with the views under Assets/Views, and from the
+// files under data/packs/<group>/; and the game's build step that writes a built-in pack (WritePack).
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -16,32 +18,64 @@ namespace GameServer
 		readonly Dictionary<string, byte[]> _downloads = new Dictionary<string, byte[]>();
 
 		/// <summary>
-		/// One pack a group ("&lt;group&gt;000"), holding one entry per asset bundle id of the group in data/packs.json; the group's
-		/// file list names it with its size and MD5. "version" changes with the packs' contents.
+		/// One pack a group ("&lt;group&gt;000"): for each group in data/packs.json, one entry per asset bundle id of the group;
+		/// for each folder data/packs/&lt;group&gt;/, one entry per file in it (its path there is its id). The group's file list
+		/// names the pack with its size and MD5. "version" changes with the packs' contents.
 		/// </summary>
 		void BuildPacks()
 		{
 			var all = new StringBuilder();
 			foreach (KeyValuePair<string, JsonNode> group in ReadJson(Path.Combine(_dataDir, "packs.json")).AsObject())
 			{
-				string packName = group.Key.ToLowerInvariant() + "000";
 				var entries = new List<KeyValuePair<string, byte[]>>();
 				foreach (JsonNode id in group.Value.AsArray()) entries.Add(new KeyValuePair<string, byte[]>((string)id, Bundle((string)id)));
-				byte[] pack = Pack(packName, entries);
-				string md5 = Crypt.Md5(pack);
-				all.Append(md5);
-				_downloads["download/" + group.Key + "/" + packName] = pack;
-
-				// "FL", then "name,size,md5" lines scrambled with the list's name.
-				byte[] list = Encoding.ASCII.GetBytes(packName + "," + pack.Length + "," + md5 + "\n");
-				Crypt.Scramble(list, FILE_LIST);
-				var file = new byte[2 + list.Length];
-				file[0] = (byte)'F';
-				file[1] = (byte)'L';
-				list.CopyTo(file, 2);
-				_downloads["download/" + group.Key + "/" + FILE_LIST] = file;
+				all.Append(AddGroup(group.Key, entries));
+			}
+			string[] dirs = Directory.GetDirectories(Path.Combine(_dataDir, "packs"));
+			Array.Sort(dirs, StringComparer.Ordinal);
+			foreach (string dir in dirs)
+			{
+				all.Append(AddGroup(Path.GetFileName(dir), Files(dir)));
 			}
 			_downloads["version"] = Encoding.ASCII.GetBytes(Crypt.Md5(Encoding.ASCII.GetBytes(all.ToString())).Substring(0, 8));
+		}
+
+		/// <summary>Serves the group's pack and file list; returns the pack's MD5.</summary>
+		string AddGroup(string group, List<KeyValuePair<string, byte[]>> entries)
+		{
+			string packName = group.ToLowerInvariant() + "000";
+			byte[] pack = Pack(packName, entries);
+			string md5 = Crypt.Md5(pack);
+			_downloads["download/" + group + "/" + packName] = pack;
+
+			// "FL", then "name,size,md5" lines scrambled with the list's name.
+			byte[] list = Encoding.ASCII.GetBytes(packName + "," + pack.Length + "," + md5 + "\n");
+			Crypt.Scramble(list, FILE_LIST);
+			var file = new byte[2 + list.Length];
+			file[0] = (byte)'F';
+			file[1] = (byte)'L';
+			list.CopyTo(file, 2);
+			_downloads["download/" + group + "/" + FILE_LIST] = file;
+			return md5;
+		}
+
+		/// <summary>The files under dir, each with its path there ('/' between folders) as its id.</summary>
+		static List<KeyValuePair<string, byte[]>> Files(string dir)
+		{
+			var entries = new List<KeyValuePair<string, byte[]>>();
+			string[] files = Directory.GetFiles(dir, "*", SearchOption.AllDirectories);
+			Array.Sort(files, StringComparer.Ordinal);
+			foreach (string file in files)
+			{
+				entries.Add(new KeyValuePair<string, byte[]>(Path.GetRelativePath(dir, file).Replace('\\', '/'), File.ReadAllBytes(file)));
+			}
+			return entries;
+		}
+
+		/// <summary>Writes the pack of dir's files to file, the pack named as the file without its extension (a built-in pack).</summary>
+		public static void WritePack(string dir, string file)
+		{
+			File.WriteAllBytes(file, Pack(Path.GetFileNameWithoutExtension(file), Files(dir)));
 		}
 
 		/// <summary>An asset bundle's bytes as the Unity stand-in reads them: "AssetBundle &lt;id&gt;", then "== &lt;asset&gt;" and the lines of each view in Assets/Views/&lt;id&gt;/.</summary>

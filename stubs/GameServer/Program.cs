@@ -15,9 +15,17 @@ namespace GameServer
 {
 	public static class Program
 	{
-		/// <summary>GameServer [--port N] [--data DIR]: serves until killed; prints its address once it listens.</summary>
+		/// <summary>
+		/// GameServer [--port N] [--data DIR]: serves until killed; prints its address once it listens.
+		/// GameServer --pack DIR FILE: writes the pack of DIR's files to FILE (a built-in pack) and ends.
+		/// </summary>
 		public static int Main(string[] args)
 		{
+			if (args.Length == 3 && args[0] == "--pack")
+			{
+				Server.WritePack(args[1], args[2]);
+				return 0;
+			}
 			int port = 8765;
 			string data = null;
 			for (int i = 0; i + 1 < args.Length; i++)
@@ -160,6 +168,7 @@ namespace GameServer
 					}
 					body = File.ReadAllBytes(path);
 				}
+				Console.WriteLine("GET {0} -> {1} bytes", req.Url.AbsolutePath, body.Length);
 			}
 			ctx.Response.ContentLength64 = body.Length;
 			ctx.Response.OutputStream.Write(body, 0, body.Length);

@@ -65,6 +65,9 @@ namespace Game.Tests
 		public const string TAKEOVER = "/UIRootMain/UI_Canvas_Title/UI_Layout_Title/Button_Takeover";
 		public const string HOME_MENU = "/UIRootMain/UI_Canvas_Home/UI_Layout_Home/Menu";
 
+		/// <summary>The message of the last terms dialog agreed to.</summary>
+		public static string TermsMessage;
+
 		/// <summary>Runs frames until Home is up, noting the scenes in turn, pressing Agree on the terms dialog and Start on the title.</summary>
 		public static List<string> RunToHome(SceneBase oldRoot, out bool asked)
 		{
@@ -94,7 +97,11 @@ namespace Game.Tests
 				var scene = null != root ? root.GetSubScene<SceneBase>(true) : null;
 				if (null != scene && (0 == scenes.Count || scenes[scenes.Count - 1] != scene.GetType().Name)) scenes.Add(scene.GetType().Name);
 				var agree = GameObject.Find(AGREE);
-				if (null != agree && agree.activeInHierarchy && tapped.Add(agree)) Host.Command.Tap(AGREE);
+				if (null != agree && agree.activeInHierarchy && tapped.Add(agree))
+				{
+					TermsMessage = TextOf("/UIRootMain/CmnDialog/Window/Message");
+					Host.Command.Tap(AGREE);
+				}
 				return scene is App.Scene.Title && null != GameObject.Find(START) && !App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive();
 			}, 60);
 			asked = 0 < tapped.Count;
@@ -159,18 +166,28 @@ namespace Game.Tests
 		[Fact]
 		public void BootsToHomeAndReusesTheSavedAccountAfterAReboot()
 		{
-			// The first start: a new account.
+			// The first start: the terms in the built-in texts, a new account.
 			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, m_Program.FirstScenes);
 			Assert.True(m_Program.FirstAsked);
+			Assert.Equal("利用規約とプライバシーポリシーをお読みのうえ、同意してください。", TermsMessage);
 			bool asked;
 			string account = Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id;
 			Assert.False(string.IsNullOrEmpty(account));
 
-			// Back to the first scene: the saved account logs in and the agreed terms are not asked again.
+			// Back to the first scene: the saved account logs in and the agreed terms are not asked again; the sound files
+			// installed before are found by their hashes and not downloaded again.
 			var oldRoot = CurrentRoot();
+			var console = Console.Out;
+			var output = new StringWriter();
+			Console.SetOut(output);
 			Assert.True(App.AppInterface.Reboot());
-			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, RunToHome(oldRoot, out asked));
+			var scenes = RunToHome(oldRoot, out asked);
+			Console.SetOut(console);
+			Assert.Equal(new[] { "Boot", "EndPoint", "AgreePolicy", "Title", "GetMasterData", "Home" }, scenes);
 			Assert.False(asked);
+			Assert.Contains("[SoundCache] SameHash :BGM", output.ToString());
+			Assert.Contains("[SoundCache] SameHash :Voice", output.ToString());
+			Assert.DoesNotContain("[SoundDownloadUrl]", output.ToString());
 			Assert.Equal(account, Zenlavan.WebAPI.APIEnvironment.AccountData.gameuser_id);
 		}
 

@@ -152,12 +152,12 @@ namespace Game.Tests
 			Host.Command.Tap(AGE + "/Window_Base/Toggle_Display");
 			Host.Command.Tap(AGE + "/Window_Confirm/Button_Y_Child");
 			Assert.True(Frames.RunUntil(() => !Shown(AGE) && Shown(SHOP_POP + "/Item/Item/Button_Y_Child"), 20));
-			Assert.Equal("GemBuyPop", TextOf(SHOP_POP + "/Item/Item/Text"));
+			Assert.Equal("100 gemsを購入しますか？", TextOf(SHOP_POP + "/Item/Item/Text"));
 
-			// The store takes no purchase here: the code's own message, and nothing is granted.
+			// The store takes no purchase here: its message, and nothing is granted.
 			Host.Command.Tap(SHOP_POP + "/Item/Item/Button_Y_Child");
 			Assert.True(RunUntilShown(DIALOG + "/Message"));
-			Assert.Equal("PaymentNotAvailable", TextOf(DIALOG + "/Message"));
+			Assert.Equal("現在、購入はご利用いただけません。", TextOf(DIALOG + "/Message"));
 			Host.Command.Tap(DIALOG + "/Button_C");
 			Settle();
 			Assert.Equal(new[] { gems, gold }, new[] { TextOf(GEMS), TextOf(GOLD) });
@@ -169,7 +169,7 @@ namespace Game.Tests
 			Assert.True(RunUntilShown(SHOP_POP + "/Item/Item/Button_Y_Child"));
 			Settle();
 			Assert.False(Shown(AGE));
-			Assert.Equal("GemBuyPop", TextOf(SHOP_POP + "/Item/Item/Text"));
+			Assert.Equal("100 gemsを購入しますか？", TextOf(SHOP_POP + "/Item/Item/Text"));
 		}
 
 		[Fact]

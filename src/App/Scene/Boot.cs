@@ -6,7 +6,7 @@ namespace App.Scene
 {
 	/// <summary>
 	/// The first scene under Root: the loading indicator, the UI root that menus and dialogs go under,
-	/// the dialog base, the built-in texts; then the endpoint.
+	/// the dialog base, the built-in texts and sound; then the endpoint.
 	/// </summary>
 	[SLua.DoNotToLua]
 	public class Boot : SceneBase
@@ -50,6 +50,9 @@ namespace App.Scene
 			LocalizeLoader.Initialize();
 			var localize = LocalizeLoader.SetupBuiltin();
 			while (localize.MoveNext()) { yield return null; }
+			SoundLoader.Initialize();
+			var sound = SoundLoader.SetupBuiltin();
+			while (sound.MoveNext()) { yield return null; }
 
 			// The options kept in the save data become the config in use.
 			var config = SingletonGO<SaveDataManager>.Instance.Load<ConfigSave>();

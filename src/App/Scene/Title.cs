@@ -10,7 +10,8 @@ using App.WebAPI;
 namespace App.Scene
 {
 	/// <summary>
-	/// The title: downloads the resource packs from the download address that EndPoint received, then logs in with the saved
+	/// The title: downloads the resource, sound and localisation packs from the download address that EndPoint received, installs
+	/// the sound files that the sound mapper names and loads the downloaded texts, then logs in with the saved
 	/// account (a first run gets a new account from the login's answer, saves it and sets the game up with InitGame).
 	/// Start goes on to the master data and Home; Takeover opens the takeover code pop-up (it reboots on success).
 	/// </summary>
@@ -64,21 +65,30 @@ namespace App.Scene
 
 		private IEnumerator titleCoroutine()
 		{
-			// The packs of the resource group: ResourceLoader finds the asset bundles there.
-			string group = ResourceLoader.PackGroup;
-			var packs = Singleton<PackFileManager>.GetInstance(true).LoadSetupFromOuter(group, Settings.Alias.DownloadURL + "/" + group, null, Settings.Alias.VersionURL, FILE_LIST, null);
-			while (packs.MoveNext()) { yield return null; }
-			var status = SingletonGO<DownloadPackFileManager>.GetInstance(true).LoadStatus;
-			if (DownloadPackFileManager.LoadStatusType.COMPLETED != status)
+			// The packs of the resource group (ResourceLoader finds the asset bundles there), the sound group's and the
+			// localisation group's (their mappers and the files they name).
+			foreach (string group in new[] { ResourceLoader.PackGroup, SoundLoader.GROUP_SOUND, LocalizeLoader.GROUP_LOCALIZE })
 			{
-				AppDebug.DebugLog.PrintError("Title", "Pack download failed: {0}", status);
-				LocalSystem<NowLoading>.Instance.EndLoading();
-				var dialog = CmnDialogUtil.CreateOneButtonWithTextIdCoroutine(0, "Network_NetworkError", 0, "Network_Title", null);
-				while (dialog.MoveNext()) { yield return null; }
-				AppInterface.Reboot();
-				yield break;
+				var packs = Singleton<PackFileManager>.GetInstance(true).LoadSetupFromOuter(group, Settings.Alias.DownloadURL + "/" + group, null, Settings.Alias.VersionURL, FILE_LIST, null);
+				while (packs.MoveNext()) { yield return null; }
+				var status = SingletonGO<DownloadPackFileManager>.GetInstance(true).LoadStatus;
+				if (DownloadPackFileManager.LoadStatusType.COMPLETED != status)
+				{
+					AppDebug.DebugLog.PrintError("Title", "Pack download failed: {0}", status);
+					LocalSystem<NowLoading>.Instance.EndLoading();
+					var dialog = CmnDialogUtil.CreateOneButtonWithTextIdCoroutine(0, "Network_NetworkError", 0, "Network_Title", null);
+					while (dialog.MoveNext()) { yield return null; }
+					AppInterface.Reboot();
+					yield break;
+				}
+				AppDebug.DebugLog.PrintNC("Title packs {0}: {1}", group, string.Join(",", SingletonGO<DownloadPackFileManager>.Instance.LatestDownloadList.ToArray()));
 			}
-			AppDebug.DebugLog.PrintNC("Title packs {0}: {1}", group, string.Join(",", SingletonGO<DownloadPackFileManager>.Instance.LatestDownloadList.ToArray()));
+			// The sound files that the sound mapper names (those not cached yet), under the loading indicator as the packs;
+			// then the downloaded texts.
+			var sound = SoundLoader.SetupDownload(null);
+			while (sound.MoveNext()) { yield return null; }
+			var localize = LocalizeLoader.SetupDownload();
+			while (localize.MoveNext()) { yield return null; }
 
 			var login = loginCoroutine();
 			while (login.MoveNext()) { yield return login.Current; }
