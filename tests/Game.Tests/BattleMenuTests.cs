@@ -4,45 +4,83 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Zenlavan;
+using App;
 using App.Scene;
 using static Game.Tests.Steps;
 
 namespace Game.Tests
 {
-	/// <summary>Home's battle menus, entered as a player does; with no stage scene here the battle goes back to Home.</summary>
+	/// <summary>Home's battle menus, entered as a player does: the battle is played on its stage and comes back to Home.</summary>
 	[Collection("Program")]
 	public class BattleMenuTests
 	{
 		const string AD_CLOSE = "/UIRootMain/UI_Canvas_Advertisement/UI_Layout_Advertisement/DownRoot/DownBG/Button_N";
 		const string DIALOG = "/UIRootMain/CmnDialog/Window";
 		const string ANNOUNCE = "/UIRootMain/UI_Canvas_POP_MenuBattle_Announce/UI_Layout_BattleSetting_Announce/Window/Button_N";
+		const string ATTACK = "/BattleSystems/UI/ControlUI/Type05/RightButtons/NearAttack";
 
 		public BattleMenuTests(ProgramFixture program) { }
 
 		[Fact]
-		public void TheSoloAndTutorialBattlesLeaveHomeForTheirScenesAndComeBackToHome()
+		public void TheSoloBattleIsPlayedToItsEndWithAHitAndTheTutorialShowsItsFirstStep()
 		{
 			RebootToHome();
 			Settle();
 
-			// BattleAlone: its pop-up starts the battle by itself once the offline room is joined (Button_N would cancel).
+			// BattleAlone: its pop-up starts the battle by itself once the offline room is joined (Button_N would cancel). The
+			// player and the NPC start at their points; the attack button's hit lowers the NPC's life; the time ends the battle.
 			bool announced;
-			Assert.Equal(new[] { "Home", "BattleAlone", "Home" }, Battle("/BattleAlone", out announced));
+			Vector3 player = Vector3.one, npc = Vector3.one;
+			float life = 0f;
+			bool hit = false;
+			int points = Points();
+			Assert.Equal(new[] { "Home", "BattleAlone", "Home" }, Battle("/BattleAlone", out announced, () =>
+			{
+				GameFlowManager flow = LocalSystem<GameFlowManager>.Instance;
+				NpcCharacter pawn = UnityEngine.Object.FindObjectOfType<NpcCharacter>();
+				if (null == flow || null == pawn || !flow.IsBattle()) return;
+				if (0f == life)
+				{
+					player = LocalSystem<CharacterManager>.Instance.MainCharacter.transform.position;
+					npc = pawn.transform.position;
+					life = pawn.Status.Life;
+				}
+				hit |= pawn.Status.Life < life;
+				if (!hit && 0 == Time.frameCount % 10) Host.Command.Tap(ATTACK);
+			}));
 			Assert.True(announced);
+			Assert.Equal(new Vector3(0, 0, 0), player);		// Stage01's respawn point, and its NPC's
+			Assert.Equal(new Vector3(0, 0, 2), npc);
+			Assert.True(hit);
+			Assert.True(points < Points());				// EndBattle gave the player the battle's points
 			Assert.Equal(Home.eFrom.BATTLE, CurrentRoot().GetSubScene<Home>(true).EntryParam);
 
-			// BattleTutorial: no pop-up; back to Home from TITLE the first time (it clears the first-battle tutorial), then from BATTLE.
+			// BattleTutorial: no pop-up; its first step's window and message (the steps wait for the player's first move);
+			// back to Home from TITLE the first time (it clears the first-battle tutorial), then from BATTLE.
 			bool first = !SingletonGO<App.TutorialManager>.Instance.CheckCleared(App.TutorialDefine.Kind.BATTLE_FIRST);
-			Assert.Equal(new[] { "Home", "BattleTutorial", "Home" }, Battle("/BattleTutorial", out announced));
+			string message = null;
+			Assert.Equal(new[] { "Home", "BattleTutorial", "Home" }, Battle("/BattleTutorial", out announced, () =>
+			{
+				message = message ?? (Shown("/BattleSystems/UI/Message/Window") ? TextOf("/BattleSystems/UI/Message/Window/Text") : null);
+			}));
+			Assert.False(string.IsNullOrEmpty(message));
 			Assert.Equal(first ? Home.eFrom.TITLE : Home.eFrom.BATTLE, CurrentRoot().GetSubScene<Home>(true).EntryParam);
 			Assert.True(SingletonGO<App.TutorialManager>.Instance.CheckCleared(App.TutorialDefine.Kind.BATTLE_FIRST));
 		}
 
+		/// <summary>The player's points, as the server has them now.</summary>
+		static int Points()
+		{
+			var read = SingletonGO<UserDataManager>.Instance.GetDataSerializer(1u, true).GetEnumerator();
+			Assert.True(Frames.RunUntil(() => !read.MoveNext()));
+			return SingletonGO<UserDataManager>.Instance.GetData<UDPlayerData>().PlayerData.btooomPoint;
+		}
+
 		/// <summary>
-		/// Taps the Home menu button (closing the notice banner and the menu's tutorial notice on the way) and runs frames
-		/// until a new Home is up, noting the root scenes in turn.
+		/// Taps the Home menu button (closing the notice banner, the menu's tutorial notice and the tutorial's windows on the
+		/// way) and runs frames until a new Home is up, noting the root scenes in turn; inBattle runs each frame of the battle scene.
 		/// </summary>
-		static List<string> Battle(string button, out bool announced)
+		static List<string> Battle(string button, out bool announced, Action inBattle)
 		{
 			var scenes = new List<string>();
 			SceneBase last = null;
@@ -51,6 +89,7 @@ namespace Game.Tests
 			{
 				var scene = CurrentRoot().GetSubScene<SceneBase>(true);
 				if (null != scene && !ReferenceEquals(scene, last)) { scenes.Add(scene.GetType().Name); last = scene; }
+				if (scene is BattleBase) inBattle();
 				popup |= Shown(ANNOUNCE);
 				if (Tappable(AD_CLOSE)) Host.Command.Tap(AD_CLOSE);
 				else if (!tapped && Tappable(HOME_MENU + button)) { Host.Command.Tap(HOME_MENU + button); tapped = true; }
