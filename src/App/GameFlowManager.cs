@@ -193,6 +193,10 @@ namespace App
 			}
 			UDPlayerData playerData = SingletonGO<UserDataManager>.Instance.GetData<UDPlayerData>();
 			PunMng.SetGameStartStatus(null != playerData ? playerData.PlayerData.mainDeckId : 0);
+			foreach (CharacterCore member in members)
+			{
+				AppDebug.DebugLog.PrintNC("GameFlow {0} at {1}", member.name, member.transform.position);
+			}
 			if (PUNUtil.IsMaster() && null != PhotonNetwork.room)
 			{
 				PhotonNetwork.room.SetCustomProperties(new Hashtable { { "BS", (int)NetworkDefine.BattleState.Play } });
