@@ -237,6 +237,9 @@ namespace App
 		{
 			while(true){
 
+				// Player data marked for update (a present taken, points claimed) is read again first.
+				var userData = SingletonGO<UserDataManager>.Instance.GetDataSerializer(UserDataManager.eFLAG.PLAYER).GetEnumerator();
+				while (userData.MoveNext()) { yield return null; }
 				UpdateHeaderInfo();
 				
 				yield return new WaitForSeconds(5.0f);

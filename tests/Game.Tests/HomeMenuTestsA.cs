@@ -22,6 +22,7 @@ namespace Game.Tests
 		const string CAMP = "/UIRootMain/UI_Canvas_Home_Camp/UI_Layout_Home_Camp/Window/Sales";
 		const string BOX = "/UIRootMain/UI_Canvas_Box/UI_Layout_Box/Tab_Anim";
 		const string BOX_ROWS = BOX + "/ScrollView_All/ScrollView/BoxListView/Viewport/Content";
+		const string HEADER = "/UIRootMain/UI_Canvas_Home/UI_Parts_Header/Window";
 
 		public HomeMenuTestsA(ProgramFixture program) { }
 
@@ -124,6 +125,11 @@ namespace Game.Tests
 			Assert.True(Frames.RunUntil(() => Idle() && 0 < Rows(BOX_ROWS).Count, 20));
 			int count = int.Parse(TextOf(BOX + "/Text_Num"));
 			Assert.Equal(count, Rows(BOX_ROWS).Count);
+			// What the presents hold of TC and gems, which the header shows once they are taken.
+			var held = Rows(BOX_ROWS).SelectMany(r => ((App.WebAPI.API_GetPresentList.ResultData)Data(r)).present).ToList();
+			int gold = int.Parse(TextOf(HEADER + "/Gold/Text_Gold_Num")) + held.Where(i => "money" == i.itemId).Sum(i => i.count);
+			int gems = int.Parse(TextOf(HEADER + "/Item/Text_Item_Num")) + held.Where(i => "unpaidPoint" == i.itemId).Sum(i => i.count);
+			Assert.True(0 < held.Count(i => "money" == i.itemId));
 			string taken = Rows(BOX_ROWS)[0].name;
 
 			Host.Command.Tap(BOX_ROWS + "/" + taken + "/All/Button");
@@ -134,6 +140,7 @@ namespace Game.Tests
 
 			Host.Command.Tap(BOX + "/Button_ReceiveAll");
 			Assert.True(Frames.RunUntil(() => Idle() && "0" == TextOf(BOX + "/Text_Num") && 0 == Rows(BOX_ROWS).Count, 20));
+			Assert.True(Frames.RunUntil(() => gold.ToString() == TextOf(HEADER + "/Gold/Text_Gold_Num") && gems.ToString() == TextOf(HEADER + "/Item/Text_Item_Num"), 20));
 		}
 
 		/// <summary>Character, Present: the first costume that can be given and has showy points (of the top, bottom or accessory tab) goes to the navigator.</summary>

@@ -21,6 +21,7 @@ namespace Game.Tests
 		const string AWARD_LIST = "/UIRootMain/UI_Canvas_POP_Common_Achievement/UI_Layout_POP_Common_Achievement/Window/ScrollView_Achievement/ScrollView/AchievementListView";
 		const string BETA = "/UIRootMain/UI_Canvas_POP_BetaTakeOver/UI_Layout_POP_BetaTakeOver/Window/Point/Set";
 		const string DIALOG = "/UIRootMain/CmnDialog/Window";
+		const string GEMS = "/UIRootMain/UI_Canvas_Home/UI_Parts_Header/Window/Item/Text_Item_Num";
 		readonly ProgramFixture m_Program;
 
 		public HomeMenuTestsB(ProgramFixture program)
@@ -133,6 +134,7 @@ namespace Game.Tests
 			Assert.True(RunUntilShown(BETA + "/Window_Base/Button_Y_Child"));
 			Settle();
 			var disp = GameObject.Find(BETA).GetComponent<Animator>();
+			int gems = int.Parse(TextOf(GEMS));
 
 			// By the sign-in: nobody is signed in, so no Garnorex id is linked: the not-linked window.
 			Host.Command.Tap(BETA + "/Window_Base/Button_Y_Child");
@@ -155,11 +157,12 @@ namespace Game.Tests
 			Assert.True(disp.GetBool("NG01"));
 			Assert.False(disp.GetBool("OK"));
 
-			// A beta account's code: its points are received.
+			// A beta account's code: its points are received, and the header shows them.
 			Host.Command.Type(BETA + "/Window_CodeInput/Button_Code/Window/InputField", "BETA0002");
 			Host.Command.Tap(BETA + "/Window_CodeInput/Button_Y_Child");
 			Settle();
 			Assert.True(disp.GetBool("OK"));
+			Assert.True(Frames.RunUntil(() => (gems + 500).ToString() == TextOf(GEMS), 20));
 		}
 
 		[Fact]
