@@ -198,7 +198,7 @@ namespace GameServer
 			return new JsonObject { ["dataList"] = new JsonArray { new JsonObject { ["result"] = "TRUE" } } };
 		}
 
-		/// <summary>LockCostume: the listed costumes of the owner are locked (not fed to a combine).</summary>
+		/// <summary>LockCostume: the listed costumes are the owner's locked set (not fed to a combine); the others are unlocked.</summary>
 		JsonNode LockCostume(Dictionary<string, string> form, JsonObject res)
 		{
 			Player p = Session(form);
@@ -212,6 +212,7 @@ namespace GameServer
 				if (c == null) return Fail(res, "not_owned", 200003);
 				rows.Add(c);
 			}
+			foreach (JsonNode c in list) if (Int(c["status"]) == CostumeLocked) c["status"] = 0;
 			foreach (JsonNode c in rows) c["status"] = CostumeLocked;
 			return new JsonObject { ["dataList"] = new JsonArray { new JsonObject { ["result"] = "TRUE" } } };
 		}

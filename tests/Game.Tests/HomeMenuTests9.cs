@@ -181,7 +181,7 @@ namespace Game.Tests
 			string row = AVATAR_LIST + "/Viewport/Content/item" + drawn.costumeId;
 			OpenCharacterMenu("/Button_Avatar", AVATAR_LIST + "/Viewport/Content/item1");
 
-			// The worn top (item1) locked, the drawn costume put on; leaving sends LockCostume and SetCostume.
+			// The worn top (item1) and the drawn costume locked, the drawn costume put on; leaving sends LockCostume and SetCostume.
 			Host.Command.Tap(AVATAR_LIST + "/Viewport/Content/item1");
 			Assert.Equal("Jacket", TextOf(AVATAR + "/Status/Text_Name"));
 			Host.Command.Tap(AVATAR + "/Status/Button_Lock");
@@ -192,17 +192,29 @@ namespace Game.Tests
 			Assert.False(Shown(row + "/Fade/Icon_E"));
 			Host.Command.Tap(row);
 			Assert.True(Shown(row + "/Fade/Icon_E"));
+			Host.Command.Tap(AVATAR + "/Status/Button_Lock");
 			LeaveToCharacterMenu();
 
-			// Read again: the top is marked locked and the drawn costume is worn.
+			// Read again: both are marked locked and the drawn costume is worn; the drawn one unlocked.
 			OpenCharacterMenu("/Button_Avatar", AVATAR_LIST + "/Viewport/Content/item1");
 			Assert.True(Shown(AVATAR_LIST + "/Viewport/Content/item1/Fade/Icon_Lock"));
 			ShowTab(AVATAR_LIST, drawn);
 			Assert.Equal(row, WornRow(AVATAR_LIST));
+			Assert.True(Shown(row + "/Fade/Icon_Lock"));
+			Host.Command.Tap(row);	// an accessory is taken off by this second tap
+			Host.Command.Tap(AVATAR + "/Status/Button_Lock");
+			Assert.Equal("UNLOCK", TextOf(AVATAR + "/Status/Button_Lock/Text"));
 
-			// Dressed as before (an accessory is taken off by a second tap).
-			Host.Command.Tap(null != worn ? worn : row);
+			// Dressed as before.
+			if (null != worn) Host.Command.Tap(worn);
 			Assert.Equal(worn, WornRow(AVATAR_LIST));
+			LeaveToCharacterMenu();
+
+			// The unlock holds: only the top is read back locked.
+			OpenCharacterMenu("/Button_Avatar", AVATAR_LIST + "/Viewport/Content/item1");
+			Assert.True(Shown(AVATAR_LIST + "/Viewport/Content/item1/Fade/Icon_Lock"));
+			ShowTab(AVATAR_LIST, drawn);
+			Assert.False(Shown(row + "/Fade/Icon_Lock"));
 			LeaveToCharacterMenu();
 		}
 
