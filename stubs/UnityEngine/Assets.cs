@@ -121,7 +121,7 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		// A view: a placeholder prefab whose listed objects are RectTransforms with the listed components (and "inactive" for one saved inactive).
+		// A view: a placeholder prefab whose listed objects are RectTransforms with the listed components and their saved values (and "inactive" for one saved inactive).
 		static Object View(string name, List<string> lines, Type type)
 		{
 			var go = GameObject.Asset(name);
@@ -132,17 +132,28 @@ namespace UnityEngine
 				var path = (colon < 0 ? line : line.Substring(0, colon)).Trim();
 				var t = path == "." ? go.transform : go.transform.Find(path);
 				if (colon < 0) continue;
+				Component last = null;
 				foreach (var typeName in line.Substring(colon + 1).Split(' ', StringSplitOptions.RemoveEmptyEntries))
 				{
 					// "inactive": the object is saved inactive in the prefab.
 					if (typeName == "inactive") { t.gameObject.SetActive(false); continue; }
+					// "name=value": a saved value of the component named before it (a path in this view for a component).
+					int eq = typeName.IndexOf('=');
+					if (eq > 0) { SetValue(last, typeName.Substring(0, eq), typeName.Substring(eq + 1), go.transform); continue; }
 					var comp = Array.Find(typeof(GameObject).Assembly.GetTypes(), c => c.Name == typeName && typeof(Component).IsAssignableFrom(c));
 					if (comp == null) throw new ArgumentException("view " + name + ": no component " + typeName);
-					t.gameObject.AddComponent(comp);
+					last = t.gameObject.AddComponent(comp);
 				}
 			}
 			if (type == typeof(Object) || type == typeof(GameObject)) return go;
 			return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : Resources.MakeAsset(name, type);
+		}
+		static void SetValue(Component comp, string name, string text, Transform root)
+		{
+			var prop = comp.GetType().GetProperty(name);
+			var type = prop.PropertyType;
+			prop.SetValue(comp, typeof(Component).IsAssignableFrom(type) ? root.Find(text).GetComponent(type)
+				: type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture));
 		}
 		public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary, uint crc) { return LoadFromMemoryAsync(binary); }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -267,9 +268,15 @@ namespace Game.Tests
 			Assert.True(Frames.RunUntil(() => !Shown(CREATE) && Shown(CHARACTER + "/Button_Making"), 20));
 			Settle();
 
-			// Female, then the last page's Next; the ticket's dialog: yes (SetAppearanceData).
+			// Making shows the saved look (data/player.json); the hair colour alone changed, then the last page's Next; the
+			// ticket's dialog: yes (SetAppearanceData).
 			OpenMaking();
-			Host.Command.Tap(CREATE + "/UI_Layout_Character_Create_1/male_female_Root/female");
+			var before = SingletonGO<App.UserDataManager>.Instance.GetData<App.UDAppearance>().GetAppearance().dataList;
+			Assert.Equal(new[] { "Light", "Face 1", "Short hair", "Brown", "Dark brown", "Voice M1" }, new[] {
+				"/UI_Layout_Character_Create_1/ChrCreate/height_weight_Root/Skin_Color/Text", "/UI_Layout_Character_Create_3/Button_Head/fade/face_Type/Text",
+				"/UI_Layout_Character_Create_3/Button_Head/fade/Hair_Style/Text", "/UI_Layout_Character_Create_3/Button_Head/fade/Hair_Color/Text",
+				"/UI_Layout_Character_Create_3/Button_Head/fade/Eye_Color/Text", "/UI_Layout_Character_Create_4/Player_Voice2/Text" }.Select(t => TextOf(CREATE + t)));
+			Host.Command.Tap(HEAD + "/Button_Hair_Color_Right");
 			Host.Command.Tap(CREATE + "/UI_Layout_Character_Create_4/Next_Root/Button_Next");
 			Assert.True(RunUntilShown(DIALOG + "/Button_R"));
 			Assert.Equal("ConfirmUseAvatarTicket", TextOf(DIALOG + "/Message"));
@@ -278,7 +285,9 @@ namespace Game.Tests
 			// Back on the character menu, one ticket fewer; the appearance Home reads is the new one, the name kept.
 			Assert.True(Frames.RunUntil(() => !Shown(CREATE) && Shown(tickets) && (ticket - 1).ToString() == TextOf(tickets), 20));
 			var appearance = SingletonGO<App.UserDataManager>.Instance.GetData<App.UDAppearance>().GetAppearance().dataList;
-			Assert.Equal("FEMALE", appearance.gender);
+			Assert.NotEqual(before.HairColor, appearance.HairColor);
+			Assert.Equal(new object[] { before.gender, before.hairPart, before.facePart, before.voice, before.SkinColor, before.EyeColor, before.bodyScale, before.headScale, before.breastScale, before.spineScale, before.hipScale, before.armsScale, before.legsScale },
+				new object[] { appearance.gender, appearance.hairPart, appearance.facePart, appearance.voice, appearance.SkinColor, appearance.EyeColor, appearance.bodyScale, appearance.headScale, appearance.breastScale, appearance.spineScale, appearance.hipScale, appearance.armsScale, appearance.legsScale });
 			Assert.Equal("Player", appearance.nickname);
 			Assert.Equal("Player", TextOf(HEADER + "/Name/Text_Name"));
 		}

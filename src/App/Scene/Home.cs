@@ -58,8 +58,8 @@ namespace App.Scene
 
 		private IEnumerator startCoroutine()
 		{
-			// The player data the header shows.
-			var userData = SingletonGO<UserDataManager>.Instance.GetDataSerializer(0x01u).GetEnumerator();
+			// The player data the header shows; the appearance and the worn costumes the player's model on the stage is made of.
+			var userData = SingletonGO<UserDataManager>.Instance.GetDataSerializer((uint)(E_UD_UPDATE.FLG_PLAYER | E_UD_UPDATE.FLG_APPEARANCE | E_UD_UPDATE.FLG_EQUIP)).GetEnumerator();
 			while (userData.MoveNext()) { yield return null; }
 
 			Transform rootMain = UIManager.GetInstance().GetRootContent("UIRootMain");
