@@ -507,6 +507,7 @@ namespace Game.Tests
 			Host.Command.Tap(OPTION + "/SettingRoot/Camera/Toggle_YRev");
 			Host.Command.Tap(OPTION + "/SettingRoot/Graphic" + graphic);
 			Assert.True(IsOn(OPTION + "/SettingRoot/Graphic" + graphic));
+			Assert.Single(new[] { "/Toggle_High", "/Toggle_Middle", "/Toggle_Low" }, t => IsOn(OPTION + "/SettingRoot/Graphic" + t));
 			Host.Command.Tap(OPTION + "/Button_N");
 			Assert.True(Frames.RunUntil(() => !Shown(OPTION), 20));
 			Settle();

@@ -52,6 +52,11 @@ namespace Game.Tests
 			Assert.Equal(new[] { "2", "STAGE 3", "Himiko", "1500" }, new[] { top[1]["Text_No"], top[1]["Text_Stage"], top[1]["Text_Name"], top[1]["Text_Pt"] });
 			for (int i = 0; i < top.Count; i++) Assert.Equal((i + 1).ToString(), top[i]["Text_No"]);
 
+			// Tapped again, the tab on stays the only one on.
+			Host.Command.Tap(RANKING + "/Tab_List/Button_Top10");
+			Settle();
+			Assert.Equal(new[] { false, true, false }, new[] { "Button_MyRanking", "Button_Top10", "Button_Watch" }.Select(b => GameObject.Find(RANKING + "/Tab_List/" + b).GetComponent<Toggle>().isOn));
+
 			// Watch: the two players this player watches, at their places.
 			Host.Command.Tap(RANKING + "/Tab_List/Button_Watch");
 			Settle();

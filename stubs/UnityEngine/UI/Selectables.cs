@@ -1,5 +1,6 @@
-// Stand-in for Unity uGUI (controls): Selectable, Button, Toggle, Slider, Scrollbar, InputField holding values and raising events.
+// Stand-in for Unity uGUI (controls): Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField holding values and raising events.
 using System;
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -49,6 +50,7 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
 		[SerializeField] private bool m_IsOn;
+		[SerializeField] private ToggleGroup m_Group;
 
 		public bool isOn
 		{
@@ -56,16 +58,51 @@ namespace UnityEngine.UI
 			set
 			{
 				if (m_IsOn == value) return;
+				// In a group that allows no switching off, the toggle on stays on until another of the group turns on.
+				if (!value && m_Group != null && IsActive() && !m_Group.allowSwitchOff && !m_Group.AnyTogglesOn(this)) return;
 				m_IsOn = value;
+				if (value && m_Group != null && IsActive()) m_Group.NotifyToggleOn(this);
 				onValueChanged.Invoke(value);
 			}
 		}
+
+		// The group: an active toggle is a member of it (the others of the group turn off when this one turns on).
+		public ToggleGroup group
+		{
+			get { return m_Group; }
+			set { OnDisable(); m_Group = value; if (IsActive()) OnEnable(); }
+		}
+
+		void OnEnable()
+		{
+			if (m_Group == null) return;
+			m_Group.m_Toggles.Add(this);
+			if (m_IsOn) m_Group.NotifyToggleOn(this);
+		}
+
+		void OnDisable() { if (m_Group != null) m_Group.m_Toggles.Remove(this); }
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
 			if (!IsActive() || !IsInteractable()) return;
 			isOn = !isOn;
 		}
+	}
+
+	public class ToggleGroup : UIBehaviour
+	{
+		[SerializeField] private bool m_AllowSwitchOff;
+		[NonSerialized] internal List<Toggle> m_Toggles = new List<Toggle>();
+
+		public bool allowSwitchOff { get { return m_AllowSwitchOff; } set { m_AllowSwitchOff = value; } }
+
+		public void NotifyToggleOn(Toggle toggle)
+		{
+			foreach (var t in m_Toggles.ToArray()) if (t != toggle) t.isOn = false;
+		}
+
+		// Whether a toggle of the group other than the one given is on.
+		public bool AnyTogglesOn(Toggle but = null) { return m_Toggles.Exists(t => t != but && t.isOn); }
 	}
 
 	public class Slider : Selectable
