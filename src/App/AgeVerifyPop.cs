@@ -59,6 +59,9 @@ namespace App
 			}
 		}
 
+		// The server keeps the player as adult: SetAdultStatus succeeded while this pop-up was open (it lasts the shop's visit).
+		public bool IsAdultSaved { get; private set; }
+
 		// 課金ＯＫか？
 		public bool IsPaymentOK {
 			get {
@@ -283,6 +286,7 @@ namespace App
 		private void ApiSetAdultStatusCBComplete(string result_info, int result_code, API_SetAdultStatus.ResultList result)
 		{
 			AppDebug.Debug.Log("Suppress Complete");
+			IsAdultSaved = true;
 		}
 
 		private EnhancedEnumerator ApiSetAdultStatusCBError(string result_info, int result_code)

@@ -163,6 +163,14 @@ namespace Game.Tests
 			Settle();
 			Assert.Equal(new[] { gems, gold }, new[] { TextOf(GEMS), TextOf(GOLD) });
 
+			// The same visit asks no more.
+			Host.Command.Tap(SHOP_POP + "/Item/Button_N");
+			Assert.True(Frames.RunUntil(() => !Shown(SHOP_POP + "/Item/Item/Button_Y_Child"), 20));
+			Host.Command.Tap(GEM_ITEM);
+			Assert.True(RunUntilShown(SHOP_POP + "/Item/Item/Button_Y_Child"));
+			Settle();
+			Assert.False(Shown(AGE));
+
 			// The server keeps the age: after a reboot the gem pop-up comes without the check.
 			RebootToHome();
 			OpenShop();

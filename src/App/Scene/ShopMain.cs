@@ -206,12 +206,13 @@ namespace App.Scene
 		}
 
 		/// <summary>
-		/// Gem purchases need the age check: a player the server knows as adult goes on at once; otherwise the
-		/// age pop-up asks, and onOk runs only when it ends with the purchase allowed.
+		/// Gem purchases need the age check: a player the server knows as adult (by the shop list, or saved by the
+		/// age pop-up since) goes on at once; otherwise the age pop-up asks, and onOk runs only when it ends with the
+		/// purchase allowed.
 		/// </summary>
 		public void CheckAgeVerify(API_GetShopList.ResultList shopData, Action onOk)
 		{
-			if (null != shopData && 0 != shopData.adultFlag)
+			if ((null != shopData && 0 != shopData.adultFlag) || (null != m_AgeVerifyPop && m_AgeVerifyPop.IsAdultSaved))
 			{
 				if (null != onOk) { onOk(); }
 				return;
