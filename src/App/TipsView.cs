@@ -11,6 +11,13 @@ namespace App
 		[SerializeField] Text m_Title;
 		[SerializeField] Text m_Message;
 
+		/// <summary>The texts it shows the tip in (the loading screen's, which builds it).</summary>
+		public void SetTexts(Text title, Text message)
+		{
+			m_Title = title;
+			m_Message = message;
+		}
+
 		public void StartTips()
 		{
 			var tips = null != TipsManager.Instance ? TipsManager.Instance.GetTips() : null;

@@ -194,8 +194,16 @@ namespace Game.Tests
 			Assert.True(Frames.RunUntil(() => done, 20));
 			Assert.True(tutorial.CheckCleared(App.TutorialDefine.Kind.HOME_BTLTRAINING));
 
-			// The server keeps it: after a reboot the title's list no longer has it, and no window shows.
-			RebootToHome();
+			// The server keeps it: after a reboot the title's list no longer has it, and no window shows. The long loading on
+			// the way shows a built-in tip.
+			var oldRoot = CurrentRoot();
+			Assert.True(App.AppInterface.Reboot());
+			string tip = "/NowLoading/Loading_L/Tips/Text_Title";
+			Assert.True(Frames.RunUntil(() => Shown(tip), 20));
+			Assert.Contains(TextOf(tip), new[] { "Presents", "Costumes", "Cases" });
+			bool asked;
+			RunToHome(oldRoot, out asked);
+			Assert.False(Shown(tip));
 			Assert.True(SingletonGO<App.TutorialManager>.Instance.CheckCleared(App.TutorialDefine.Kind.HOME_BTLTRAINING));
 			Assert.False(SingletonGO<App.TutorialManager>.Instance.CheckCleared(App.TutorialDefine.Kind.HOME_BTLALONE));
 		}

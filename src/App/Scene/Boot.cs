@@ -57,6 +57,11 @@ namespace App.Scene
 			var apply = SingletonGO<ConfigManager>.Instance.ApplyConfig(SingletonGO<SaveDataManager>.Instance.GetData<ConfigSave>(), false);
 			while (apply.MoveNext()) { yield return null; }
 
+			// The built-in tips, shown while a long load runs.
+			var tips = SingletonGO<TipsManager>.Instance.LoadBuiltInData();
+			while (tips.MoveNext()) { yield return null; }
+			SingletonGO<TipsManager>.Instance.SetupTipsData();
+
 			AppDebug.DebugLog.PrintNC("Boot end");
 			Exit(new EntrySceneController<EndPoint>());
 		}

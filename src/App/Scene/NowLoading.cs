@@ -7,7 +7,7 @@ namespace App.Scene
 {
 	/// <summary>
 	/// The loading indicator over every scene: a small one (S) while a menu loads, a full-screen one (L)
-	/// between scenes, with a progress count fed by AddProgressTotal/EndProgress.
+	/// between scenes, with a progress count fed by AddProgressTotal/EndProgress and a tip shown.
 	/// </summary>
 	[SLua.DoNotToLua]
 	public class NowLoading : LocalSystem<NowLoading>
@@ -31,6 +31,21 @@ namespace App.Scene
 			m_LoadingS = createPart("Loading_S", "Now Loading");
 			m_LoadingL = createPart("Loading_L", "Now Loading");
 			m_ProgressText = m_LoadingL.GetComponent<Text>();
+
+			// The tips of the long loading: TipsManager holds the view, StartLoadingL starts them and EndLoading ends them.
+			var tips = new GameObject("Tips");
+			tips.transform.SetParent(m_LoadingL.transform, false);
+			var view = tips.AddComponent<TipsView>();
+			view.SetTexts(createText(tips.transform, "Text_Title"), createText(tips.transform, "Text_Message"));
+			tips.SetActive(false);
+			if (null != TipsManager.Instance) { TipsManager.Instance.SetTipsView(view); }
+		}
+
+		private static Text createText(Transform parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent, false);
+			return go.AddComponent<Text>();
 		}
 
 		private GameObject createPart(string name, string text)
@@ -53,12 +68,14 @@ namespace App.Scene
 			m_LoadingS.SetActive(false);
 			m_LoadingL.SetActive(true);
 			updateProgress();
+			TipsManager.StartTips();
 		}
 
 		public void EndLoading()
 		{
 			m_LoadingS.SetActive(false);
 			m_LoadingL.SetActive(false);
+			TipsManager.EndTips();
 			IsWaitHost = false;
 			s_ProgressTotal = s_ProgressEnd = 0;
 		}
