@@ -138,7 +138,7 @@ namespace UnityEngine
 
 		// A view: a placeholder prefab whose listed objects are RectTransforms with the listed components (and "inactive" for one saved inactive).
 		// As a prefab names its scripts, a component is found by its type name in the loaded assemblies. "position=x,y,z" and
-		// "rotation=x,y,z" (Euler angles) give the object's local pose; "Type.field=value" a serialized value of its component
+		// "rotation=x,y,z" (Euler angles) give the object's local pose; "Type.field=value" a serialized value (or a public property) of its component
 		// (a number, string, bool, enum, a path in the same view for an object or component reference, null for one the prefab leaves unset,
 		// or a list of these separated by commas).
 		static Object View(string name, List<string> lines, Type type)
@@ -198,8 +198,10 @@ namespace UnityEngine
 			System.Reflection.FieldInfo field = null;
 			for (var ct = comp.GetType(); field == null && ct != null; ct = ct.BaseType)
 				field = ct.GetField(key.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-			if (field == null) throw new ArgumentException("view: no field " + key);
-			var ft = field.FieldType;
+			// Else a public property of the component (a uGUI one's value, a toggle's group).
+			var prop = null == field ? comp.GetType().GetProperty(key.Substring(dot + 1)) : null;
+			if (field == null && prop == null) throw new ArgumentException("view: no field " + key);
+			var ft = null != field ? field.FieldType : prop.PropertyType;
 			object value;
 			// A list or array: its items separated by commas.
 			var item = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
@@ -212,7 +214,8 @@ namespace UnityEngine
 				else value = list;
 			}
 			else value = Value(root, ft, text);
-			field.SetValue(comp, value);
+			if (null != field) field.SetValue(comp, value);
+			else prop.SetValue(comp, value);
 		}
 
 		static object Value(Transform root, Type ft, string text)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -162,6 +163,14 @@ namespace Game.Tests
 			Settle();
 			Assert.Equal(new[] { gems, gold }, new[] { TextOf(GEMS), TextOf(GOLD) });
 
+			// The same visit asks no more.
+			Host.Command.Tap(SHOP_POP + "/Item/Button_N");
+			Assert.True(Frames.RunUntil(() => !Shown(SHOP_POP + "/Item/Item/Button_Y_Child"), 20));
+			Host.Command.Tap(GEM_ITEM);
+			Assert.True(RunUntilShown(SHOP_POP + "/Item/Item/Button_Y_Child"));
+			Settle();
+			Assert.False(Shown(AGE));
+
 			// The server keeps the age: after a reboot the gem pop-up comes without the check.
 			RebootToHome();
 			OpenShop();
@@ -181,7 +190,7 @@ namespace Game.Tests
 			string row = AVATAR_LIST + "/Viewport/Content/item" + drawn.costumeId;
 			OpenCharacterMenu("/Button_Avatar", AVATAR_LIST + "/Viewport/Content/item1");
 
-			// The worn top (item1) locked, the drawn costume put on; leaving sends LockCostume and SetCostume.
+			// The worn top (item1) and the drawn costume locked, the drawn costume put on; leaving sends LockCostume and SetCostume.
 			Host.Command.Tap(AVATAR_LIST + "/Viewport/Content/item1");
 			Assert.Equal("Jacket", TextOf(AVATAR + "/Status/Text_Name"));
 			Host.Command.Tap(AVATAR + "/Status/Button_Lock");
@@ -192,17 +201,29 @@ namespace Game.Tests
 			Assert.False(Shown(row + "/Fade/Icon_E"));
 			Host.Command.Tap(row);
 			Assert.True(Shown(row + "/Fade/Icon_E"));
+			Host.Command.Tap(AVATAR + "/Status/Button_Lock");
 			LeaveToCharacterMenu();
 
-			// Read again: the top is marked locked and the drawn costume is worn.
+			// Read again: both are marked locked and the drawn costume is worn; the drawn one unlocked.
 			OpenCharacterMenu("/Button_Avatar", AVATAR_LIST + "/Viewport/Content/item1");
 			Assert.True(Shown(AVATAR_LIST + "/Viewport/Content/item1/Fade/Icon_Lock"));
 			ShowTab(AVATAR_LIST, drawn);
 			Assert.Equal(row, WornRow(AVATAR_LIST));
+			Assert.True(Shown(row + "/Fade/Icon_Lock"));
+			Host.Command.Tap(row);	// an accessory is taken off by this second tap
+			Host.Command.Tap(AVATAR + "/Status/Button_Lock");
+			Assert.Equal("UNLOCK", TextOf(AVATAR + "/Status/Button_Lock/Text"));
 
-			// Dressed as before (an accessory is taken off by a second tap).
-			Host.Command.Tap(null != worn ? worn : row);
+			// Dressed as before.
+			if (null != worn) Host.Command.Tap(worn);
 			Assert.Equal(worn, WornRow(AVATAR_LIST));
+			LeaveToCharacterMenu();
+
+			// The unlock holds: only the top is read back locked.
+			OpenCharacterMenu("/Button_Avatar", AVATAR_LIST + "/Viewport/Content/item1");
+			Assert.True(Shown(AVATAR_LIST + "/Viewport/Content/item1/Fade/Icon_Lock"));
+			ShowTab(AVATAR_LIST, drawn);
+			Assert.False(Shown(row + "/Fade/Icon_Lock"));
 			LeaveToCharacterMenu();
 		}
 
@@ -255,9 +276,15 @@ namespace Game.Tests
 			Assert.True(Frames.RunUntil(() => !Shown(CREATE) && Shown(CHARACTER + "/Button_Making"), 20));
 			Settle();
 
-			// Female, then the last page's Next; the ticket's dialog: yes (SetAppearanceData).
+			// Making shows the saved look (data/player.json); the hair colour alone changed, then the last page's Next; the
+			// ticket's dialog: yes (SetAppearanceData).
 			OpenMaking();
-			Host.Command.Tap(CREATE + "/UI_Layout_Character_Create_1/male_female_Root/female");
+			var before = SingletonGO<App.UserDataManager>.Instance.GetData<App.UDAppearance>().GetAppearance().dataList;
+			Assert.Equal(new[] { "Light", "Face 1", "Short hair", "Brown", "Dark brown", "Voice M1" }, new[] {
+				"/UI_Layout_Character_Create_1/ChrCreate/height_weight_Root/Skin_Color/Text", "/UI_Layout_Character_Create_3/Button_Head/fade/face_Type/Text",
+				"/UI_Layout_Character_Create_3/Button_Head/fade/Hair_Style/Text", "/UI_Layout_Character_Create_3/Button_Head/fade/Hair_Color/Text",
+				"/UI_Layout_Character_Create_3/Button_Head/fade/Eye_Color/Text", "/UI_Layout_Character_Create_4/Player_Voice2/Text" }.Select(t => TextOf(CREATE + t)));
+			Host.Command.Tap(HEAD + "/Button_Hair_Color_Right");
 			Host.Command.Tap(CREATE + "/UI_Layout_Character_Create_4/Next_Root/Button_Next");
 			Assert.True(RunUntilShown(DIALOG + "/Button_R"));
 			Assert.Equal("ConfirmUseAvatarTicket", TextOf(DIALOG + "/Message"));
@@ -266,7 +293,9 @@ namespace Game.Tests
 			// Back on the character menu, one ticket fewer; the appearance Home reads is the new one, the name kept.
 			Assert.True(Frames.RunUntil(() => !Shown(CREATE) && Shown(tickets) && (ticket - 1).ToString() == TextOf(tickets), 20));
 			var appearance = SingletonGO<App.UserDataManager>.Instance.GetData<App.UDAppearance>().GetAppearance().dataList;
-			Assert.Equal("FEMALE", appearance.gender);
+			Assert.NotEqual(before.HairColor, appearance.HairColor);
+			Assert.Equal(new object[] { before.gender, before.hairPart, before.facePart, before.voice, before.SkinColor, before.EyeColor, before.bodyScale, before.headScale, before.breastScale, before.spineScale, before.hipScale, before.armsScale, before.legsScale },
+				new object[] { appearance.gender, appearance.hairPart, appearance.facePart, appearance.voice, appearance.SkinColor, appearance.EyeColor, appearance.bodyScale, appearance.headScale, appearance.breastScale, appearance.spineScale, appearance.hipScale, appearance.armsScale, appearance.legsScale });
 			Assert.Equal("Player", appearance.nickname);
 			Assert.Equal("Player", TextOf(HEADER + "/Name/Text_Name"));
 		}
@@ -486,6 +515,7 @@ namespace Game.Tests
 			Host.Command.Tap(OPTION + "/SettingRoot/Camera/Toggle_YRev");
 			Host.Command.Tap(OPTION + "/SettingRoot/Graphic" + graphic);
 			Assert.True(IsOn(OPTION + "/SettingRoot/Graphic" + graphic));
+			Assert.Single(new[] { "/Toggle_High", "/Toggle_Middle", "/Toggle_Low" }, t => IsOn(OPTION + "/SettingRoot/Graphic" + t));
 			Host.Command.Tap(OPTION + "/Button_N");
 			Assert.True(Frames.RunUntil(() => !Shown(OPTION), 20));
 			Settle();

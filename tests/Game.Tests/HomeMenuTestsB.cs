@@ -21,6 +21,7 @@ namespace Game.Tests
 		const string AWARD_LIST = "/UIRootMain/UI_Canvas_POP_Common_Achievement/UI_Layout_POP_Common_Achievement/Window/ScrollView_Achievement/ScrollView/AchievementListView";
 		const string BETA = "/UIRootMain/UI_Canvas_POP_BetaTakeOver/UI_Layout_POP_BetaTakeOver/Window/Point/Set";
 		const string DIALOG = "/UIRootMain/CmnDialog/Window";
+		const string GEMS = "/UIRootMain/UI_Canvas_Home/UI_Parts_Header/Window/Item/Text_Item_Num";
 		readonly ProgramFixture m_Program;
 
 		public HomeMenuTestsB(ProgramFixture program)
@@ -50,6 +51,11 @@ namespace Game.Tests
 			Assert.Equal(new[] { "1", "STAGE 4", "Kaito", "2400" }, new[] { top[0]["Text_No"], top[0]["Text_Stage"], top[0]["Text_Name"], top[0]["Text_Pt"] });
 			Assert.Equal(new[] { "2", "STAGE 3", "Himiko", "1500" }, new[] { top[1]["Text_No"], top[1]["Text_Stage"], top[1]["Text_Name"], top[1]["Text_Pt"] });
 			for (int i = 0; i < top.Count; i++) Assert.Equal((i + 1).ToString(), top[i]["Text_No"]);
+
+			// Tapped again, the tab on stays the only one on.
+			Host.Command.Tap(RANKING + "/Tab_List/Button_Top10");
+			Settle();
+			Assert.Equal(new[] { false, true, false }, new[] { "Button_MyRanking", "Button_Top10", "Button_Watch" }.Select(b => GameObject.Find(RANKING + "/Tab_List/" + b).GetComponent<Toggle>().isOn));
 
 			// Watch: the two players this player watches, at their places.
 			Host.Command.Tap(RANKING + "/Tab_List/Button_Watch");
@@ -133,6 +139,7 @@ namespace Game.Tests
 			Assert.True(RunUntilShown(BETA + "/Window_Base/Button_Y_Child"));
 			Settle();
 			var disp = GameObject.Find(BETA).GetComponent<Animator>();
+			int gems = int.Parse(TextOf(GEMS));
 
 			// By the sign-in: nobody is signed in, so no Garnorex id is linked: the not-linked window.
 			Host.Command.Tap(BETA + "/Window_Base/Button_Y_Child");
@@ -155,11 +162,12 @@ namespace Game.Tests
 			Assert.True(disp.GetBool("NG01"));
 			Assert.False(disp.GetBool("OK"));
 
-			// A beta account's code: its points are received.
+			// A beta account's code: its points are received, and the header shows them.
 			Host.Command.Type(BETA + "/Window_CodeInput/Button_Code/Window/InputField", "BETA0002");
 			Host.Command.Tap(BETA + "/Window_CodeInput/Button_Y_Child");
 			Settle();
 			Assert.True(disp.GetBool("OK"));
+			Assert.True(Frames.RunUntil(() => (gems + 500).ToString() == TextOf(GEMS), 20));
 		}
 
 		[Fact]
@@ -186,8 +194,16 @@ namespace Game.Tests
 			Assert.True(Frames.RunUntil(() => done, 20));
 			Assert.True(tutorial.CheckCleared(App.TutorialDefine.Kind.HOME_BTLTRAINING));
 
-			// The server keeps it: after a reboot the title's list no longer has it, and no window shows.
-			RebootToHome();
+			// The server keeps it: after a reboot the title's list no longer has it, and no window shows. The long loading on
+			// the way shows a built-in tip.
+			var oldRoot = CurrentRoot();
+			Assert.True(App.AppInterface.Reboot());
+			string tip = "/NowLoading/Loading_L/Tips/Text_Title";
+			Assert.True(Frames.RunUntil(() => Shown(tip), 20));
+			Assert.Contains(TextOf(tip), new[] { "Presents", "Costumes", "Cases" });
+			bool asked;
+			RunToHome(oldRoot, out asked);
+			Assert.False(Shown(tip));
 			Assert.True(SingletonGO<App.TutorialManager>.Instance.CheckCleared(App.TutorialDefine.Kind.HOME_BTLTRAINING));
 			Assert.False(SingletonGO<App.TutorialManager>.Instance.CheckCleared(App.TutorialDefine.Kind.HOME_BTLALONE));
 		}

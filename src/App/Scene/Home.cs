@@ -58,7 +58,8 @@ namespace App.Scene
 
 		private IEnumerator startCoroutine()
 		{
-			// The player data the header shows; the deck, appearance and equipment of the player's character, which the battles take.
+			// The player data the header shows; the appearance and the worn costumes the player's model on the stage is made of,
+			// and the deck, which the battles take too.
 			var userData = SingletonGO<UserDataManager>.Instance.GetDataSerializer((uint)(E_UD_UPDATE.FLG_PLAYER | E_UD_UPDATE.FLG_DECK | E_UD_UPDATE.FLG_APPEARANCE | E_UD_UPDATE.FLG_EQUIP)).GetEnumerator();
 			while (userData.MoveNext()) { yield return null; }
 
