@@ -178,14 +178,6 @@ namespace App
 				yield return null;
 			}
 			List<CharacterCore> members = LocalSystem<CharacterManager>.Instance.Characters.FindAll(c => c is Character);
-			// Each player's points are kept from here on.
-			foreach (CharacterCore member in members)
-			{
-				if (null != LocalSystem<PointManager>.Instance)
-				{
-					LocalSystem<PointManager>.Instance.AddCharacter(member.UniqueId, 0);
-				}
-			}
 			if (!IsTutorial())
 			{
 				IEnumerator api = CallApi(new API_StartBattle(m_BattleLogId, BattleMode, members.ToArray(), null, OnApiError));
@@ -193,8 +185,13 @@ namespace App
 			}
 			UDPlayerData playerData = SingletonGO<UserDataManager>.Instance.GetData<UDPlayerData>();
 			PunMng.SetGameStartStatus(null != playerData ? playerData.PlayerData.mainDeckId : 0);
+			// Each player's points are kept from here on; where each starts is logged.
 			foreach (CharacterCore member in members)
 			{
+				if (null != LocalSystem<PointManager>.Instance)
+				{
+					LocalSystem<PointManager>.Instance.AddCharacter(member.UniqueId, 0);
+				}
 				AppDebug.DebugLog.PrintNC("GameFlow {0} at {1}", member.name, member.transform.position);
 			}
 			if (PUNUtil.IsMaster() && null != PhotonNetwork.room)
