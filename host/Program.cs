@@ -1,7 +1,9 @@
 // The start: does the Unity player's part (loads the first scene, runs frames) and the input device's and the
-// screen's part through a few lines read from standard input (tap, type, screen, wait, quit).
+// screen's part through a few lines read from standard input (tap, type, drag, screen, wait, quit).
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -86,6 +88,7 @@ namespace Host
 					if (!Command.Run(line.Trim(), ref waitFrames)) frameLimit = 0;
 				}
 				if (waitFrames > 0) waitFrames--;
+				Command.Held.RemoveAll(touch => !touch.MoveNext());
 				EngineLoop.RunFrame();
 				// Frames keep to real time, as on the device: the server answers in real time.
 				var ahead = (frame + 1) * EngineLoop.FrameStep * 1000 - clock.Elapsed.TotalMilliseconds;
@@ -100,6 +103,9 @@ namespace Host
 	/// <summary>The input lines: what a finger and an eye on the device would do.</summary>
 	public static class Command
 	{
+		/// <summary>The touches held now (drag lines), each stepped before a frame until it is lifted.</summary>
+		public static readonly List<IEnumerator> Held = new List<IEnumerator>();
+
 		/// <returns>false on quit.</returns>
 		public static bool Run(string line, ref int waitFrames)
 		{
@@ -114,6 +120,10 @@ namespace Host
 					break;
 				case "screen":
 					Console.Write(Screen());
+					break;
+				case "drag":
+					parts = line.Split(' ');
+					if (parts.Length > 4) Held.Add(Drag(parts[1], float.Parse(parts[2]), float.Parse(parts[3]), int.Parse(parts[4])));
 					break;
 				case "tap":
 					if (parts.Length > 1) Tap(line.Substring(4).Trim());
@@ -148,6 +158,26 @@ namespace Host
 			{
 				go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			}
+		}
+
+		/// <summary>
+		/// A touch held on the object, stepped before each frame: pointer down and a drag to (dx, dy) screen pixels from the
+		/// press point before each of the next n frames, then pointer up (IPointerDownHandler, IDragHandler, IPointerUpHandler).
+		/// </summary>
+		public static IEnumerator Drag(string path, float dx, float dy, int n)
+		{
+			var go = Find(path);
+			if (go == null) yield break;
+			var press = new Vector2(go.transform.position.x, go.transform.position.y);
+			var pointer = new PointerEventData(EventSystem.current) { pressPosition = press, position = press, pointerPressRaycast = new RaycastResult { gameObject = go } };
+			ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerDownHandler);
+			for (int i = 0; i < n; i++)
+			{
+				pointer.position = press + new Vector2(dx, dy);
+				ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.dragHandler);
+				yield return null;
+			}
+			ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerUpHandler);
 		}
 
 		/// <summary>Text entry into an InputField, then its end-edit event.</summary>
