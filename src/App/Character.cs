@@ -150,6 +150,8 @@ namespace App
 				m_BimCtrl = gameObject.AddComponent<BimCtrl>();
 			}
 			m_BimCtrl.SetOwner(this);
+			m_BimCtrl.SetResBimParam(new LocalParamGetter<BimParam>());
+			m_BimCtrl.Init();
 			m_SynthMatCtrl = GetComponent<SynthMatCtrl>();
 			if (null == m_SynthMatCtrl)
 			{
@@ -406,6 +408,11 @@ namespace App
 			if (!IsBattle())
 			{
 				return;
+			}
+			// Aiming with a bullet in hand: letting go of the throw button throws it.
+			if (AnimBase.eANIMNO.AIM == CurrentAnimNo && !m_ChrBehaviour.m_Throw && null != m_ThrowBimParam)
+			{
+				nAnmNo = AnimBase.eANIMNO.THROW;
 			}
 			UseSkills(m_ChrBehaviour);
 		}
@@ -737,6 +744,11 @@ namespace App
 				if (null != killer && null != killer.scoreCtrl && LocalSystem<CharacterManager>.Instance.IsMainChr(attackChr.gameObject))
 				{
 					killer.scoreCtrl.AddKillPoint(UniqueId, transform.position);
+				}
+				// The tutorial's mannequin killed by the player.
+				if (null != killer && LocalSystem<GameFlowManager>.Instance.IsTutorial() && LocalSystem<CharacterManager>.Instance.IsMainChr(attackChr.gameObject))
+				{
+					LocalSystem<BattleTutorialManager>.Instance.IsKillEnemy = true;
 				}
 			}
 			CancelGranade();

@@ -6,9 +6,9 @@ namespace App
 	/// <summary>
 	/// The hit volumes of a bullet or an explosion: a damage sphere (DamageSet) so that attacks can
 	/// hit it, and attack spheres (AttackSet, AddCollision) that carry an attack of its owner. They
-	/// are handed to CollisionManager every frame.
+	/// are handed to CollisionManager every frame. A hit of its attack is its owner's: the owner runs it.
 	/// </summary>
-	public class ShotCtrl : MonoBehaviour
+	public class ShotCtrl : MonoBehaviour, IHitMessage
 	{
 		private List<AppCollision.GeomSphere> m_DmgList = null;
 		private List<AppCollision.GeomSphere> m_AtkList = null;
@@ -62,6 +62,18 @@ namespace App
 			sphere.ofs = ofs;
 			m_AtkList.Add(sphere);
 		}
+
+		public void OnRegistHitNode(HitInfo hitInfo)
+		{
+			if (null != m_Owner && null != m_AtkCtrl)
+			{
+				m_Owner.OnRegistHitNode(hitInfo);
+			}
+		}
+
+		public void OnAtkExec(HitInfo hitInfo) { }
+		public void OnHitExec(DamegeInfo damageInfo) { }
+		public void OnDamageExec(DamegeInfo damageInfo) { }
 
 		private void LateUpdate()
 		{

@@ -159,10 +159,10 @@ namespace App
 			return Mathf.DeltaAngle(a, b);
 		}
 
-		/// <summary>Position after time of a body given force as impulse, under gravity.</summary>
+		/// <summary>Position after time of a body given force over one fixed step (as AddForce), under gravity.</summary>
 		public static Vector3 CalcPositionFromForce(Vector3 pos, Vector3 force, float time, Vector3 gravity, float mass)
 		{
-			return pos + force / mass * time + gravity * (0.5f * time * time);
+			return pos + force / mass * Time.fixedDeltaTime * time + gravity * (0.5f * time * time);
 		}
 
 		/// <summary>Sum of the arithmetic series first, first+diff, ... (count terms).</summary>
