@@ -214,8 +214,12 @@ namespace UnityEngine
 				else value = list;
 			}
 			else value = Value(root, ft, text);
+			object old = null != field ? field.GetValue(comp) : null;
 			if (null != field) field.SetValue(comp, value);
 			else prop.SetValue(comp, value);
+			// The placeholder child that the fill wired in its place goes: the prefab has no such child.
+			var oldGo = old is Component oc ? oc.gameObject : old as GameObject;
+			if (!ReferenceEquals(oldGo, null) && !ReferenceEquals(old, value) && oldGo.m_placeholder && oldGo.transform.parent == t && oldGo.name == key.Substring(dot + 1)) oldGo.transform.SetParentRaw(null);
 		}
 
 		static object Value(Transform root, Type ft, string text)
