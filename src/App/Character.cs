@@ -345,6 +345,10 @@ namespace App
 			m_ChrBehaviour.Copy(chrBehav);
 			this.Behaviour = m_ChrBehaviour;
 			UpdateMain();
+			if (null != LocalSystem<ItemManager>.Instance)
+			{
+				LocalSystem<ItemManager>.Instance.CheckGetItem(this);
+			}
 			Anmt.SetFloat(ChrDefine.APROP.Forward, Mathf.Clamp01(chrBehav.m_ForwardAmount));
 			Anmt.SetFloat(ChrDefine.APROP.Turn, chrBehav.m_TurnAmount);
 			Anmt.SetFloat(ChrDefine.APROP.Moving, chrBehav.m_Move.magnitude);

@@ -6,8 +6,8 @@ namespace App
 {
 	/// <summary>
 	/// The battle's resources: loads the battle's parameter tables, then the prefabs the battle makes
-	/// copies of (the player character "ChrPref", each bullet model and its dummy, each NPC model and
-	/// the tutorial's mannequin) into the object pools; IsInitialized tells the battle systems they can start. BattleRootDestroy removes the
+	/// copies of (the player character "ChrPref", each bullet model and its dummy, each NPC model,
+	/// the tutorial's mannequin and the field item) into the object pools; IsInitialized tells the battle systems they can start. BattleRootDestroy removes the
 	/// battle's objects when the scene is left.
 	/// </summary>
 	public class ResourceManager : LocalSystem<ResourceManager>
@@ -21,6 +21,9 @@ namespace App
 		public int m_NpcPoolSize = 4;
 		/// <summary>Name (and pool key) of the tutorial's mannequin prefab.</summary>
 		public string m_MannequinPrefabName = "ChrMannequinPref";
+		/// <summary>Name (and pool key) of the field item prefab (ItemManager's field items).</summary>
+		public string m_FieldItemPrefabName = "FieldItem_01";
+		public int m_FieldItemPoolSize = 8;
 
 		private const string LOCALPARAM_BUNDLE = "localparam/data.assetbundle";
 
@@ -98,6 +101,8 @@ namespace App
 				while (load.MoveNext()) yield return load.Current;
 			}
 			load = LoadPool(pool, m_MannequinPrefabName, m_MannequinPrefabName, 1);
+			while (load.MoveNext()) yield return load.Current;
+			load = LoadPool(pool, m_FieldItemPrefabName, m_FieldItemPrefabName, m_FieldItemPoolSize);
 			while (load.MoveNext()) yield return load.Current;
 
 			IsInitialized = true;
