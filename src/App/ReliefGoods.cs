@@ -123,6 +123,7 @@ namespace App
 			m_IsGetting = false;
 			CharacterCore chr = m_GettingChr;
 			chr.GettingGoodsId = string.Empty;
+			AppDebug.DebugLog.PrintNC("ReliefGoods {0} taken by {1}", m_Id, chr.name);
 			BattleParam param = chr.GetBattleParam();
 			Character player = chr as Character;
 			if (null != player && null != player.scoreCtrl && null != param)
@@ -134,6 +135,10 @@ namespace App
 			if (null != m_Param && !string.IsNullOrEmpty(m_Param.contentId) && null != player && null != player.GetSynthMatCtrl)
 			{
 				player.GetSynthMatCtrl.AddMaterial(m_Param.contentId, 1);
+			}
+			if (LocalSystem<GameFlowManager>.Instance.IsTutorial())
+			{
+				LocalSystem<BattleTutorialManager>.Instance.IsGetReliefGoods = true;
 			}
 			gameObject.SetActive(false);
 		}

@@ -80,17 +80,16 @@ namespace App
 			m_ConvertMachines.Clear();
 		}
 
-		/// <summary>The tutorial's drop: at the practice point named pointName (prefix "g" goods), of the given type.</summary>
-		public ReliefGoods CreateTutorialReliefGoods(string pointName, string prefix, int type)
+		/// <summary>The tutorial's drop: the ReliefGoodsParam row id, at the respawn point num of the area.</summary>
+		public ReliefGoods CreateTutorialReliefGoods(string id, string area, int num)
 		{
-			ReliefGoodsParam param = new ReliefGoodsParam { index = prefix + type, type = type, fallTime = 0f };
-			Vector3 pos = Vector3.zero;
-			GameObject point = GameObject.Find(pointName);
-			if (null != point)
+			ReliefGoodsParam param = new LocalParamGetter<ReliefGoodsParam>().Get(id);
+			PosPoint point = LocalSystem<StageObjectManager>.Instance.GetAreaRespawnPoint(area, num);
+			if (null == param || null == point)
 			{
-				pos = point.transform.position;
+				return null;
 			}
-			return Drop(prefix + "_" + pointName, param, pos);
+			return Drop(param.index + "_" + (m_DropNo++), param, point.Position);
 		}
 
 		private ReliefGoods Drop(string id, ReliefGoodsParam param, Vector3 pos)
