@@ -130,8 +130,8 @@ namespace App
 		public int ConvertMachineId { get { return m_ConvertMachineId; } set { m_ConvertMachineId = value; } }
 		/// <summary>The chips were converted at the current machine.</summary>
 		public bool IsConverted { get { return m_IsConverted; } set { m_IsConverted = value; } }
-		/// <summary>The character holds chips to convert.</summary>
-		public bool IsConvertChip { get { return null != m_ScoreCtrl && 0 < m_ScoreCtrl.m_Info.Chip; } }
+		/// <summary>The character converts c-data into chips: it stands at a convert machine and holds c-data.</summary>
+		public bool IsConvertChip { get { return -1 != m_ConvertMachineId && null != m_ScoreCtrl && 0 < m_ScoreCtrl.m_Info.DataGauge; } }
 
 		/// <summary>Search indications: 1 an enemy searched, 2 searched by an enemy.</summary>
 		public uint IndicationSearch { get { return m_IndicationSearch; } set { m_IndicationSearch = value; } }
@@ -276,9 +276,13 @@ namespace App
 			string[] skills = (0 <= deckId && deckId < m_SkillIds.Length) ? m_SkillIds[deckId] : new string[0];
 			SetSkills(skills);
 			ResetAt(pos, rotY);
+			if (null != m_ScoreCtrl)
+			{
+				m_ScoreCtrl.m_Info.Init();
+			}
 		}
 
-		/// <summary>The tutorial's start: placed at pos with full life and stamina.</summary>
+		/// <summary>The tutorial's start of a step: placed at pos with full life and stamina; the score (c-data, chips) stays.</summary>
 		public void TutorialCharaReset(Vector3 pos, float rotY)
 		{
 			ResetAt(pos, rotY);
@@ -305,10 +309,6 @@ namespace App
 			Status.InitStamina(ParamBase.StaminaMax);
 			base.ExecRecovery();
 			BattleRecord.Reset();
-			if (null != m_ScoreCtrl)
-			{
-				m_ScoreCtrl.m_Info.Init();
-			}
 			// Effects are cleared first; the passive skills then put theirs on again.
 			m_EffectiveCtrl.FirstReset();
 			m_TriggerCtrl.FirstReset();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace App
@@ -12,6 +13,7 @@ namespace App
 		private int m_Id = -1;
 		private ReliefGoodsParam m_Param;
 		private float m_Life;
+		private Dictionary<int, float> m_ConvertTime = new Dictionary<int, float>();
 
 		public int Id { get { return m_Id; } }
 		public int ConvertNeedPoint { get { return null != m_Param ? m_Param.convertNeedPoint : 0; } }
@@ -26,6 +28,48 @@ namespace App
 			m_Id = id;
 			m_Param = param;
 			m_Life = null != param ? param.convertLife : 0f;
+		}
+
+		/// <summary>
+		/// A frame of chr standing at the machine (arrived: its first). While it converts (IsConvertChip) its
+		/// time runs down from ConvertNeedTime (faster by its LChipConvTimeRate); run out, the c-data that
+		/// ConvertNeedPoint costs (times its LChipPerPtRate) becomes ConvertGetChip chips, or, short of it, the
+		/// time waits at 0 (as ConvertMachineUICtrl's gauge shows).
+		/// </summary>
+		public void Convert(Character chr, bool arrived)
+		{
+			if (!chr.IsConvertChip)
+			{
+				m_ConvertTime.Remove(chr.UniqueId);
+				return;
+			}
+			float time;
+			if (arrived || !m_ConvertTime.TryGetValue(chr.UniqueId, out time))
+			{
+				time = ConvertNeedTime;
+			}
+			time -= Time.deltaTime * chr.ParamCurrent.LChipConvTimeRate;
+			int cost = Mathf.RoundToInt(ConvertNeedPoint * chr.ParamCurrent.LChipPerPtRate);
+			if (time < 0f)
+			{
+				if (chr.scoreCtrl.m_Info.DataGauge < cost)
+				{
+					time = 0f;
+				}
+				else
+				{
+					time += ConvertNeedTime;
+					chr.scoreCtrl.AddDataGauge(-cost);
+					chr.scoreCtrl.AddChip(ConvertGetChip);
+					chr.IsConverted = true;
+					AppDebug.DebugLog.PrintNC("ConvertMachine {0}: {1} c-data to {2} chips for {3}", m_Id, cost, ConvertGetChip, chr.name);
+					if (LocalSystem<GameFlowManager>.Instance.IsTutorial())
+					{
+						LocalSystem<BattleTutorialManager>.Instance.IsGetChip = true;
+					}
+				}
+			}
+			m_ConvertTime[chr.UniqueId] = time;
 		}
 
 		private void Update()

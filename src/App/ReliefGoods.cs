@@ -5,8 +5,8 @@ namespace App
 	/// <summary>
 	/// One relief goods drop in the field (a ReliefGoodsParam row): it falls for fallTime seconds,
 	/// then a character may claim it (the first to ask gets it), walks up to it and takes it over
-	/// GET_TIME seconds; taken, it gives its points and chips (or heals, for a recovery box) and
-	/// ends. A convert drop (type 3) becomes a convert machine instead.
+	/// GET_TIME seconds; taken, it gives its points (c-data) and chips and ends. A convert drop
+	/// (type 3) becomes a convert machine instead.
 	/// </summary>
 	public class ReliefGoods : MonoBehaviour
 	{
@@ -129,7 +129,7 @@ namespace App
 			if (null != player && null != player.scoreCtrl && null != param)
 			{
 				bool large = 2 <= GoodsType;
-				player.scoreCtrl.AddPoint(large ? param.reliefgoodsLargePoint : param.reliefgoodsMediumPoint);
+				player.scoreCtrl.AddDataGauge(large ? param.reliefgoodsLargePoint : param.reliefgoodsMediumPoint);
 				player.scoreCtrl.AddChip(large ? param.reliefgoodsLargeChip : param.reliefgoodsMediumChip);
 			}
 			if (null != m_Param && !string.IsNullOrEmpty(m_Param.contentId) && null != player && null != player.GetSynthMatCtrl)

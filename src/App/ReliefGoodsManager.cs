@@ -6,7 +6,8 @@ namespace App
 	/// <summary>
 	/// The relief goods of the battle: the stage's drops (its reliefGoodsInfo rows) fall at the
 	/// DROP_GOODS points once the battle has run for their startTime; a character near a free drop
-	/// is offered it (GettingGoodsId); the convert drops become convert machines.
+	/// is offered it (GettingGoodsId); the convert drops become convert machines, which convert the
+	/// c-data of the character standing at one (ConvertMachineId).
 	/// </summary>
 	public class ReliefGoodsManager : LocalSystem<ReliefGoodsManager>
 	{
@@ -153,6 +154,7 @@ namespace App
 				Drop(param.index + "_" + (m_DropNo++), param, DropPosition());
 			}
 			OfferNearGoods();
+			AttendConvertMachines();
 		}
 
 		/// <summary>A drop point of the stage, in turn; the stage's centre when it has none.</summary>
@@ -206,6 +208,53 @@ namespace App
 					}
 				}
 				chr.GettingGoodsId = offer;
+			}
+		}
+
+		/// <summary>
+		/// Each player stands at the nearest convert machine within reach (ConvertMachineId, -1 at none;
+		/// IsConverted starts again at another machine), and that machine converts the own characters' c-data.
+		/// </summary>
+		private void AttendConvertMachines()
+		{
+			CharacterManager mgr = LocalSystem<CharacterManager>.Instance;
+			if (null == mgr)
+			{
+				return;
+			}
+			foreach (CharacterCore core in mgr.Characters)
+			{
+				Character chr = core as Character;
+				if (null == chr)
+				{
+					continue;
+				}
+				ConvertMachineCtrl at = null;
+				float nearest = m_GetRange;
+				foreach (ConvertMachineCtrl machine in m_ConvertMachines.Values)
+				{
+					if (null == machine || machine.IsEnd)
+					{
+						continue;
+					}
+					float distance = Vector3.Distance(machine.transform.position, chr.Position);
+					if (distance <= nearest)
+					{
+						nearest = distance;
+						at = machine;
+					}
+				}
+				int id = null != at ? at.Id : -1;
+				bool arrived = id != chr.ConvertMachineId;
+				if (arrived)
+				{
+					chr.ConvertMachineId = id;
+					chr.IsConverted = false;
+				}
+				if (null != at && chr.IsMine())
+				{
+					at.Convert(chr, arrived);
+				}
 			}
 		}
 	}

@@ -63,8 +63,14 @@ namespace App
 		/// <summary>Damage dealt fills the c-data gauge up to cdataGaugeMax.</summary>
 		public void AddDamagePoint(float value, Vector3 pos)
 		{
+			AddDataGauge(Mathf.RoundToInt(value));
+		}
+
+		/// <summary>C-data gathered (damage dealt, relief goods taken) up to cdataGaugeMax, or spent when negative (converted to chips).</summary>
+		public void AddDataGauge(int value)
+		{
 			BattleParam param = Param;
-			int gauge = m_Info.DataGauge + Mathf.RoundToInt(value);
+			int gauge = m_Info.DataGauge + value;
 			if (null != param && 0 < param.cdataGaugeMax)
 			{
 				gauge = Mathf.Min(gauge, param.cdataGaugeMax);
