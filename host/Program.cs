@@ -119,7 +119,7 @@ namespace Host
 					if (parts.Length > 1) Tap(line.Substring(4).Trim());
 					break;
 				case "type":
-					if (parts.Length > 2) Type(parts[1], parts[2]);
+					if (parts.Length > 1) Type(parts[1], parts.Length > 2 ? parts[2] : "");
 					break;
 				default:
 					Console.WriteLine("unknown command: " + parts[0]);

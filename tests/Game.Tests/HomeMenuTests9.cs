@@ -53,6 +53,7 @@ namespace Game.Tests
 
 			// The shop's 1000 TC for 10 gems: ProductBuy, and the header counts to the new amounts.
 			OpenShop();
+			Assert.Equal(new[] { true, false, false, false }, new[] { "Button_Choice", "Button_Banner", "Button_Charges1", "Button_Charges2" }.Select(b => IsOn("/UIRootMain/UI_Canvas_Shop/UI_Layout_Shop/Tab_List/" + b)));	// the first page's tab on
 			Host.Command.Tap(TC_ITEM);
 			Assert.True(RunUntilShown(SHOP_POP + "/Item/Item/Button_Y_Child"));
 			Assert.Equal("1000 travel coins.", TextOf(SHOP_POP + "/Item/Item/Text_Mess"));

@@ -38,6 +38,7 @@ namespace Game.Tests
 			Settle();
 
 			// My ranking (the first tab): the player's place among its neighbours, in order.
+			Assert.Equal(new[] { true, false, false }, new[] { "Button_MyRanking", "Button_Top10", "Button_Watch" }.Select(b => GameObject.Find(RANKING + "/Tab_List/" + b).GetComponent<Toggle>().isOn));
 			var my = Rows(RANKING_LIST);
 			Assert.InRange(my.Count, 2, 11);
 			for (int i = 1; i < my.Count; i++) Assert.Equal(int.Parse(my[i - 1]["Text_No"]) + 1, int.Parse(my[i]["Text_No"]));
@@ -113,6 +114,7 @@ namespace Game.Tests
 			Host.Command.Tap(HOME_MENU + "/Achievement");
 			Assert.True(RunUntilShown(ACHIEVEMENT_LIST));
 			Settle();
+			Assert.Equal(new[] { true, false }, new[] { "Button_Challenge", "Button_Clear" }.Select(b => GameObject.Find(ACHIEVEMENT + "/Tab_List/" + b).GetComponent<Toggle>().isOn));	// the challenge tab on
 			var expected = new[] { "First battle 0/1", "Log in every day 1/1", "Win ten battles 0/10", "Weekly player 1/7" };
 			Assert.Equal(expected, Rows(ACHIEVEMENT_LIST).ConvertAll(r => r["Text_Title"] + " " + r["Text_Num"]));
 
