@@ -6,7 +6,8 @@ namespace App
 	/// <summary>
 	/// The relief goods of the battle: the stage's drops (its reliefGoodsInfo rows) fall at the
 	/// DROP_GOODS points once the battle has run for their startTime; a character near a free drop
-	/// is offered it (GettingGoodsId); the convert drops become convert machines.
+	/// is offered it (GettingGoodsId); the convert drops become convert machines, which convert the
+	/// c-data of the character standing at one (ConvertMachineId).
 	/// </summary>
 	public class ReliefGoodsManager : LocalSystem<ReliefGoodsManager>
 	{
@@ -80,17 +81,16 @@ namespace App
 			m_ConvertMachines.Clear();
 		}
 
-		/// <summary>The tutorial's drop: at the practice point named pointName (prefix "g" goods), of the given type.</summary>
-		public ReliefGoods CreateTutorialReliefGoods(string pointName, string prefix, int type)
+		/// <summary>The tutorial's drop: the ReliefGoodsParam row id, at the respawn point num of the area.</summary>
+		public ReliefGoods CreateTutorialReliefGoods(string id, string area, int num)
 		{
-			ReliefGoodsParam param = new ReliefGoodsParam { index = prefix + type, type = type, fallTime = 0f };
-			Vector3 pos = Vector3.zero;
-			GameObject point = GameObject.Find(pointName);
-			if (null != point)
+			ReliefGoodsParam param = new LocalParamGetter<ReliefGoodsParam>().Get(id);
+			PosPoint point = LocalSystem<StageObjectManager>.Instance.GetAreaRespawnPoint(area, num);
+			if (null == param || null == point)
 			{
-				pos = point.transform.position;
+				return null;
 			}
-			return Drop(prefix + "_" + pointName, param, pos);
+			return Drop(param.index + "_" + (m_DropNo++), param, point.Position);
 		}
 
 		private ReliefGoods Drop(string id, ReliefGoodsParam param, Vector3 pos)
@@ -154,6 +154,7 @@ namespace App
 				Drop(param.index + "_" + (m_DropNo++), param, DropPosition());
 			}
 			OfferNearGoods();
+			AttendConvertMachines();
 		}
 
 		/// <summary>A drop point of the stage, in turn; the stage's centre when it has none.</summary>
@@ -207,6 +208,53 @@ namespace App
 					}
 				}
 				chr.GettingGoodsId = offer;
+			}
+		}
+
+		/// <summary>
+		/// Each player stands at the nearest convert machine within reach (ConvertMachineId, -1 at none;
+		/// IsConverted starts again at another machine), and that machine converts the own characters' c-data.
+		/// </summary>
+		private void AttendConvertMachines()
+		{
+			CharacterManager mgr = LocalSystem<CharacterManager>.Instance;
+			if (null == mgr)
+			{
+				return;
+			}
+			foreach (CharacterCore core in mgr.Characters)
+			{
+				Character chr = core as Character;
+				if (null == chr)
+				{
+					continue;
+				}
+				ConvertMachineCtrl at = null;
+				float nearest = m_GetRange;
+				foreach (ConvertMachineCtrl machine in m_ConvertMachines.Values)
+				{
+					if (null == machine || machine.IsEnd)
+					{
+						continue;
+					}
+					float distance = Vector3.Distance(machine.transform.position, chr.Position);
+					if (distance <= nearest)
+					{
+						nearest = distance;
+						at = machine;
+					}
+				}
+				int id = null != at ? at.Id : -1;
+				bool arrived = id != chr.ConvertMachineId;
+				if (arrived)
+				{
+					chr.ConvertMachineId = id;
+					chr.IsConverted = false;
+				}
+				if (null != at && chr.IsMine())
+				{
+					at.Convert(chr, arrived);
+				}
 			}
 		}
 	}
