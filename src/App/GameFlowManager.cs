@@ -199,7 +199,8 @@ namespace App
 				PhotonNetwork.room.SetCustomProperties(new Hashtable { { "BS", (int)NetworkDefine.BattleState.Play } });
 			}
 			m_AwardCtrl.UpdatePreBattle();
-			if (null != LocalSystem<TimeManager>.Instance)
+			// The tutorial has no time limit: it ends when its steps are done.
+			if (null != LocalSystem<TimeManager>.Instance && !IsTutorial())
 			{
 				LocalSystem<TimeManager>.Instance.StartTime();
 			}
@@ -209,7 +210,7 @@ namespace App
 				LocalSystem<BattleTutorialManager>.Instance.StartTutorial();
 			}
 
-			// -- 戦闘中: until the time is up or someone reaches the winning points.
+			// -- 戦闘中: until the time is up, someone reaches the winning points or the tutorial ends.
 			while (EndReason.None == (m_EndReason = CheckEnd()))
 			{
 				m_AwardCtrl.UpdateImmediate();

@@ -72,6 +72,7 @@ namespace App
 		public EnhancedEnumerator CallTutorialWindow(string textId, Transform parent)
 		{
 			DestroyTutorialObj();
+			AppDebug.DebugLog.PrintNC("Tutorial window: {0}", textId);
 			m_Window = CmnDialogUtil.CreateOneButtonWithTextId(TutorialDefine.TEXT_CATEGORY, textId, CmnDialogUtil.LabelType.OK, "OK", null);
 			if (null != parent) m_Window.transform.SetParent(parent, false);
 			return waitWindow(m_Window).AsEnhanced();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,11 +19,12 @@ namespace Game.Tests
 		const string DIALOG = "/UIRootMain/CmnDialog/Window";
 		const string ANNOUNCE = "/UIRootMain/UI_Canvas_POP_MenuBattle_Announce/UI_Layout_BattleSetting_Announce/Window/Button_N";
 		const string ATTACK = "/BattleSystems/UI/ControlUI/Type05/RightButtons/NearAttack";
+		const string HUD = "/BattleSystems/UI/ControlUI/Type05/";
 
 		public BattleMenuTests(ProgramFixture program) { }
 
 		[Fact]
-		public void TheSoloBattleIsPlayedToItsEndWithAHitAndTheTutorialShowsItsFirstStep()
+		public void TheSoloBattleIsPlayedToItsEndWithAHit()
 		{
 			RebootToHome();
 			Settle();
@@ -54,16 +56,57 @@ namespace Game.Tests
 			Assert.True(hit);
 			Assert.True(points < Points());				// EndBattle gave the player the battle's points
 			Assert.Equal(Home.eFrom.BATTLE, CurrentRoot().GetSubScene<Home>(true).EntryParam);
+		}
 
-			// BattleTutorial: no pop-up; its first step's window and message (the steps wait for the player's first move);
-			// back to Home from TITLE the first time (it clears the first-battle tutorial), then from BATTLE.
+		[Fact]
+		public void TheTutorialIsPlayedThroughItsStepsToItsOwnEnd()
+		{
+			RebootToHome();
+			Settle();
+
+			// BattleTutorial: each step's window (closed by Battle) and message, then what the step asks, by the HUD's
+			// objects: a drag on the move pad, the action button for the items and goods, standing at the converter,
+			// throws held on Throw, the synthesis panel then Cancel and throws; the tutorial's own end, then Home.
 			bool first = !SingletonGO<App.TutorialManager>.Instance.CheckCleared(App.TutorialDefine.Kind.BATTLE_FIRST);
-			string message = null;
+			var windows = new List<string>();
+			string step = null;
+			int frame = 0;
+			bool announced, ended = false;
+			IEnumerator held = null;
 			Assert.Equal(new[] { "Home", "BattleTutorial", "Home" }, Battle("/BattleTutorial", out announced, () =>
 			{
-				message = message ?? (Shown("/BattleSystems/UI/Message/Window") ? TextOf("/BattleSystems/UI/Message/Window/Text") : null);
+				string window = Shown(DIALOG) ? TextOf(DIALOG + "/Message") : null;
+				if (null != window && (0 == windows.Count || windows[windows.Count - 1] != window)) windows.Add(window);
+				BattleTutorialManager tutorial = LocalSystem<BattleTutorialManager>.Instance;
+				if (null == tutorial) return;
+				ended |= tutorial.IsTutorialEnd;
+				string message = Shown("/BattleSystems/UI/Message/Window") ? TextOf("/BattleSystems/UI/Message/Window/Text") : null;
+				if (message != step) { step = message; frame = 0; }
+				if (null != held && !held.MoveNext()) held = null;
+				frame++;
+				switch (step)
+				{
+					case "T_200": if (1 == frame) held = Host.Command.Drag(HUD + "JoyPad", 0, 100, 30); break;
+					case "T_200_3":
+						if (10 == frame) Host.Command.Tap(HUD + "SkillButtons/Skill1");
+						goto case "T_200_2";
+					case "T_200_2":
+						if (0 == frame % 30) Host.Command.Tap(HUD + "RightButtons/Action");
+						break;
+					case "T_200_6":
+						if (60 == frame) Host.Command.Tap(HUD + "BimUI/PowUp/Cartridge");
+						if (65 == frame) Host.Command.Tap(HUD + "BimUI/CheckWindow/OK");
+						if (155 == frame) Host.Command.Tap(HUD + "RightButtons/Cancel");
+						if (185 <= frame && 0 == frame % 40) held = Host.Command.Drag(HUD + "RightButtons/Throw", 0, 0, 10);
+						break;
+					case "T_200_5":
+					case "T_200_7":
+						if (0 == frame % 40) held = Host.Command.Drag(HUD + "RightButtons/Throw", 0, 0, 10);
+						break;
+				}
 			}));
-			Assert.False(string.IsNullOrEmpty(message));
+			Assert.Equal(new[] { "T_200", "T_200_2", "T_200_3", "T_200_4", "T_200_5", "T_200_6", "T_200_7", "T_200_8" }, windows);
+			Assert.True(ended);
 			Assert.Equal(first ? Home.eFrom.TITLE : Home.eFrom.BATTLE, CurrentRoot().GetSubScene<Home>(true).EntryParam);
 			Assert.True(SingletonGO<App.TutorialManager>.Instance.CheckCleared(App.TutorialDefine.Kind.BATTLE_FIRST));
 		}
