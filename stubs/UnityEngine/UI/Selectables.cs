@@ -50,7 +50,8 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
 		[SerializeField] private bool m_IsOn;
-		[SerializeField] private ToggleGroup m_Group;
+		// Not filled on a placeholder, as a prefab's toggle has no group unless one is given (the view's Toggle.group).
+		private ToggleGroup m_Group;
 
 		public bool isOn
 		{
