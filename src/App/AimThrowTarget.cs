@@ -77,6 +77,10 @@ public class AimThrowTarget : MonoBehaviour
         {
             SetTargetPoint(m_TargetPointType);
         }
+        else if (m_TargetPointAnm == null)
+        {
+            m_TargetPointAnm = m_TargetPoint.GetComponent<Animator>();
+        }
 
         // 線描画に必要なものを作成する.
         if (m_LineRenderer == null)
