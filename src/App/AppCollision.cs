@@ -231,7 +231,7 @@ public class AppCollision {
 		ret.pos = Vector3.Lerp(resulPos1, resulPos2, 0.5f);
 		tmpVec = resulPos1 - resulPos2;
 		
-		float tmpLen = Vector3.Dot(tmpVec, tmpVec);
+		float tmpLen = tmpVec.magnitude;
 
 		ret.hitRange = r1 + r2 - tmpLen;
 		
