@@ -292,6 +292,7 @@ namespace App
 			//	Prefabロード&生成と各種プロフィール適応.
 			{
 				var coroutine = CoroutineManager.BeginSerializer( );
+				bool isLoadFailed = false;
 
 				// One unit is added to the loading total here, and EndProgressDelay(1) below
 				// completes it.
@@ -303,6 +304,7 @@ namespace App
 						var	chrCreatePref = obj as GameObject;
 						if( null == chrCreatePref )
 						{
+							isLoadFailed = true;
 							return null;
 						}
 
@@ -321,7 +323,7 @@ namespace App
 						()=>
 						{
 							//	Playerの生成の終わりまで待機する.
-							if( true == IsLoadChrEnd() )
+							if( true == IsLoadChrEnd() || isLoadFailed )
 							{
 								return null;
 							}
@@ -337,6 +339,13 @@ namespace App
 				{
 					yield return enumerator.Current;
 				}
+			}
+
+			if( null == m_AvatarChr )
+			{
+				LocalSystem< Scene.NowLoading >.Instance.EndLoading();
+				SetInteractable( true );
+				yield break;
 			}
 
 			//	プロフィールから着せ替え情報を渡しPrefabの着せ替え.
