@@ -197,6 +197,8 @@ namespace App
 			m_UsedActSklCount.Param = 0;
 			m_UsedRadarCount.Param = 0;
 			m_GetItemCount.Param = 0;
+			m_GetPwItemCount.Param = 0;
+			m_GetCtgItemCount.Param = 0;
 			m_GetPouchCount.Param = 0;
 			m_GetGoodsSCount.Param = 0;
 			m_GetGoodsLCount.Param = 0;
@@ -207,6 +209,7 @@ namespace App
 			m_KilledGoodsGetCount.Param = 0;
 			m_Total1stTime.Param = 0.0f;
 			m_GetCDataCount.Param = 0;
+			m_GetQuarterCardCount.Param = 0;
 			// The beam arrays are cleared in place, so references already held to BimRecord remain
 			// valid.
 			m_BimRecord.Reset();
