@@ -24,6 +24,11 @@ namespace App {
 
 			for( var i = 0; i < mBillboardObjList.Count; ++i )
 			{
+				if( mBillboardObjList[ i ] == null )
+				{
+					mBillboardObjList.RemoveAt( i-- );
+					continue;
+				}
 				if( !mBillboardObjList[i].IsVisibled ) continue;
 				mBillboardObjList[ i ].UpdateLookAt( mCameraToLookAt );
 			}
