@@ -591,13 +591,13 @@ namespace App
                 }
             }
 
-            GameObject.Destroy(gameObject);
             m_BimBehaviour.Clear();
             m_MoveSE.Stop();
 
             yield return 0;
-            // The view ID is freed one frame after Destroy so the ID is not reused while the
-            // object still exists.
+            // The object is destroyed and its view ID freed one frame later, because a coroutine
+            // does not resume once its object has been destroyed.
+            GameObject.Destroy(gameObject);
             PhotonNetwork.UnAllocateViewID(myPV.viewID);
         }
 
