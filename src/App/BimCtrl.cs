@@ -470,6 +470,7 @@ namespace App{
 				if(info.m_Num <= 0)
 				{
 					info.Clear ();
+					mCurrentBimIndex = this.GetCurrentBimParamIndex ();
 				}
 				return ret;
 			}
@@ -488,6 +489,7 @@ namespace App{
 				m_BimList[i].Clear();
 			}
 			mCurrentPouchId = 0;
+			mCurrentBimIndex = this.GetCurrentBimParamIndex ();
 		}
 		/// <summary>
 		/// 要求された情報.
@@ -612,6 +614,7 @@ namespace App{
 				m_BimList [id].m_Type = -1;
 				m_BimList [id].m_Num = 0;
 				m_BimList [id].m_Param = null;
+				mCurrentBimIndex = this.GetCurrentBimParamIndex ();
 			}
 		}
 		/// <summary>
