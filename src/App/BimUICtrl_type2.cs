@@ -221,14 +221,15 @@ namespace App
 				}
 				else
 				{
-					// Searches with no limit. This relies on AllCheck having found at least one
-					// usable pouch besides the current one.
+					// Searches at most about one full lap in each direction, so pouches that
+					// AllCheck counts but that cannot be shown cannot hang here.
+					int ngCount = _bimCtrl.BimPouchCount;
 					int pObj = _bimCtrl.CurrentPouchId - 1;
 					if (pObj < 0) 
 					{
 						pObj = _bimCtrl.BimPouchCount - 1; 
 					}
-					while( _bimCtrl.GetBimPouch(pObj).m_Type == -1 || _bimCtrl.GetBimPouch(pObj).m_Num == 0)
+					while( (_bimCtrl.GetBimPouch(pObj).m_Type == -1 || _bimCtrl.GetBimPouch(pObj).m_Num == 0) && ngCount-- > 0)
 					{
 						pObj--;		
 						if (pObj < 0)
@@ -237,11 +238,12 @@ namespace App
 						}
 					}				
 					int nObj = _bimCtrl.CurrentPouchId + 1;
+					ngCount = _bimCtrl.BimPouchCount;
 					if (nObj >= _bimCtrl.BimPouchCount) 
 					{
 						nObj = 0; 
 					}
-					while( _bimCtrl.GetBimPouch(nObj).m_Type == -1 || _bimCtrl.GetBimPouch(nObj).m_Num == 0)
+					while( (_bimCtrl.GetBimPouch(nObj).m_Type == -1 || _bimCtrl.GetBimPouch(nObj).m_Num == 0) && ngCount-- > 0)
 					{
 						nObj++;		
 						if (nObj >= _bimCtrl.BimPouchCount)
