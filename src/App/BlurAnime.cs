@@ -162,7 +162,7 @@ namespace App
 			case eStep.PRE_END:
 				StepTimeUpdate( ()=>{ this.mStepOrder = eStep.END; } );
 
-				rate	= 0.0f;
+				rate	= 1.0f;
 				if( this.mTimer > 0.0001f )
 					rate	= UnityEngine.Mathf.Min( 1.0f, this.mTimerCount / this.mTimer );
 
