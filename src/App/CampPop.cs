@@ -116,15 +116,19 @@ namespace App
 			// 資金足りているかどうか
 			UDPlayerData data = SingletonGO<UserDataManager>.Instance.GetData<UDPlayerData>();
 			if (null == data) { return; }
-			// The start handler is only assigned when money covers the cost; otherwise every
-			// button is disabled, including the close button.
+			// The start handler is only assigned when money covers the cost; otherwise only the
+			// start button is disabled, and the close button stays usable.
 			if (data.PlayerData.money >= info.cost)
 			{
 				m_RightBtnHandler = OnStartSales;
 			}
 			else
 			{ // 足りない場合は開始ボタン押せないようにする
-				SetInteractable(false);
+				Button startBtn = m_UIPartsRoot.FindComponent<Button>(PathCost + "Button_Y_Child");
+				if (null != startBtn)
+				{
+					startBtn.interactable = false;
+				}
 			}
 		}
 
