@@ -192,6 +192,12 @@ namespace App
 			// Discarding is refused during synthesis, and a message is shown instead when
 			// m_sysMesCtrl is set.
 			if (sa > 45) {
+				if (!(bool)m_MainChr || !LocalSystem<CharacterManager>.Instance.IsMainChr(m_MainChr.gameObject)) {
+					getMainChr();
+				}
+				if (!(bool)m_MainChr) {
+					return;
+				}
 				if(!m_MainChr.Anmt.GetBool(ChrDefine.APROP.IsSynthesize))
 				{
 					BimCtrl bimCtrl = m_MainChr.GetBimCtrl;
