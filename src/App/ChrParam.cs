@@ -325,9 +325,22 @@ namespace App
 			m_DiscoverRangeRate.Copy( prm.m_DiscoverRangeRate );
 			m_SklF.Copy( prm.m_SklF );
 			m_PerceptionLv.Copy( prm.m_PerceptionLv );
-			// CopyTo copies the array elements, which are references to BimParam objects, so after
-			// this both ChrParam objects share the same bomb entries.
-			prm.m_BimParams.CopyTo( m_BimParams, 0 );
+			// Each bomb entry's values are copied into this object's own entry, so the two ChrParam
+			// objects do not share bomb entries.
+			for( int i = 0; i < prm.m_BimParams.Length; i++ )
+			{
+				BimParam src = prm.m_BimParams[ i ];
+				BimParam dst = m_BimParams[ i ];
+				dst.m_RangeR = src.m_RangeR;
+				dst.m_PowerR = src.m_PowerR;
+				dst.m_Power = src.m_Power;
+				dst.m_AddMaxLife = src.m_AddMaxLife;
+				dst.m_Speed = src.m_Speed;
+				dst.m_LockTime = src.m_LockTime;
+				dst.m_DmgMoveRate = src.m_DmgMoveRate;
+				dst.m_Duration = src.m_Duration;
+				dst.m_TriggerRange = src.m_TriggerRange;
+			}
 		}
 
 		//==========================================================
