@@ -176,8 +176,8 @@ void Update ()
         UiInfo          t_UiInfo    = null ;
         CharacterCore   t_Target    = null ;
         int             t_UiInfoIdx = 0 ;
-        // One label per visible detected enemy, taken in order; more enemies than labels would
-        // index past the list and throw.
+        // One label per visible detected enemy, taken in order; enemies beyond the number of
+        // labels are left unlabelled.
         for( int idx = 0 ; idx < LocalSystem<CharacterManager>.Instance.Characters.Count ; idx++ )
         {
             t_Target    = LocalSystem<CharacterManager>.Instance.Characters[ idx ] ;
@@ -216,6 +216,10 @@ void Update ()
             }
 
             //リストから情報を抜いてくる
+            if( t_UiInfoIdx >= m_UiInfoList.Count )
+            {
+                break ;
+            }
             t_UiInfo = m_UiInfoList[t_UiInfoIdx] ;
 
             // Raises the label above the target by its height plus the offset.
