@@ -173,8 +173,8 @@ namespace App {
             if (pointerEventData.pointerId > 0) {
                 return;
             }
-            m_IsDrag = true;
             ExecCatchChip(pointerEventData);
+            m_IsDrag = m_IsCatchChip;
         }
 
         /// <summary>
@@ -302,10 +302,10 @@ namespace App {
         /// <summary>
         /// Recovers from a lost pointer-up. If the pointer is still marked down but no touches
         /// remain, the chip is removed and the state reset. With mouse-only input, touchCount is
-        /// always 0, so this fires while the button is held.
+        /// always 0, so the left button state is checked as well.
         /// </summary>
         private void CheckTouchConsistency() {
-            if (0 == Input.touchCount && m_IsPointerDown) {
+            if (0 == Input.touchCount && !Input.GetMouseButton(0) && m_IsPointerDown) {
                 m_SkillCutomize.RemoveChip(m_UniqueId, m_Type);
                 Init();
             }
