@@ -70,6 +70,10 @@ namespace App
 						if( item.JudgeDispUIRange( m_MainChr ) == true )
 						{
 							var chd = m_Children[num] ;
+							if( chd.m_isClose ){
+								chd.gameObject.SetActive(false) ;
+								chd.m_isClose = false ;
+							}
 							if( false == chd.gameObject.activeSelf ){
 								chd.gameObject.SetActive(true) ;
 							}
@@ -153,6 +157,10 @@ namespace App
 				{
 					var ch = m_Children[num] ;
 					if( item2.JudgeDispUIRange( m_MainChr ) == true ){
+						if( ch.m_isClose ){
+							ch.gameObject.SetActive(false) ;
+							ch.m_isClose = false ;
+						}
 						if( false == ch.gameObject.activeSelf ){
 							ch.gameObject.SetActive(true) ;
 						}
