@@ -142,8 +142,10 @@ namespace App {
           // リニアキャストに引っかかった時は終端フラグを建てて以後拡散しない
           mbFlameEnd[i] = true;
         } else {
-          // This needs m_TargetPoint, even though Init allows that component to be absent.
-          m_TargetPoint.m_customScale[CUSTOM_SCALE_ID[i]] += mAtkColRadius * 2;
+          // m_TargetPoint is optional, so the scale is only grown when Init found it.
+          if (null != m_TargetPoint) {
+            m_TargetPoint.m_customScale[CUSTOM_SCALE_ID[i]] += mAtkColRadius * 2;
+          }
           GameObject go = new GameObject("flameExplosionChild");
           if (null == go) {
             continue;
@@ -178,7 +180,9 @@ namespace App {
       // Clearing the flag stops Update, so the end animation and particle lifetime are set only
       // once.
       mbActive = false;
-      m_Anim.Play("aimRingEnd_mot");
+      if (null != m_Anim) {
+        m_Anim.Play("aimRingEnd_mot");
+      }
       // The extra 0.5 s on top of the original life lets the particles fade after the end motion
       // starts.
       m_ParticleCtrl.Life = m_EndTime + 0.5f;
