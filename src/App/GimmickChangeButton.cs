@@ -57,9 +57,9 @@ namespace App
 					continue ;
 				}
 				var gmkList = LocalSystem<GimmickManager>.Instance.GetAllGimmickList ();
-				// With no gimmicks at all the loop returns early, so relief goods are not checked
-				// either.
-				if (gmkList.Count == 0) {
+				// Without a gimmick list the loop waits a frame; an empty list still lets relief
+				// goods be checked.
+				if (gmkList == null) {
 					yield return null ;
 					continue;
 				}
