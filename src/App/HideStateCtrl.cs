@@ -82,7 +82,7 @@ namespace App
 
 			// Cancel conditions are checked only while hiding. Leaving the hide state also resets
 			// the timers and concentration.
-			if( IsCancelHideImm() ){
+			if( IsCancelHideImm() || IsCancelHide() ){
 				CancelHide();
 				return;
 			}
