@@ -254,6 +254,9 @@ namespace App
 			m_PictureDataList.Clear();
 			m_PictureDataList = list;
 			m_PictureIndex = 0;
+			if( null != m_Image ){
+				m_Image.gameObject.SetActive(true);
+			}
 			this.SetCurrentAdData();
 		}
 		
