@@ -70,7 +70,7 @@ public class LaunchExplosion : LocalSystem<LaunchExplosion> {
 		}
 		float radius = 0f;
 
-		switch ( bimParam.EBimType ) {
+		switch ( bimParam != null ? bimParam.EBimType : BimDefine.eBimType.CRACKER ) {
 			case BimDefine.eBimType.CRACKER:
 			case BimDefine.eBimType.TIMER:
 			case BimDefine.eBimType.HOMING:
@@ -92,7 +92,9 @@ public class LaunchExplosion : LocalSystem<LaunchExplosion> {
 					se = particleCntl.gameObject.AddComponent<SoundCtrl>();
 				}
 
-				se.ReqSE( bimParam.reqSE );
+				if ( bimParam != null ) {
+					se.ReqSE( bimParam.reqSE );
+				}
 				radius = attackParam.radius;
 
 				if ( radius > 0.0001f ) {
