@@ -48,9 +48,12 @@ namespace App
 
         protected virtual void OnDestroy()
         {
-            // Clears the slot unconditionally, so a destroyed duplicate also nulls the live
-            // instance's reference.
-            LocalSystem<T>.instance = null;
+            // Clears the slot only when this component holds it, so a destroyed duplicate leaves
+            // the live instance's reference intact.
+            if( LocalSystem<T>.instance == this )
+            {
+                LocalSystem<T>.instance = null;
+            }
         }
     }
 }
