@@ -537,8 +537,10 @@ namespace App
 			this.GetCharacter();
 
 			this.m_ParamCtrl.Setup();
+			this.m_IsApplyEnd = false;
 			this.Init();
 			this.SetCurrentParam();
+			this.m_IsApplyEnd = true;
 
 			// 初期状態を保存しておく
 			this.SaveBaseParam();
@@ -595,9 +597,8 @@ namespace App
 			this.SetSliderMinMax(this.m_WeightSlider,m_ParamCtrl.MaleParam.weightMin,m_ParamCtrl.MaleParam.weightMax,m_ParamCtrl.FemaleParam.weightMin,m_ParamCtrl.FemaleParam.weightMax);
 			this.SetSliderMinMax(this.m_BreastSlider,m_ParamCtrl.MaleParam.breastMin,m_ParamCtrl.MaleParam.breastMax,m_ParamCtrl.FemaleParam.breastMin,m_ParamCtrl.FemaleParam.breastMax);
 			
-			// Body size range starts at the male head minimum, not the male height minimum, while
-			// the other three bounds are height values.
-			this.SetSliderMinMax(this.m_DetailBaseSlider,	this.m_ParamCtrl.MaleParam.headMin,this.m_ParamCtrl.MaleParam.heightMax,this.m_ParamCtrl.FemaleParam.heightMin,this.m_ParamCtrl.FemaleParam.heightMax);
+			// Body size range uses the height bounds for both genders.
+			this.SetSliderMinMax(this.m_DetailBaseSlider,	this.m_ParamCtrl.MaleParam.heightMin,this.m_ParamCtrl.MaleParam.heightMax,this.m_ParamCtrl.FemaleParam.heightMin,this.m_ParamCtrl.FemaleParam.heightMax);
 			this.SetSliderMinMax(m_DetailHeadSlider,		this.m_ParamCtrl.MaleParam.headMin,this.m_ParamCtrl.MaleParam.headMax,this.m_ParamCtrl.FemaleParam.headMin,this.m_ParamCtrl.FemaleParam.headMax);
 			this.SetSliderMinMax(this.m_DetailArmSlider,	this.m_ParamCtrl.MaleParam.armMin,this.m_ParamCtrl.MaleParam.armMax,this.m_ParamCtrl.FemaleParam.armMin,this.m_ParamCtrl.FemaleParam.armMax);
 			this.SetSliderMinMax(m_DetailWaistSlider,		this.m_ParamCtrl.MaleParam.waistMin,this.m_ParamCtrl.MaleParam.waistMax,this.m_ParamCtrl.FemaleParam.waistMin,this.m_ParamCtrl.FemaleParam.waistMax);
@@ -1354,7 +1355,10 @@ namespace App
 			this.m_IsMale = this.m_Chr.GetModelCtrl.Gender == ChrDefine.eGender.MALE;
 
 			// 設定。男女の値の最大最小値も更新される
+			this.m_IsApplyEnd = false;
+			this.Init();
 			this.SetCurrentParam();
+			this.m_IsApplyEnd = true;
 
 			// Snapshot is taken again so the restored state counts as unchanged.
 			this.SaveBaseParam();
