@@ -35,7 +35,9 @@ namespace App
 			}
 
 			m_myTransform = gameObject.transform;
+		}
 
+		void OnEnable() {
 			StartCoroutine("UpdateCheck");
 		}
 
