@@ -14,11 +14,12 @@ namespace App
 		
 		/// <summary>
 		/// Both classes initialise BeforeSceneLoad, and their relative order is not guaranteed, so
-		/// these shifts may read indices that are still 0.
+		/// the area indices are initialised here first.
 		/// </summary>
 		[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
 		public static void Initialize()
 		{
+			NavMeshAreas.Initialize();
 			Everything = -1;
 			Nothing =0;
 			// Area index 3 gives mask 1 << 3 = 8.
