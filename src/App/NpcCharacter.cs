@@ -698,9 +698,9 @@ namespace App {
 			// The spawn point is 0.3 units along the barrel's local forward, scaled by the
 			// barrel's transform.
 			Vector3 throwStPos = bt.TransformVector(new Vector3(0.0f, 0.0f, 0.3f)) + bt.position;
-			// The base point is the barrel position with its height doubled, because Vector3(0, y)
-			// adds y a second time. It is used when map geometry blocks the forward spawn point.
-			Vector3 basePos = new Vector3(0.0f, bt.position.y) + bt.position;
+			// The base point is the barrel position. It is used when map geometry blocks the
+			// forward spawn point.
+			Vector3 basePos = bt.position;
 			if( Physics.Linecast(basePos, throwStPos, ObjectLayerMask.Map)){
 				return basePos;
 			}
