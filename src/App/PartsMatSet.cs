@@ -177,7 +177,7 @@ namespace App
         /// </summary>
         public void Apply()
         {
-            // HAIR, SKIN and EYE reach ApplyColorByMaterial, but its switch has no case for them,
+            // SKIN and EYE reach ApplyColorByMaterial, but its switch has no case for them,
             // so they are stored and never applied.
             ApplyColorByMaterial(eColorKind.HAIR_1, m_ColorData[eColorKind.HAIR_1]);
             ApplyColorByMaterial(eColorKind.SKIN_1, m_ColorData[eColorKind.SKIN_1]);
@@ -194,6 +194,10 @@ namespace App
         {
             switch (colorKind)
             {
+                case eColorKind.HAIR_1:
+                    // 髪色
+                    SetMaterialColor(eMatKind.HAIR, color, _Color);
+                    break;
                 case eColorKind.TOP_1:
                     // 全色1
                     SetMaterialColor(eMatKind.TOP, color, _colorA);
