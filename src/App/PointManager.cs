@@ -648,18 +648,21 @@ namespace App
                 else if (m_TopChrPt.m_Point < get_point)
                 {
                     SetTopChrInfo(chr);
+                    equalCnt = 0;
                 }
                 else if (m_TopChrPt.m_Point == get_point)
                 {
                     if (m_TopChrPt.m_DeathCnt > get_death)
                     {
                         SetTopChrInfo(chr);
+                        equalCnt = 0;
                     }
                     else if (m_TopChrPt.m_DeathCnt == get_death)
                     {
                         if (m_TopChrPt.m_DataValue < get_data)
                         {
                             SetTopChrInfo(chr);
+                            equalCnt = 0;
                         }
                         else if (m_TopChrPt.m_DataValue == get_data)
                         {
