@@ -49,6 +49,7 @@ namespace App
             // child throws here.
             m_TimeUpUI = m_ResultUI.transform.FindChild ( "TimeUp" ).gameObject;
             m_FinishUI = m_ResultUI.transform.FindChild ( "Finish" ).gameObject;
+            m_RootAnim = m_ResultUI.GetComponentInChildren<Animator> ( true );
         }
 
         /// <summary>
@@ -215,8 +216,8 @@ namespace App
             m_ResultUI.SetActive ( true );
             // アニメーション再生
             m_RootAnim.Play ( "resultRootTeam_mot" );
-            // The team result never sets the finish flag here, and m_RootAnim is never assigned in
-            // this class.
+            // The team result never sets the finish flag here; m_RootAnim is taken from the result UI
+            // in SetResultUI.
             if ( m_IsTimeup )
             {
                 SoundPlayer.SE ( "SE_SYS_0012" );
