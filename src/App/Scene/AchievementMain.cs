@@ -138,6 +138,7 @@ namespace App.Scene
 
 
         private void CreateListView() {
+            if( null == m_AchievementMenu ){ return; }
             // Order matters: the list is built, then defaults are applied, then the menu plays its
             // entry transition.
             m_AchievementMenu.CreateListView();
