@@ -160,6 +160,9 @@ namespace App.Scene {
 		//-------------------------------------------------
 		// メニュー情報のセットアップ&表示.
 		private void CreateListView(){
+			if( null == this.m_ExchangeMenu ){
+				return;
+			}
 			this.m_ExchangeMenu.CreateListView();
 			// Unlike the combine screen, MenuIN here runs at once and does not wait for a
 			// callback.
