@@ -69,8 +69,10 @@ namespace App.Scene {
 			}
 
 			LocalSystem<Scene.NowLoading>.Instance.EndLoading();
-			// Assumes m_GoodsMenu was made; a failed canvas load leaves it null here.
-			this.CreateListView();
+			// A failed canvas load leaves m_GoodsMenu null, so no list is built then.
+			if( null != this.m_GoodsMenu ){
+				this.CreateListView();
+			}
 			return null;
 		}
 
