@@ -1315,6 +1315,14 @@ namespace App
 					}
 					return m_MainScene.AvatarGachaDemo(m_AvatarGacha.dataList);
 				}))
+				.Add(CoroutineManager.Function(() =>
+				{
+					// 購入画面からHomeに戻る
+					OnCloseButton(null, null);
+
+					LocalSystem<NowLoading>.Instance.EndLoading();						// ロード解除
+					return null;
+				}))
 				.AsStart("AvatarGacha");
 
 
