@@ -159,10 +159,9 @@ namespace App
 			}
 
 			// 退避データが無い場合
-			if (m_OrgBounds.Count == 0)
+			if (m_OrgBounds.Count == 0 && m_CurrentType == eType.NONE)
 			{
-				// With no saved bounds nothing is restored, so an override on renderers with no
-				// SkinnedMeshRenderer cannot be reverted through this path.
+				// With no saved bounds and no active override there is nothing to restore.
 				return;
 			}
 
