@@ -37,6 +37,7 @@ namespace App
 		
 		private MstCase 					m_MstCase = null;
 		private Dictionary<string, LoadIconInfo> m_LoadIconInfoDic = new Dictionary<string, LoadIconInfo>();
+		private string m_CurrentIconName = null;
 
 		private bool m_IsIconDisp = true;
 		public void SetIconDisp( bool b ){ m_IsIconDisp = b; }
@@ -167,6 +168,8 @@ namespace App
 		
 		public object OnPopCloseButton( GameObject target, object[] cbParams )
 		{
+			if( !m_IsInteractable ){ return null; }
+			SetInteractable( false );
 			SoundPlayer.CANCEL();
 			PopOut();
 			return null;
@@ -200,6 +203,7 @@ namespace App
 					
 				} else
 				{
+					m_CurrentIconName = null;
 					m_PopIcon.sprite = m_DefaultSprite;
 				}
 			}
@@ -243,6 +247,7 @@ namespace App
 
 		private void SetIcon(Image icon, SponsorInfo info)
 		{
+			m_CurrentIconName = info.iconName;
 			// Only icons that finished loading are in the cache, so asking for the same uncached
 			// icon again before its load finishes starts a second load.
 			if (!m_LoadIconInfoDic.ContainsKey(info.iconName))
@@ -303,7 +308,10 @@ namespace App
 																		}
 
 																		Sprite sprite = Utility.CreateSpriteFromTex2D(tex);
-																		icon.sprite = sprite;
+																		if (iconName == m_CurrentIconName)
+																		{
+																			icon.sprite = sprite;
+																		}
 
 																		// Guards against a second load of the same icon that
 																		// finished earlier; that sprite is still shown but
