@@ -82,6 +82,7 @@ namespace App
             // Also re-fetches m_MainChr when CharacterManager reports a different main character.
             if ( !m_MainChr || m_MainChr.gameObject != CharacterManager.Instance.MainCharacter)
             {
+                m_Score = null;
                 getMainChr();
                 return;
             }
@@ -122,7 +123,7 @@ namespace App
                 }
 
                 //-------------------------------------
-                if (amount < 0.5f)
+                if (amount < 1.0f)
                 {
                     // ゲージMAX以上で変換できることを教えるオブジェクト無効
                     if (m_convertOkObj.activeSelf)
@@ -136,7 +137,7 @@ namespace App
                     // ゲージMAX以上で変換できることを教えるオブジェクト有効
                     if (!m_convertOkObj.activeSelf)
                     {
-                        // The hint is shown once the fill reaches 0.5 and hidden below that; on
+                        // The hint is shown once the fill reaches 1.0 and hidden below that; on
                         // show the object is activated before its Animator bool is set, and on
                         // hide the bool is cleared first.
                         m_convertOkObj.SetActive(true);
