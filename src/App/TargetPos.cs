@@ -34,7 +34,9 @@ namespace App
             // The name lookup only runs when m_useChrID is not -1.
             if (!m_from && !isMainChr && m_useChrID != -1 && m_CharName != string.Empty)
             {
-                m_from = GameObject.Find(m_CharName).transform;
+                GameObject found = GameObject.Find(m_CharName);
+                if (found)
+                    m_from = found.transform;
             }
 
             if (!m_to)
