@@ -106,12 +106,16 @@ namespace App {
 		}
 
 		void Update () {
-			// Needs at least two samples; with fewer it keeps reading the touch even after
-			// release.
-			if(m_delCheck && m_CountMove.Count > 1){
+			// Writes the result once released, whatever number of samples has been stored.
+			if(m_delCheck){
 				OutputResult();
 			}else{
-				m_touch = Input.GetTouch(m_FingerID);
+				for(int i = 0; i < Input.touchCount; i++){
+					if(Input.GetTouch(i).fingerId == m_FingerID){
+						m_touch = Input.GetTouch(i);
+						break;
+					}
+				}
 				m_totalTimer += Time.deltaTime;
 				if(m_tapCount == 0){
 					m_tapCount = 1;
