@@ -41,6 +41,11 @@ namespace App
 		{
 			m_isChange = false;
 		}
+
+		void OnEnable()
+		{
+			m_isChange = false;
+		}
         #endregion
 
         // Update is called once per frame
