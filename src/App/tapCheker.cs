@@ -182,12 +182,15 @@ namespace App {
 				}
 			}else{//フレーム継続中
 				for(int i = 0; i < m_count; ++i){
-					// Stops only after the fifth touch; a fingerId of 3 or more still indexes the
-					// three-slot arrays.
+					// Stops only after the fifth touch; a touch whose fingerId falls outside the
+					// three-slot arrays is skipped.
 					if(i > 3){//管理対象外
 						return;
 					}
 					m_touch = Input.GetTouch(i);
+					if(m_touch.fingerId >= tapCheck.Length){//管理対象外
+						continue;
+					}
 					// m_FingerID always becomes this touch's fingerId, so the next check always
 					// passes.
 					if(m_FingerID == -1 || m_FingerID != m_touch.fingerId){
