@@ -283,8 +283,10 @@ namespace SLua
         [DoNotToLua]
         public object ToType(Type conversionType, IFormatProvider provider)
         {
-            // Converts the number, not the enum, so asking for the enum type itself goes through
-            // ChangeType on a number.
+            // Asking for the enum type itself builds the enum from the number; other types convert
+            // the number.
+            if (conversionType == this.EnumType)
+                return Enum.ToObject(conversionType, this.IntValue);
             return Convert.ChangeType(this.IntValue, conversionType);
         }
 
