@@ -144,6 +144,7 @@ namespace Zenlavan
             cacheData.maxCacheCount = capacity;
             while (cacheList.Count > capacity)
             {
+                releaseAssetBundle(cacheList.First.Value);
                 cacheList.RemoveFirst();
             }
         }
@@ -310,6 +311,10 @@ namespace Zenlavan
                 CacheData cacheData;
                 if (this._cacheInfo.TryGetValue(category, out cacheData))
                 {
+                    foreach (var assetBundle in cacheData.cacheList)
+                    {
+                        releaseAssetBundle(assetBundle);
+                    }
                     cacheData.cacheList.Clear();
                 }
             }
