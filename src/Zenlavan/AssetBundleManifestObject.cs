@@ -61,7 +61,7 @@ namespace Zenlavan
             foreach (var name in assetBundleNames)
             {
                 this.getDependencies(name, variants, names, nameHash);
-                if (addThisAsset)
+                if (addThisAsset && nameHash.Add(name))
                 {
                     names.Add(name);
                 }
