@@ -435,6 +435,7 @@ public class AssetBundleResource
 			{
 				AppDebug.DebugLog.PrintErrorZenlavan("{0} load error [ state : {1}, error : {2} ]", _bundleId, _state, _error);
 				_state = LoaderState.Error;
+				_loadProc = null;
 				yield break;	//abort
 			}
 			_state = LoaderState.Creating;
@@ -448,13 +449,14 @@ public class AssetBundleResource
 			if (LoaderError.None != _error)
 			{
 				_state = LoaderState.Error;
+				_loadProc = null;
 				AppDebug.DebugLog.PrintErrorZenlavan("{0} load error [ state : {1}, error : {2} ]", _bundleId, _state, _error);
 				yield break;	//abort
 			}
 
 			_state = LoaderState.Completed;
 			onLoadSuccess();
-			// Clearing the procedure only on success means LoadEntry returns null from now on,
+			// After success LoadEntry returns null from now on,
 			// because the bundle is set.
 			_loadProc = null;
 		}
