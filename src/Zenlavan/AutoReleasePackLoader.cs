@@ -23,7 +23,7 @@ namespace Zenlavan
 
         public virtual void Dispose(bool disposeManagedResources)
         {
-            if (_packLoader != null)
+            if (disposeManagedResources && _packLoader != null)
             {
                 _packLoader.End();
                 // Clearing the field turns a later Dispose or finalizer run into a no-op, so End
