@@ -269,9 +269,8 @@ namespace Zenlavan
                 return true;
             }
 
-            // End and AddEndAction markers are consumed without yielding to the caller. After an
-            // End marker the loop keeps advancing, so code after it still runs, but Current stays
-            // at the End value.
+            // End and AddEndAction markers are consumed without yielding to the caller. An End
+            // marker stops the loop and Current stays at the End value.
             while (_active && moveNext())
             {
                 switch (_currentEnumeratorType)
@@ -281,7 +280,10 @@ namespace Zenlavan
                         EndEnumerator end = (EndEnumerator)_enumerator.Current;
                         _enableEndCurrent = true;
                         _endCurrent = end.Current;
-                        continue;
+                        // Disposing the stopped coroutine runs its pending using and finally blocks.
+                        (_enumerator as System.IDisposable)?.Dispose();
+                        End();
+                        return false;
                 case BaseEnumerator.EnumeratorType.AddEndAction:
                         // Actionから終了登録処理.
                         AddEndActionEnumerator addEnd = (AddEndActionEnumerator)_enumerator.Current;
