@@ -46,8 +46,8 @@ namespace Zenlavan
 		{
 			get
 			{
-				// Returns the wrapping array, not the bound object itself.
-				return _instance;
+				// Returns the bound object itself, not the wrapping array.
+				return null == _instance ? null : _instance[0];
 			}
 		}
 
