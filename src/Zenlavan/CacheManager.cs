@@ -41,7 +41,7 @@ namespace Zenlavan
 
             public void Dispose(bool disposeManagedResources)
             {
-                if (null != this._cacheManager && null != this._value)
+                if (disposeManagedResources && null != this._cacheManager && null != this._value)
                 {
                     this._cacheManager.ReleaseCache(ref this._value, this._maxCacheSize);
                     this._cacheManager = null;
