@@ -185,10 +185,10 @@ namespace Zenlavan
 		/// <returns> 変換結果の配列. </returns>
 		public static byte[] MakeMD5Bytes(byte[] data, int offset = 0, int size = 0)
 		{
-			// A size of zero or less means hashing the whole array, counting from index zero.
+			// A size of zero or less means hashing from the offset to the end of the array.
 			if (0 >= size)
 			{
-				size = data.Length;
+				size = data.Length - offset;
 			}
 			// The provider is taken from the pool and given back when the using block ends, even
 			// on the early return.
@@ -315,6 +315,7 @@ namespace Zenlavan
 			var trans = label.transform;
 			float scale;
 			var measuredWidth = GetTextWidthIn(label, out scale);
+			scale = 1.0f;
 			// The label is only ever shrunk, never enlarged. Example: measured 300 against width
 			// 240 multiplies localScale by 0.8.
 			if(measuredWidth > width)
