@@ -213,6 +213,7 @@ namespace Zenlavan
             {
                 var completeList = new LinkedList<CoroutineData>();
                 var newCompleteList = new LinkedList<CoroutineData>();
+                var delayResults = new Dictionary<CoroutineData, EnhancedEnumerator>();
 
                 while (0 < _linkList.Count || 0 < completeList.Count)
                 {
@@ -252,7 +253,12 @@ namespace Zenlavan
                         }
                         // The callback receives the child's last Current, or null when the entry
                         // had no coroutine.
-                        var delayResultCoroutine = delayResultFunction(coroutineData.CompleteCallback, null == coroutineData.Coroutine ? null : coroutineData.Coroutine.Current, false);
+                        EnhancedEnumerator delayResultCoroutine;
+                        if (!delayResults.TryGetValue(coroutineData, out delayResultCoroutine))
+                        {
+                            delayResultCoroutine = delayResultFunction(coroutineData.CompleteCallback, null == coroutineData.Coroutine ? null : coroutineData.Coroutine.Current, false);
+                            delayResults.Add(coroutineData, delayResultCoroutine);
+                        }
                         if (!delayResultCoroutine.MoveNext())
                         {
                             newCompleteList.AddLast(coroutineData);
