@@ -1033,6 +1033,10 @@ public class DownloadResourceManager: Singleton<DownloadResourceManager>, ISingl
                 break;
               }
             }
+            if (cancelLoop)
+            {
+              yield return null;
+            }
           } while (cancelLoop);
           foreach (DownloadData downloadData in downloadDatas)
           {
