@@ -192,7 +192,7 @@ namespace Zenlavan
 				if (targetDirCallback != null && targetDirCallback.Invoke(dir) == false) {
 					continue;
 				}
-				CopyDirectory(dir, destDirName + System.IO.Path.GetFileName(dir), filePattern);
+				CopyDirectory(dir, destDirName + System.IO.Path.GetFileName(dir), filePattern, targetFileCallback, targetDirCallback);
 			}
 		}
 		
