@@ -420,7 +420,7 @@ public class JobManager : Singleton<JobManager>, ISingleton
 		
 		public override bool Process ()
 		{	
-			_succeeded = PackUtility.CryptDataFromKey( _encrypt, _bytes, _offset, (0==_size ? _bytes.Length : _size), _key, _enableCryptEx, _version );
+			_succeeded = PackUtility.CryptDataFromKey( _encrypt, _bytes, _offset, (0==_size ? _bytes.Length - _offset : _size), _key, _enableCryptEx, _version );
 			
 			return true;
 		}
@@ -457,7 +457,7 @@ public class JobManager : Singleton<JobManager>, ISingleton
 		
 		public override bool Process ()
 		{
-			_succeeded = PackUtility.CryptBlockDataFromKey( _encrypt, _bytes, _offset, (0==_size ? _bytes.Length : _size), _key, _version );
+			_succeeded = PackUtility.CryptBlockDataFromKey( _encrypt, _bytes, _offset, (0==_size ? _bytes.Length - _offset : _size), _key, _version );
 			
 			return true;
 		}
