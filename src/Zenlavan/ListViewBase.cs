@@ -359,9 +359,9 @@ namespace Zenlavan
             int y = 0;
             int idx;
             // Sign of the cell size, ±1, so negative sizes lay items out in the opposite
-            // direction. A zero cell size throws DivideByZeroException here.
-            var signX = cellWidth / Mathf.Abs(cellWidth);
-            var signY = cellHeight / Mathf.Abs(cellHeight);
+            // direction. A zero cell size is treated as positive.
+            var signX = cellWidth < 0 ? -1 : 1;
+            var signY = cellHeight < 0 ? -1 : 1;
             float offsetX = cellWidth * 0.5f * -signX;
             float offsetY = cellHeight * 0.5f * -signY;
             Vector2 pos = Vector2.zero;
