@@ -209,7 +209,7 @@ namespace Zenlavan
         {
             _clipRect = rect;
             // Throws when _panel is null, that is, before initializeListView has run.
-            _panel.baseClipRegion = new Vector4(rect.x, rect.y, rect.width, rect.height);
+            _panel.baseClipRegion = new Vector4(rect.center.x, rect.center.y, rect.width, rect.height);
         }
 
         /// <summary>
