@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Zenlavan
 {
@@ -224,7 +225,7 @@ namespace Zenlavan
                 return defValue;
 
             float fVal;
-            if (!float.TryParse(text, out fVal))
+            if (!float.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fVal))
                 fVal = defValue;
 
             return fVal;
