@@ -58,6 +58,8 @@ namespace Zenlavan
         /// </summary>
         public static int SafeFloatToInt(float val)
         {
+			if (val >= int.MaxValue) { return int.MaxValue; }
+			if (val <= int.MinValue) { return int.MinValue; }
 			string valStr = val.ToString();
 			// floatToStringはどうも上限or下限を表現するとき、型を出力する。int.Parseというより小数点があるかどうかで判定したほうが安全そう
 			if (0 <= valStr.IndexOf(".")) {
@@ -80,6 +82,8 @@ namespace Zenlavan
         /// </summary>
         public static int SafeDoubleToInt(double val)
         {
+			if (val >= int.MaxValue) { return int.MaxValue; }
+			if (val <= int.MinValue) { return int.MinValue; }
 			string valStr = val.ToString();
 			// floatToStringはどうも上限or下限を表現するとき、型を出力する。int.Parseというより小数点があるかどうかで判定したほうが安全そう
 			if (0 <= valStr.IndexOf(".")) {
@@ -116,6 +120,8 @@ namespace Zenlavan
 		
 		private static int SafeCeilString(string str, double val)
 		{
+			if (val >= int.MaxValue) { return int.MaxValue; }
+			if (val <= int.MinValue) { return int.MinValue; }
 			double tmpVal;
 			if (double.TryParse(str, out tmpVal))
 			{
