@@ -949,9 +949,10 @@ namespace Zenlavan
 			PackFile packfile = GetPackFileFromFileId( group, fileId );
 			if( packfile == null )
 				return string.Empty;
-			// This passes the plain id to the pack even when the versioned id matched, so the
-			// lookup is by the given id, not by the matched one.
-			return packfile.GetMD5FromFileId( fileId );
+			// The pack is asked with the id that actually matched, versioned first, then plain.
+			string vfileId = getFileIdWithVersion( fileId );
+			string findId = _packGroups[group].FileId2PackFile.ContainsKey( vfileId ) ? vfileId : fileId;
+			return packfile.GetMD5FromFileId( findId );
 		}
 
 		// XMLのみ読み込む
