@@ -196,10 +196,11 @@ namespace Zenlavan
 					webAccess.CallStatic("addVerifySSLKey_add", key);
 				}
 			}
-			// serverURLOrHost must parse as an absolute URI, or the Uri constructor throws; only
-			// its Host goes to the native side.
-			var uri = new Uri(serverURLOrHost);
-			webAccess.CallStatic("addVerifySSLKey_fix", uri.Host, skipSSLRootCheck);
+			// An absolute URI sends only its Host to the native side; otherwise serverURLOrHost
+			// is taken as the host itself.
+			Uri uri;
+			string host = (Uri.TryCreate(serverURLOrHost, UriKind.Absolute, out uri) && !string.IsNullOrEmpty(uri.Host)) ? uri.Host : serverURLOrHost;
+			webAccess.CallStatic("addVerifySSLKey_fix", host, skipSSLRootCheck);
 			webAccess.CallStatic("setupFix");
 		}
 
