@@ -56,8 +56,11 @@ namespace Zenlavan
 
 		protected virtual void Dispose(bool dispose)
 		{
-			// The finalizer path also disposes every cached module.
-			this.ClearAllScripts();
+			// Only an explicit Dispose disposes the cached modules.
+			if (dispose)
+			{
+				this.ClearAllScripts();
+			}
 		}
 
 		// ============================================================
