@@ -102,7 +102,7 @@ namespace Zenlavan
 		protected virtual void Dispose(bool dispose)
 		{
 			// （後片付け）
-			if(null != _luaSvr)
+			if(dispose && null != _luaSvr)
 			{
 				_luaSvr.Dispose();
 				_luaSvr = null;
