@@ -33,11 +33,11 @@ namespace Zenlavan
 			{
 				// An empty list marks the task complete, so nothing is queued and the wait loop
 				// does not block on it.
+				ErrorList.Clear();
 				if ( 0 < list.Count )
 				{
 					IsCompleted = false;
 					List = list;
-					ErrorList.Clear();
 				}
 				else
 				{
@@ -236,7 +236,7 @@ namespace Zenlavan
 				{
 					// The handler decides what happens to a failed value: true keeps it
 					// registered, false removes it.
-					if ( SecurityErrorDelegate( sec ) ) { continue; }
+					if ( SecurityErrorDelegate( sec.Reference.Target ) ) { continue; }
 
 					if ( deleteList == null ) { deleteList = new LinkedList<SecureData>(); }
 					deleteList.AddLast( sec );
