@@ -523,6 +523,7 @@ namespace Zenlavan
 			if (iterator.Current == null)
 			{
 				yield return new END(null);
+				yield break;
 			}
 			yield return new END(handle);
 		}
