@@ -253,11 +253,13 @@ namespace Zenlavan
 			public bool Update ( float dt )
 			{
 				float		time	= nowTime + dt;
-				// Once the elapsed time reaches fadeTime the voice volume is not written again, so
-				// the final step leaves the source at the previous lerped value. With fadeTime 0.3
-				// and frames of 0.1, the volume is written at 0.1 and 0.2 only.
+				// Once the elapsed time reaches fadeTime the voice is set to the target volume and
+				// the fade ends.
 				if ( fadeTime <= time ) {
 					currentVolume	= targetVolume;
+					if ( null != voice ) {
+						voice.volume	= currentVolume;
+					}
 					return true;
 				}
 				nowTime	= time;
