@@ -307,7 +307,9 @@ namespace Zenlavan
 						task	= _taskQueue.Dequeue ();
 					} else {
 						// タスクが無い場合はスレッドを止める
-						_event.Reset ();
+						if ( !_quitThread ) {
+							_event.Reset ();
+						}
 					}
 				}
 
