@@ -100,16 +100,16 @@ namespace Zenlavan
 			}
 			public void SetLuaCallback( ScriptModule module, string funcName )
 			{
-				// An existing BindFunction is kept as is, so a second call with a different module
-				// or function name does not replace it.
-				if( null == luaCallbackInfo ){ luaCallbackInfo = new BindFunction( module, funcName ); }
+				// Any existing BindFunction is replaced, so a later call with a different module
+				// or function name takes effect.
+				luaCallbackInfo = new BindFunction( module, funcName );
 				csCallbackMethod= null;
 			}
 			public void SetLuaCallback( BindFunction bindFunc )
 			{
-				// With null, the C# callback is cleared too. With a non-null value, any C#
-				// callback is left in place.
+				// Any C# callback is cleared, whether the value is null or not.
 				if( null == bindFunc ){ ClearCallback(); }
+				csCallbackMethod= null;
 				luaCallbackInfo	= bindFunc;
 			}
 			public void ClearCallback()
@@ -886,9 +886,7 @@ namespace Zenlavan
 					_defaultCancelHandler.csCallbackMethod( null, null );
 					result = true;
 				}
-				// The C# default takes precedence. The setters clear the other kind, but
-				// SetLuaCallback(BindFunction) does not clear the C# side when given a non-null
-				// value.
+				// The C# default takes precedence. The setters clear the other kind.
 				if( false == result && _defaultCancelHandler.IsAvailableLua )
 				{
 					// The Lua callback receives two null arguments, mirroring the (target, params)
