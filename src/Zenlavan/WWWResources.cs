@@ -489,9 +489,9 @@ namespace Zenlavan
 		/// </summary>
 		virtual public void Dispose( bool disposeManagedResources )
 		{
-			// Every field is cleared, so afterwards isDone returns true and bytes, size and text
-			// come back empty or 0.
-			if( _www != null )
+			// Every field is cleared (the WWW only by an explicit Dispose, not on the finalizer
+			// thread), so afterwards isDone returns true and bytes, size and text come back empty or 0.
+			if( disposeManagedResources && _www != null )
 			{
 				_www.Dispose();
 				_www = null;
