@@ -323,6 +323,7 @@ namespace Zenlavan.WebAPI
             }
 
             APIResponse response    = coroutine.Current as APIResponse;
+            wwwRes?.Dispose();
             wwwRes      = null;
             // The lock is freed before the end callback runs, so a new request can be started from
             // within that callback.
