@@ -50,6 +50,8 @@ namespace Zenlavan.WebAPI
 		protected static IAPIConnection _apiProxy_Script;
 		// レスポンス処理中一覧
 		protected static List<APIContext> _responseSection;
+		// Set once the retry loop has ended; Retry() is refused from then on
+		private bool _retryLoopEnded;
 
 		// constructor
 		public APIContext( APIRequest request, Func<APIResponse, object> callback, ProxyType proxy = ProxyType.None )
@@ -331,6 +333,7 @@ namespace Zenlavan.WebAPI
 			while( NowStatus == Status.Retry );
 			
 			apiConnection = null;
+			_retryLoopEnded = true;
 			
 			// Callback
 			if( CompleteCallback != null )
@@ -382,7 +385,7 @@ namespace Zenlavan.WebAPI
 		{
 			// Retry is allowed only while a response is being handled; the _Execute loop then
 			// reconnects using the same request.
-			if( NowStatus != Status.Response )
+			if( ( NowStatus != Status.Response ) || _retryLoopEnded )
 			{
 				return false;
 			}
