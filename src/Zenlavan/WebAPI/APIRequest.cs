@@ -239,7 +239,7 @@ namespace Zenlavan.WebAPI
 		/// </summary>
 		public void SetParam_float(string key, float value)
 		{
-			SetParam(key, value.ToString(), false);
+			SetParam(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
 		}
 
 		/// <summary>
