@@ -239,6 +239,8 @@ namespace App
 		//=============================================================================
 		public System.Object OnPopCloseButton( GameObject target, System.Object[] cbParams )
 		{
+			if( !m_IsInteractable ) { return null; }
+			SetInteractable(false);
 			SoundPlayer.CANCEL();
 			PopOut();
 			return null;
