@@ -111,6 +111,30 @@ namespace Game.Tests
 			Assert.True(SingletonGO<App.TutorialManager>.Instance.CheckCleared(App.TutorialDefine.Kind.BATTLE_FIRST));
 		}
 
+		[Fact]
+		public void TheActionButtonComesUpForTheTutorialsReliefGoodsOnAStageWithoutGimmicks()
+		{
+			RebootToHome();
+			Settle();
+
+			// BattleTutorial on Stage01, which has no gimmicks: after the first move the goods drop beside the player, and
+			// the action button (GimmickChangeButton) comes up for them. Then back to Home by the game's reboot.
+			bool tapped = false, moved = false;
+			IEnumerator held = null;
+			Assert.True(Frames.RunUntil(() =>
+			{
+				if (Tappable(AD_CLOSE)) Host.Command.Tap(AD_CLOSE);
+				else if (!tapped && Tappable(HOME_MENU + "/BattleTutorial")) { Host.Command.Tap(HOME_MENU + "/BattleTutorial"); tapped = true; }
+				if (Tappable(DIALOG + "/Button_C")) Host.Command.Tap(DIALOG + "/Button_C");
+				if (null != held && !held.MoveNext()) held = null;
+				if (!moved && Shown("/BattleSystems/UI/Message/Window") && "T_200" == TextOf("/BattleSystems/UI/Message/Window/Text")) { held = Host.Command.Drag(HUD + "JoyPad", 0, 100, 30); moved = true; }
+				var action = GameObject.Find(HUD + "RightButtons/Action");
+				return null != action && action.GetComponent<GimmickChangeButton>().m_actionAnm.GetBool("isAction");
+			}, 60));
+			RebootToHome();
+			Assert.True(Shown(HOME_MENU));
+		}
+
 		/// <summary>The player's points, as the server has them now.</summary>
 		static int Points()
 		{
