@@ -22,12 +22,13 @@ namespace App
 		public static int Attackable { private set; get; }
 		
 		/// <summary>
-		/// This depends on ObjectLayer having run first. If it hasn't, every index is still 0 and
-		/// every mask is 1 (Default).
+		/// Both classes initialise BeforeSceneLoad, and their relative order is not guaranteed, so
+		/// the layer indices are initialised here first.
 		/// </summary>
 		[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
 		public static void Initialize()
 		{
+			ObjectLayer.Initialize();
 			Everything = -1;
 			Nothing =0;
 			Default = 1 << ObjectLayer.Default;
