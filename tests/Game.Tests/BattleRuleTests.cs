@@ -380,6 +380,30 @@ namespace Game.Tests
 			Assert.Equal(1f, chr.Status.Life);
 		}
 
+		[Fact]
+		public void StandingStillAfterTheFirstMoveHidesAndANormalMoveCancelsTheHideButACrouchingOneDoesNot()
+		{
+			NewCharacterManager();
+			Character chr = NewChr(0, 0);
+			GiveBattleParam(chr, new BattleParam { hideTime = 1f });
+			BattleStep();
+			var hide = new HideStateCtrl();
+			hide.SetOwner(chr);
+			chr.m_ChrF |= ChrDefine.CHRF.FIRST_MOVE;
+			chr.m_CurrentAnim = new AnimIDLE();
+
+			hide.Update(0.6f);
+			Assert.False(hide.IsHide);
+			hide.Update(0.6f);
+			Assert.True(hide.IsHide);
+			chr.m_CurrentAnim = new AnimMOVE_CROUCH();
+			hide.Update(0.1f);
+			Assert.True(hide.IsHide);
+			chr.m_CurrentAnim = new AnimMOVE_NORMAL();
+			hide.Update(0.1f);
+			Assert.False(hide.IsHide);
+		}
+
 		// ---------------------------------------------------------------- scoring and the result
 
 		[Fact]
