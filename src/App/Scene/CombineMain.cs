@@ -108,8 +108,10 @@ namespace App.Scene {
 			}
 
 			LocalSystem<Scene.NowLoading>.Instance.EndLoading();
-			// Assumes the menu component exists; if the canvas failed to load, m_CombineMenu is
-			// null here.
+			// A failed canvas load leaves m_CombineMenu null, so no menu is set up then.
+			if( null == this.m_CombineMenu ){
+				return null;
+			}
 			this.m_CombineMenu.SetCombineWindow();
 			this.CreateListView();
 			return null;
