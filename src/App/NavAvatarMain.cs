@@ -258,6 +258,10 @@ namespace App
 
 			private void CreateListView()
 			{
+				if( null == m_NavAvatarMenu )
+				{
+					return;
+				}
 				m_NavAvatarMenu.CreateListView();
 
 				m_NavAvatarMenu.SetupTop();
