@@ -191,6 +191,10 @@ namespace App
 
 			private void CreateListView()
 			{
+				if( null == m_PresentMenu )
+				{
+					return;
+				}
 				m_PresentMenu.CreateListView();
 
 				m_PresentMenu.SetupTop();
