@@ -24,9 +24,8 @@ namespace App
 
         void Awake()
         {
-            // GameObject.Find returns null when no object has that name, so .transform then
-            // throws; the name must exist at Awake time unless isMainChr is set.
-            if (!m_from && !isMainChr && m_CharName != string.Empty)
+            // A name that no object has at Awake time leaves m_from unset.
+            if (!m_from && !isMainChr && m_CharName != string.Empty && GameObject.Find(m_CharName))
                 m_from = GameObject.Find(m_CharName).transform;
 
             // With no explicit target, this object itself follows m_from.
