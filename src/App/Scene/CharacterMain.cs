@@ -75,7 +75,7 @@ namespace App.Scene
         }
 
         /// <summary>
-        /// Runs once the load branches are done, so the menu exists when MenuIN is called.
+        /// Runs once the load branches are done; the menu is missing only when its prefab failed to load.
         /// </summary>
         private object parallelCallback()
         {
@@ -86,7 +86,10 @@ namespace App.Scene
             }
             //-------------
 
-            m_ChrMainMenu.MenuIN();
+            if (null != m_ChrMainMenu)
+            {
+                m_ChrMainMenu.MenuIN();
+            }
 
             LocalSystem<NowLoading>.Instance.EndLoading();
 
