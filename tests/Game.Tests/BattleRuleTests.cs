@@ -509,6 +509,19 @@ namespace Game.Tests
 			Assert.False(AwardUtil.CheckCondInfo(chr, cond));	// 35 life used > 30
 		}
 
+		[Fact]
+		public void TheNextBattlesAwardsCountItsOwnPickedUpItemsOnly()
+		{
+			NewCharacterManager();
+			Character chr = NewChr(0, 0);
+			StartChrs(chr);
+			var cond = AwardUtil.CreateCondInfo(new AwardInfo { category1 = "GET_PW_ITEM", param1 = 1f, opeType1 = "G_EQUAL" });
+			chr.BattleRecord.GetPwItemCount++;	// a power-up picked up, as FieldItem counts it
+			Assert.True(AwardUtil.CheckCondInfo(chr, cond));
+			chr.BattleRecord.Reset();	// the next battle's start (Character.ResetAt)
+			Assert.False(AwardUtil.CheckCondInfo(chr, cond));
+		}
+
 		// ---------------------------------------------------------------- respawn
 
 		static PosPoint Point(Transform group, int no, Vector3 pos, bool solo, int team = -1, bool appearance = false)
