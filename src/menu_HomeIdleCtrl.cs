@@ -19,6 +19,11 @@ public class menu_HomeIdleCtrl : MonoBehaviour
         }
     }
 
+    private void OnEnable()
+    {
+        m_isChange = false;
+    }
+
     private void Update()
     {
         if (m_ChrAnimator == null)
