@@ -140,6 +140,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheAvatarGachaClosesItsPopUpAfterTheDraw()
+		{
+			RebootToHome();
+			Settle();
+			DrawCostume();
+			// The result read, the gacha's pop-up closes and leaves the shop usable.
+			Assert.True(Frames.RunUntil(() => !Shown(SHOP_POP + "/Gasha/Item/Button_Y_Child") && !App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive(), 20));
+		}
+
+		[Fact]
 		public void BuyingGemsAsksTheAgeOnceAndTheStoreTakesNoPayment()
 		{
 			RebootToHome();
