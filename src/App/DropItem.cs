@@ -282,9 +282,10 @@ namespace App
 			{
 				CreateDropItemGetEffect();
 			}
-			Destroy( this.gameObject);
 			LocalSystem<ItemManager>.Instance.DropItemListRemove(UniqueID);
 			yield return 0;
+			// Destroyed only after the yield: a coroutine does not resume once its object is destroyed.
+			Destroy( this.gameObject);
 			PhotonNetwork.UnAllocateViewID(myPV.viewID);
 		}
 
