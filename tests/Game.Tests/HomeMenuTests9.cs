@@ -312,6 +312,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MakingsResetToTheSavedGenderBringsBackThatGendersSliderRanges()
+		{
+			RebootToHome();
+			Host.Command.Tap(HOME_MENU + "/Character");
+			Assert.True(RunUntilShown(CHARACTER + "/Button_Making"));
+			Settle();
+			OpenMaking();
+			var body = GameObject.Find(CREATE).transform.Find("UI_Layout_Character_Create_2/ChrCreate/BodyParts_Setting/BodySize").GetComponent<Slider>();
+
+			// The saved look is male (body size 0.9 to 1.1, ChrCreateParam.json); female gives 0.85 to 1.05; Reset brings back the male.
+			Host.Command.Tap(CREATE + "/UI_Layout_Character_Create_1/male_female_Root/female");
+			Assert.Equal(0.85f, body.minValue);
+			Assert.True(Frames.RunUntil(() => { Host.Command.Tap(CREATE + "/Button_Reset"); return App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive(); }, 20));
+			Settle();
+			Assert.Equal(new[] { 0.9f, 1.1f }, new[] { body.minValue, body.maxValue });
+		}
+
+		[Fact]
 		public void TheNavigatorsMakingSendsTheNavigatorsNewColours()
 		{
 			RebootToHome();
