@@ -103,8 +103,12 @@ namespace App.Scene
             }
             //-------------
 
-            m_CampMainMenu.SetSponsorData(UserDataManager.Instance.GetData<UDSponsorData>().GetData());
-            m_CampMainMenu.MenuIN();
+            // A failed menu load has already left the scene, so there is no menu to open then.
+            if(null != m_CampMainMenu)
+            {
+                m_CampMainMenu.SetSponsorData(UserDataManager.Instance.GetData<UDSponsorData>().GetData());
+                m_CampMainMenu.MenuIN();
+            }
 
             LocalSystem<NowLoading>.Instance.EndLoading();
 
