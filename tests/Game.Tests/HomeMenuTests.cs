@@ -10,11 +10,11 @@ using static Game.Tests.Steps;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Issue 9, Home's menus as a player uses them: the header, the notices, the reward cases, the shop and its gacha, the
+	/// Home's menus as a player uses them: the header, the notices, the reward cases, the shop and its gacha, the
 	/// age check and a store purchase, the avatar, combine, making and navigator making menus, the options.
 	/// </summary>
 	[Collection("Program")]
-	public class HomeMenuTests9
+	public class HomeMenuTests
 	{
 		const string HEADER = "/UIRootMain/UI_Canvas_Home/UI_Parts_Header/Window";
 		const string GEMS = HEADER + "/Item/Text_Item_Num";
@@ -39,7 +39,7 @@ namespace Game.Tests
 		const string HEAD = CREATE + "/UI_Layout_Character_Create_3/Button_Head/fade";
 		const string OPTION = "/UIRootMain/UI_Canvas_Option/UI_Layout_POP_Option/Window";
 
-		public HomeMenuTests9(ProgramFixture program) { }
+		public HomeMenuTests(ProgramFixture program) { }
 
 		[Fact]
 		public void TheHeaderShowsThePlayerAndBothCurrenciesAndABuyOfTravelCoinsChangesThem()

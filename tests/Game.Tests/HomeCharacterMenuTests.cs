@@ -11,7 +11,7 @@ namespace Game.Tests
 {
 	/// <summary>Home's character, exchange, gift, goods, camp and present box menus, opened from Home as a player does.</summary>
 	[Collection("Program")]
-	public class HomeMenuTestsA
+	public class HomeCharacterMenuTests
 	{
 		const string CHARACTER = "/UIRootMain/UI_Canvas_Home_Character/UI_Layout_Home_Character";
 		const string AVATAR = "/UIRootMain/UI_Canvas_Avatar/UI_Layout_Avatar";
@@ -24,7 +24,7 @@ namespace Game.Tests
 		const string BOX_ROWS = BOX + "/ScrollView_All/ScrollView/BoxListView/Viewport/Content";
 		const string HEADER = "/UIRootMain/UI_Canvas_Home/UI_Parts_Header/Window";
 
-		public HomeMenuTestsA(ProgramFixture program) { }
+		public HomeCharacterMenuTests(ProgramFixture program) { }
 
 		[Fact]
 		public void TheCharacterMenuOpensItsMenusAndMakingNeedsAnAvatarTicket()

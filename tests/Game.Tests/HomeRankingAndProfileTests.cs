@@ -11,7 +11,7 @@ namespace Game.Tests
 {
 	/// <summary>Home's menus of ranking, profile, achievements and awards, beta points; the tutorials and the sign-in token.</summary>
 	[Collection("Program")]
-	public class HomeMenuTestsB
+	public class HomeRankingAndProfileTests
 	{
 		const string RANKING = "/UIRootMain/UI_Canvas_Ranking/UI_Layout_Ranking";
 		const string RANKING_LIST = RANKING + "/Tab_Anim/ScrollView_All/ScrollView/RankingListView";
@@ -24,7 +24,7 @@ namespace Game.Tests
 		const string GEMS = "/UIRootMain/UI_Canvas_Home/UI_Parts_Header/Window/Item/Text_Item_Num";
 		readonly ProgramFixture m_Program;
 
-		public HomeMenuTestsB(ProgramFixture program)
+		public HomeRankingAndProfileTests(ProgramFixture program)
 		{
 			m_Program = program;
 		}
