@@ -278,8 +278,16 @@ namespace Game.Tests
 			int ticket = int.Parse(TextOf(tickets));
 			Assert.True(ticket >= 1);
 
-			// Nothing changed: the last page's Next uses no ticket and leaves.
+			// The saved look is male (body size 0.9 to 1.1, ChrCreateParam.json); female gives 0.85 to 1.05; Reset brings back the male.
 			OpenMaking();
+			var body = GameObject.Find(CREATE).transform.Find("UI_Layout_Character_Create_2/ChrCreate/BodyParts_Setting/BodySize").GetComponent<Slider>();
+			Host.Command.Tap(CREATE + "/UI_Layout_Character_Create_1/male_female_Root/female");
+			Assert.Equal(0.85f, body.minValue);
+			Assert.True(Frames.RunUntil(() => { Host.Command.Tap(CREATE + "/Button_Reset"); return App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive(); }, 20));
+			Settle();
+			Assert.Equal(new[] { 0.9f, 1.1f }, new[] { body.minValue, body.maxValue });
+
+			// Nothing changed since the reset: the last page's Next uses no ticket and leaves.
 			Host.Command.Tap(CREATE + "/UI_Layout_Character_Create_4/Next_Root/Button_Next");
 			Assert.True(RunUntilShown(DIALOG + "/Message"));
 			Assert.Equal("DontUseTicket", TextOf(DIALOG + "/Message"));
@@ -309,24 +317,6 @@ namespace Game.Tests
 				new object[] { appearance.gender, appearance.hairPart, appearance.facePart, appearance.voice, appearance.SkinColor, appearance.EyeColor, appearance.bodyScale, appearance.headScale, appearance.breastScale, appearance.spineScale, appearance.hipScale, appearance.armsScale, appearance.legsScale });
 			Assert.Equal("Player", appearance.nickname);
 			Assert.Equal("Player", TextOf(HEADER + "/Name/Text_Name"));
-		}
-
-		[Fact]
-		public void MakingsResetToTheSavedGenderBringsBackThatGendersSliderRanges()
-		{
-			RebootToHome();
-			Host.Command.Tap(HOME_MENU + "/Character");
-			Assert.True(RunUntilShown(CHARACTER + "/Button_Making"));
-			Settle();
-			OpenMaking();
-			var body = GameObject.Find(CREATE).transform.Find("UI_Layout_Character_Create_2/ChrCreate/BodyParts_Setting/BodySize").GetComponent<Slider>();
-
-			// The saved look is male (body size 0.9 to 1.1, ChrCreateParam.json); female gives 0.85 to 1.05; Reset brings back the male.
-			Host.Command.Tap(CREATE + "/UI_Layout_Character_Create_1/male_female_Root/female");
-			Assert.Equal(0.85f, body.minValue);
-			Assert.True(Frames.RunUntil(() => { Host.Command.Tap(CREATE + "/Button_Reset"); return App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive(); }, 20));
-			Settle();
-			Assert.Equal(new[] { 0.9f, 1.1f }, new[] { body.minValue, body.maxValue });
 		}
 
 		[Fact]
