@@ -282,6 +282,7 @@ namespace Game.Tests
 			OpenMaking();
 			var body = GameObject.Find(CREATE).transform.Find("UI_Layout_Character_Create_2/ChrCreate/BodyParts_Setting/BodySize").GetComponent<Slider>();
 			Host.Command.Tap(CREATE + "/UI_Layout_Character_Create_1/male_female_Root/female");
+			Settle();
 			Assert.Equal(0.85f, body.minValue);
 			Assert.True(Frames.RunUntil(() => { Host.Command.Tap(CREATE + "/Button_Reset"); return App.LocalSystem<App.Scene.NowLoading>.Instance.IsActive(); }, 20));
 			Settle();
