@@ -25,8 +25,12 @@ namespace App
         void Awake()
         {
             // A name that no object has at Awake time leaves m_from unset.
-            if (!m_from && !isMainChr && m_CharName != string.Empty && GameObject.Find(m_CharName))
-                m_from = GameObject.Find(m_CharName).transform;
+            if (!m_from && !isMainChr && m_CharName != string.Empty)
+            {
+                GameObject found = GameObject.Find(m_CharName);
+                if (found)
+                    m_from = found.transform;
+            }
 
             // With no explicit target, this object itself follows m_from.
             if (!m_to)
