@@ -20,8 +20,7 @@ namespace App
 		{
 			foreach (BimPowUpUIPram tile in GetComponentsInChildren<BimPowUpUIPram>(true))
 			{
-				BimPowUpUIPram t = tile;
-				t.GetComponent<Button>().onClick.AddListener(() => { t.tapStart(); t.Select(); });
+				tile.GetComponent<Button>().onClick.AddListener(() => { tile.tapStart(); tile.Select(); });
 			}
 			if (null != m_CheckWindow && null != m_CheckWindow.m_okWindow)
 			{
