@@ -380,6 +380,10 @@ namespace App
             {
                 App.WebAPI.API_GetAchievementList.ResultData    data = this.m_AchievementData[i];
 
+                // The challenge tab lists the achievements still in progress, the cleared tab
+                // those whose count has reached countTotal.
+                if ( ( data.count >= data.countTotal ) != ( this.m_CurrentMenuList == MenuTypeList.CLEARED ) ) { continue; }
+
                 // The key is built from data.index, so two entries with the same index get the
                 // same key.
                 this.m_ListView.AddItemData<Zenlavan.ListItemData> ( "item" + data.index ,data );

@@ -115,13 +115,12 @@ namespace Game.Tests
 			Assert.True(RunUntilShown(ACHIEVEMENT_LIST));
 			Settle();
 			Assert.Equal(new[] { true, false }, new[] { "Button_Challenge", "Button_Clear" }.Select(b => GameObject.Find(ACHIEVEMENT + "/Tab_List/" + b).GetComponent<Toggle>().isOn));	// the challenge tab on
-			var expected = new[] { "First battle 0/1", "Log in every day 1/1", "Win ten battles 0/10", "Weekly player 1/7" };
-			Assert.Equal(expected, Rows(ACHIEVEMENT_LIST).ConvertAll(r => r["Text_Title"] + " " + r["Text_Num"]));
+			Assert.Equal(new[] { "First battle 0/1", "Win ten battles 0/10", "Weekly player 1/7" }, Rows(ACHIEVEMENT_LIST).ConvertAll(r => r["Text_Title"] + " " + r["Text_Num"]));
 
-			// The cleared tab reloads the list.
+			// The cleared tab reloads the list with the achievements whose count has reached its total.
 			Host.Command.Tap(ACHIEVEMENT + "/Tab_List/Button_Clear");
 			Settle();
-			Assert.Equal(expected, Rows(ACHIEVEMENT_LIST).ConvertAll(r => r["Text_Title"] + " " + r["Text_Num"]));
+			Assert.Equal(new[] { "Log in every day 1/1" }, Rows(ACHIEVEMENT_LIST).ConvertAll(r => r["Text_Title"] + " " + r["Text_Num"]));
 
 			// Awards: a listed player's profile, its award button.
 			OpenProfileFromTop("Kaito", PROFILE + "/Button_Award");
