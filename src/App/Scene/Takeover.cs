@@ -226,9 +226,8 @@ namespace App.Scene {
                         // only the game user ID is replaced by the one the server returned.
                         var newAccountData = createTmpAccountData(data.gameuserId);
 
-                        // The save runs as a coroutine, so m_IsComplete is set before the file is
-                        // actually written. If closing comes after a completed save, this is what
-                        // makes the game reboot.
+                        // The save runs as a coroutine. m_IsComplete, which makes closing reboot the
+                        // game, is set only once the file is written.
                         execSaveAccount(
                             newAccountData,
                             () =>
@@ -237,9 +236,9 @@ namespace App.Scene {
                                 // environment is updated, so the success display never shows on a
                                 // failed save.
                                 m_DispAnimator.SetTrigger("Over");
+                                m_IsComplete = true;
                             }
                         );
-                        m_IsComplete = true;
                         // Success returns here, so the shared error dialog below is shown only for
                         // the error results.
                         return;
