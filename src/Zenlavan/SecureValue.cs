@@ -221,10 +221,9 @@ namespace Zenlavan
             byte[] bytes = null;
             if (_value != null && _validSecureHash)
             {
-                // The ISecureHash reference is cached from the first value seen. After the value
-                // is replaced, it still points at the old object.
-                if (_secureHash == null)
-                    _secureHash = _value as ISecureHash;
+                // The ISecureHash reference is taken from the current value, so a replaced value
+                // is fingerprinted as itself.
+                _secureHash = _value as ISecureHash;
 
                 if (_secureHash != null)
                     bytes = _secureHash.GetSecurityHash();
