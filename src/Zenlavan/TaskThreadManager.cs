@@ -89,14 +89,15 @@ namespace Zenlavan
 
 			try {
 				// A thrown exception leaves result true, so the task is marked complete and never
-				// retried; the callback is skipped in that case.
+				// retried; the callback is skipped in that case and the error is logged.
 				result	= task.Process ();
 				// The callback runs on every attempt, including ones that return false and are
 				// queued again.
 				if ( null != task.CallBack ) {
 					task.CallBack ( task );
 				}
-			} catch ( Exception ) {
+			} catch ( Exception e ) {
+				AppDebug.DebugLog.PrintErrorZenlavan( "Task {0} failed: {1}", task.GetType ().Name, e );
 			}
 
 			if ( result ) {
@@ -144,7 +145,10 @@ namespace Zenlavan
 		/// </summary>
 		public bool WaitTaskCallback ( Action< Task > callback )
 		{
-			Task		task	= new Task ( callback );
+			// The task completes even when the callback throws, so success is read from
+			// whether the callback returned.
+			bool		succeeded	= false;
+			Task		task	= new Task ( t => { if ( null != callback ) { callback ( t ); } succeeded = true; } );
 			if ( !AddTask ( task ) ) {
 				return false;
 			}
@@ -154,7 +158,7 @@ namespace Zenlavan
 				Thread.Sleep ( 0 );
 			}
 
-			return true;
+			return succeeded;
 		}
 
 
