@@ -73,8 +73,8 @@ namespace App
         public int AwardCount { get { return m_AwardList.Count; } }
 
         /// <summary>
-        /// Only PREBATTLE awards are checked here. Each is marked complete once, so it is queued
-        /// and announced at most once.
+        /// PREBATTLE and IMMEDIATE awards are checked here. Each is marked complete once, so it is
+        /// queued and announced at most once.
         /// </summary>
         public void UpdatePreBattle()
         {
@@ -84,7 +84,7 @@ namespace App
             for (int i = 0; i < m_AwardList.Count; ++i)
             {
                 Info pm = m_AwardList[i];
-                if (!pm.IsPreBattle())
+                if (!pm.IsPreBattle() && !pm.IsImmediate())
                     continue;
 
                 if (pm.IsComplete())
